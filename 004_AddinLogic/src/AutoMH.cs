@@ -1,0 +1,618 @@
+using System;
+using Addin.Resources;
+using Addin.Logic.Automata;
+using Addin.Logic.TypedSvnTasks;
+using Addin.Utils;
+using Addin.Utils.Exceptions;
+using Addin.Core.Exceptions;
+
+namespace Addin.Logic
+{
+    /// <summary>
+    /// Report to the user the result of automatic commands execution
+    /// </summary>
+    public static class AutoMH
+    {
+        #region Session messages
+
+        /// <summary>
+        /// Dispatches on the operation, not on TResult, so the caller must pass the Result enum
+        /// that belongs to that operation. Convert.ChangeType returns an enum value unchanged only
+        /// when it is already the target enum type. A mismatched enum type throws
+        /// InvalidCastException instead of reaching the per-operation overload.
+        /// </summary>
+        public static string GetMessage<TResult>(MH.Op operation, TResult result)
+        {
+            switch (operation)
+            {
+                // Each case casts to the operation's own Result enum so overload resolution picks
+                // the matching private or public GetMessage below. Adding an operation needs both
+                // a case here and a new overload.
+                case MH.Op.COPY_LINK_AUTO:
+                    return GetMessage((CopyLinkAuto.Result) Convert.ChangeType(result, typeof (CopyLinkAuto.Result)));
+                case MH.Op.SHOW_LOG_AUTO:
+                    return GetMessage((ShowLogAuto.Result) Convert.ChangeType(result, typeof (ShowLogAuto.Result)));
+                case MH.Op.COMMIT_AUTO:
+                    return GetMessage((CommitAuto.Result) Convert.ChangeType(result, typeof (CommitAuto.Result)));
+                case MH.Op.UPDATE_AUTO:
+                    return GetMessage((UpdateAuto.Result) Convert.ChangeType(result, typeof (UpdateAuto.Result)));
+                case MH.Op.UPDATE_DOCUMENT_FOLDER_AUTO:
+                    return GetMessage((UpdateDocumentFolderAuto.Result) Convert.ChangeType(result, typeof (UpdateDocumentFolderAuto.Result)));
+                case MH.Op.RESOLVE_CONFLICTS_AUTO:
+                    return GetMessage((ResolveConflictsAuto.Result) Convert.ChangeType(result, typeof(ResolveConflictsAuto.Result)));
+                case MH.Op.REVERT_AUTO:
+                    return GetMessage((RevertAuto.Result) Convert.ChangeType(result, typeof (RevertAuto.Result)));
+                case MH.Op.CLEANUP_AUTO:
+                    return GetMessage((CleanupAuto.Result) Convert.ChangeType(result, typeof (CleanupAuto.Result)));
+                case MH.Op.GET_LOCK_AUTO:
+                    return GetMessage((GetLockAuto.Result) Convert.ChangeType(result, typeof (GetLockAuto.Result)));
+                case MH.Op.RELEASE_LOCK_AUTO:
+                    return GetMessage((ReleaseLockAuto.Result) Convert.ChangeType(result, typeof (ReleaseLockAuto.Result)));
+                case MH.Op.TOGGLE_NEEDS_LOCK_AUTO:
+                    return GetMessage((ToggleNeedsLockAuto.Result) Convert.ChangeType(result, typeof (ToggleNeedsLockAuto.Result)));
+                case MH.Op.STEAL_LOCK_AUTO:
+                    return GetMessage((StealLockAuto.Result) Convert.ChangeType(result, typeof (StealLockAuto.Result)));
+                default:
+                    // Operations without an automatic handler end here rather than returning an
+                    // empty message.
+                    throw new UnknownEnumValueException(operation);
+            }
+        }
+
+        /// <summary>
+        /// Private, so it is reachable only through the generic dispatcher with
+        /// MH.Op.STEAL_LOCK_AUTO.
+        /// </summary>
+        private static string GetMessage(StealLockAuto.Result result)
+        {
+            switch (result)
+            {
+                case StealLockAuto.Result.Success:
+                    return MH.GetMessage(MH.Op.STEAL_LOCK_AUTO, MH.Res.SUCCESS);
+                // The "not under Subversion" text is shared word for word across operations, and
+                // the new-document and active-document cases show the same message. Edit every
+                // copy together to keep the wording consistent.
+                case StealLockAuto.Result.ErrorNoOpenDocument:
+                    return MH.GetMessage(MH.Op.STEAL_LOCK_AUTO, MH.Res.ERROR, "There is no open document available.");
+                case StealLockAuto.Result.ErrorNewDocNotUnderSvn:
+                    return MH.GetMessage(MH.Op.STEAL_LOCK_AUTO, MH.Res.ERROR,
+                             "This document is not under Subversion control. Please execute 'Commit' command to start versioning it.");
+                case StealLockAuto.Result.ErrorUnsupportedDocFormat:
+                    return MH.GetMessage(MH.Op.STEAL_LOCK_AUTO, MH.Res.ERROR, "Document format is not supported.");
+                case StealLockAuto.Result.ErrorActiveDocNotUnderSvn:
+                    return MH.GetMessage(MH.Op.STEAL_LOCK_AUTO, MH.Res.ERROR,
+                             "This document is not under Subversion control. Please execute 'Commit' command to start versioning it.");
+                case StealLockAuto.Result.ErrorOperationCancelledByUser:
+                    return MH.GetMessage(MH.Op.STEAL_LOCK_AUTO, MH.Res.ERROR, "Operation cancelled by user.");
+                default:
+                    // Unlike the other overloads, an unlisted value throws
+                    // ArgumentOutOfRangeException here, not UnknownEnumValueException. Callers
+                    // catching one type will not catch the other.
+                    throw new ArgumentOutOfRangeException("result");
+            }
+        }
+
+        /// <summary>
+        /// Every Result value needs a case. Values added to UpdateAuto.Result without one reach the
+        /// default and throw at message time.
+        /// </summary>
+        public static string GetMessage(UpdateAuto.Result result)
+        {
+            switch (result)
+            {
+                case UpdateAuto.Result.ErrorUnsupportedDocFormat:
+                    return MH.GetMessage(MH.Op.UPDATE_AUTO, MH.Res.ERROR, "Document format is not supported.");
+                case UpdateAuto.Result.ErrorNewDocNotUnderSvn:
+                    return
+                        MH.GetMessage(MH.Op.UPDATE_AUTO, MH.Res.ERROR,
+                                      "This document is not under Subversion control. Please execute 'Commit' command to start versioning it.");
+                case UpdateAuto.Result.ErrorNoOpenDocument:
+                    return MH.GetMessage(MH.Op.UPDATE_AUTO, MH.Res.ERROR, "There is no open document available.");
+                case UpdateAuto.Result.ErrorOpenedByUrl:
+                    return
+                        MH.GetMessage(MH.Op.UPDATE_AUTO, MH.Res.ERROR,
+                                      "Working with documents opened by URLs is not supported.");
+                case UpdateAuto.Result.ErrorActiveDocNotUnderSvn:
+                    return
+                        MH.GetMessage(MH.Op.UPDATE_AUTO, MH.Res.ERROR,
+                                      "This document is not under Subversion control. Please execute 'Commit' command to start versioning it.");
+                case UpdateAuto.Result.ErrorWorkingCopyIsLocked:
+                    return MH.GetMessage(MH.Op.UPDATE_AUTO, MH.Res.ERROR, "Working copy is locked. Please execute Cleanup command.");
+                case UpdateAuto.Result.ErrorOperationCancelledByUser:
+                    return MH.GetMessage(MH.Op.UPDATE_AUTO, MH.Res.ERROR, "Operation cancelled by user.");
+                // Reported as an error even though the user's edits were kept, because the
+                // requested update did not happen.
+                case UpdateAuto.Result.ErrorUpdateCancelledChangesSavedToAnotherFile:
+                    return
+                        MH.GetMessage(MH.Op.UPDATE_AUTO, MH.Res.ERROR,
+                                      "Update cancelled. Original document closed. Modifications of the original document were saved to the opened document.");
+                case UpdateAuto.Result.Success:
+                    return MH.GetMessage(MH.Op.UPDATE_AUTO, MH.Res.SUCCESS);
+                default:
+                    throw new UnknownEnumValueException(result);
+            }
+        }
+
+        /// <summary>
+        /// Both outcomes here are successes, split by whether the update changed anything in the
+        /// working copy.
+        /// </summary>
+        public static string GetMessage(UpdateDocumentFolderAuto.Result result)
+        {
+            switch (result)
+            {
+                case UpdateDocumentFolderAuto.Result.ErrorUnsupportedDocFormat:
+                    return MH.GetMessage(MH.Op.UPDATE_DOCUMENT_FOLDER_AUTO, MH.Res.ERROR, "Document format is not supported.");
+                case UpdateDocumentFolderAuto.Result.ErrorNewDocNotUnderSvn:
+                    return
+                        MH.GetMessage(MH.Op.UPDATE_DOCUMENT_FOLDER_AUTO, MH.Res.ERROR,
+                                      "This document is not under Subversion control. Please execute 'Commit' command to start versioning it.");
+                case UpdateDocumentFolderAuto.Result.ErrorNoOpenDocument:
+                    return MH.GetMessage(MH.Op.UPDATE_DOCUMENT_FOLDER_AUTO, MH.Res.ERROR, "There is no open document available.");
+                // Refers to the folder, not the document, because this operation works on the
+                // whole containing folder.
+                case UpdateDocumentFolderAuto.Result.ErrorDocumentFolderNotUnderSvn:
+                    return
+                        MH.GetMessage(MH.Op.UPDATE_DOCUMENT_FOLDER_AUTO, MH.Res.ERROR,
+                                      "Document folder is not under Subversion control. To add the folder with current document under Subversion control please execute 'Commit' command." + @"To learn how to start versioning your documents with SolbeRa please visit http://www.docs.example/startusing.html");
+                case UpdateDocumentFolderAuto.Result.ErrorWorkingCopyIsLocked:
+                    return
+                        MH.GetMessage(MH.Op.UPDATE_DOCUMENT_FOLDER_AUTO, MH.Res.ERROR,
+                                      "Working copy is locked. Please execute Cleanup command.");
+                case UpdateDocumentFolderAuto.Result.ErrorOperationCancelledByUser:
+                    return
+                        MH.GetMessage(MH.Op.UPDATE_DOCUMENT_FOLDER_AUTO,
+                                      MH.Res.ERROR, "Operation cancelled by user.");
+                case UpdateDocumentFolderAuto.Result.ErrorInOperationLog:
+                    return MH.GetMessage(MH.Op.UPDATE_DOCUMENT_FOLDER_AUTO, MH.Res.ERROR, "");
+                case UpdateDocumentFolderAuto.Result.ErrorOpenedByUrl:
+                    return
+                        MH.GetMessage(MH.Op.UPDATE_DOCUMENT_FOLDER_AUTO, MH.Res.ERROR,
+                                      "Working with documents opened by URLs is not supported.");
+
+                // Both success cases pass explanatory text, while most other successes rely on the
+                // default text from MH.GetMessage.
+                case UpdateDocumentFolderAuto.Result.SuccessNoChanges:
+                    return
+                        MH.GetMessage(MH.Op.UPDATE_DOCUMENT_FOLDER_AUTO, MH.Res.SUCCESS,
+                                      "No changes were made during update. Your working copy is up-to-date.");
+                case UpdateDocumentFolderAuto.Result.SuccessWithChanges:
+                    return
+                        MH.GetMessage(MH.Op.UPDATE_DOCUMENT_FOLDER_AUTO, MH.Res.SUCCESS, "Some files or folders were changed (added, deleted, renamed, replaced, restored or modified) during the update." + "Your working copy is up-to-date now.");
+                default:
+                    throw new UnknownEnumValueException(result);
+            }
+        }
+
+        /// <summary>
+        /// UserCancelled and ErrorOperationCancelledByUser are distinct values that yield the same
+        /// message.
+        /// </summary>
+        public static string GetMessage(ResolveConflictsAuto.Result result)
+        {
+            switch (result)
+            {
+                case ResolveConflictsAuto.Result.UserCancelled:
+                    return
+                        MH.GetMessage(MH.Op.RESOLVE_CONFLICTS_AUTO, MH.Res.ERROR, "Operation cancelled by user.");
+                case ResolveConflictsAuto.Result.ErrorActiveDocNotUnderSvn:
+                    return MH.GetMessage(MH.Op.RESOLVE_CONFLICTS_AUTO, MH.Res.ERROR,
+                             "This document is not under Subversion control. Please execute 'Commit' command to start versioning it.");
+
+                // Raised only for documents that are under version control but have nothing to
+                // resolve.
+                case ResolveConflictsAuto.Result.ErrorActiveDocNotInConflictState:
+                    return MH.GetMessage(MH.Op.RESOLVE_CONFLICTS_AUTO, MH.Res.ERROR, "Document is not in conflict state.");
+
+                case ResolveConflictsAuto.Result.ErrorNoOpenDocument:
+                    return MH.GetMessage(MH.Op.RESOLVE_CONFLICTS_AUTO, MH.Res.ERROR, "There is no open document available.");
+                case ResolveConflictsAuto.Result.ErrorNewDocument:
+                    return MH.GetMessage(MH.Op.RESOLVE_CONFLICTS_AUTO, MH.Res.ERROR, "This document is not under Subversion control. Please execute 'Commit' command to start versioning it.");
+                case ResolveConflictsAuto.Result.ErrorUnsupportedDocFormat:
+                    return MH.GetMessage(MH.Op.RESOLVE_CONFLICTS_AUTO, MH.Res.ERROR, "Document format is not supported.");
+                case ResolveConflictsAuto.Result.ErrorOpenedByUrl:
+                    return
+                        MH.GetMessage(MH.Op.RESOLVE_CONFLICTS_AUTO, MH.Res.ERROR,
+                                      "Working with documents opened by URLs is not supported.");
+                case ResolveConflictsAuto.Result.ErrorOperationCancelledByUser:
+                    return MH.GetMessage(MH.Op.RESOLVE_CONFLICTS_AUTO, MH.Res.ERROR, "Operation cancelled by user.");
+                case ResolveConflictsAuto.Result.Success:
+                    return MH.GetMessage(MH.Op.RESOLVE_CONFLICTS_AUTO, MH.Res.SUCCESS);
+                default:
+                    throw new UnknownEnumValueException(result);
+            }
+        }
+
+
+        /// <summary>
+        /// There is no cancelled case. A cancellation value, if the enum has one, reaches the
+        /// default and throws.
+        /// </summary>
+        public static string GetMessage(CleanupAuto.Result result)
+        {
+            switch (result)
+            {
+                case CleanupAuto.Result.ErrorNewDocNotUnderSvn:
+                    return
+                        MH.GetMessage(MH.Op.CLEANUP_AUTO, MH.Res.ERROR,
+                                      "This document is not under Subversion control. Please execute 'Commit' command to start versioning it.");
+                case CleanupAuto.Result.ErrorNoOpenDocument:
+                    return
+                        MH.GetMessage(MH.Op.CLEANUP_AUTO, MH.Res.ERROR,
+                                      "There is no open document available.");
+                case CleanupAuto.Result.ErrorActiveDocFolderNotUnderSvn:
+                    return
+                        MH.GetMessage(MH.Op.CLEANUP_AUTO, MH.Res.ERROR,
+                                      "Document folder is not under Subversion control. To add the folder with current document under Subversion control please execute 'Commit' command." + @"To learn how to start versioning your documents with SolbeRa please visit http://www.docs.example/startusing.html");
+                case CleanupAuto.Result.ErrorUnsupportedDocFormat:
+                    return
+                        MH.GetMessage(MH.Op.CLEANUP_AUTO, MH.Res.ERROR,
+                                      "Document format is not supported.");
+                case CleanupAuto.Result.ErrorOpenedByUrl:
+                    return
+                        MH.GetMessage(MH.Op.CLEANUP_AUTO, MH.Res.ERROR,
+                                      "Working with documents opened by URLs is not supported.");
+                case CleanupAuto.Result.Success:
+                    return
+                        MH.GetMessage(MH.Op.CLEANUP_AUTO, MH.Res.SUCCESS);
+                default:
+                    throw new UnknownEnumValueException(result);
+            }
+        }
+
+        public static string GetMessage(ShowLogAuto.Result result)
+        {
+            switch (result)
+            {
+                case ShowLogAuto.Result.ErrorNewDocNotUnderSvn:
+                    return
+                        MH.GetMessage(MH.Op.SHOW_LOG_AUTO, MH.Res.ERROR,
+                                      "This document is not under Subversion control. Please execute 'Commit' command to start versioning it.");
+                case ShowLogAuto.Result.ErrorNoOpenDocument:
+                    return
+                        MH.GetMessage(MH.Op.SHOW_LOG_AUTO, MH.Res.ERROR, "There is no open document available.");
+                case ShowLogAuto.Result.ErrorActiveDocNotUnderSvn:
+                    return
+                        MH.GetMessage(MH.Op.SHOW_LOG_AUTO, MH.Res.ERROR,
+                                      "This document is not under Subversion control. Please execute 'Commit' command to start versioning it.");
+                case ShowLogAuto.Result.ErrorUnsupportedDocFormat:
+                    return
+                        MH.GetMessage(MH.Op.SHOW_LOG_AUTO, MH.Res.ERROR,
+                                      "Document format is not supported.");
+                case ShowLogAuto.Result.ErrorOpenedByUrl:
+                    return
+                        MH.GetMessage(MH.Op.SHOW_LOG_AUTO, MH.Res.ERROR,
+                                      "Working with documents opened by URLs is not supported.");
+                case ShowLogAuto.Result.Success:
+                    return
+                        MH.GetMessage(MH.Op.SHOW_LOG_AUTO, MH.Res.SUCCESS);
+                default:
+                    throw new UnknownEnumValueException(result);
+            }
+        }
+
+        public static string GetMessage(RevertAuto.Result result)
+        {
+            switch (result)
+            {
+                case RevertAuto.Result.ErrorOperationCancelledByUser:
+                    return
+                        MH.GetMessage(MH.Op.REVERT_AUTO, MH.Res.ERROR,
+                                      "Operation cancelled by user.");
+                case RevertAuto.Result.ErrorNoOpenDocument:
+                    return
+                        MH.GetMessage(MH.Op.REVERT_AUTO, MH.Res.ERROR,
+                                      "There is no open document available.");
+                case RevertAuto.Result.ErrorDocIsNotModified:
+                    return
+                        MH.GetMessage(MH.Op.REVERT_AUTO, MH.Res.ERROR,
+                                      "Document has no changes.");
+                case RevertAuto.Result.ErrorUnsupportedDocFormat:
+                    return
+                        MH.GetMessage(MH.Op.REVERT_AUTO, MH.Res.ERROR,
+                                      "Document format is not supported.");
+                case RevertAuto.Result.ErrorNewDocNotUnderSvn:
+                    return
+                        MH.GetMessage(MH.Op.REVERT_AUTO, MH.Res.ERROR,
+                                      "This document is not under Subversion control. Please execute 'Commit' command to start versioning it.");
+                case RevertAuto.Result.ErrorActiveDocNotUnderSvn:
+                    return
+                        MH.GetMessage(MH.Op.REVERT_AUTO, MH.Res.ERROR,
+                                      "This document is not under Subversion control. Please execute 'Commit' command to start versioning it.");
+                case RevertAuto.Result.ErrorOpenedByUrl:
+                    return
+                        MH.GetMessage(MH.Op.REVERT_AUTO, MH.Res.ERROR,
+                                      "Working with documents opened by URLs is not supported.");
+                case RevertAuto.Result.Success:
+                    return
+                        MH.GetMessage(MH.Op.REVERT_AUTO, MH.Res.SUCCESS);
+                default:
+                    throw new UnknownEnumValueException(result);
+            }
+        }
+
+        /// <summary>
+        /// Success carries a hint on how to use the clipboard content, since the copy itself gives
+        /// no visible feedback.
+        /// </summary>
+        public static string GetMessage(CopyLinkAuto.Result result)
+        {
+            switch (result)
+            {
+                case CopyLinkAuto.Result.ErrorNewDocHasNoLink:
+                    return MH.GetMessage(MH.Op.COPY_LINK_AUTO, MH.Res.ERROR, "This document is not under Subversion control. Please execute 'Commit' command to start versioning it.");
+                case CopyLinkAuto.Result.ErrorNoOpenDocument:
+                    return MH.GetMessage(MH.Op.COPY_LINK_AUTO, MH.Res.ERROR, "There is no open document available.");
+                case CopyLinkAuto.Result.ErrorActiveDocNotUnderSvn:
+                    return MH.GetMessage(MH.Op.COPY_LINK_AUTO, MH.Res.ERROR,
+                             "This document is not under Subversion control. Please execute 'Commit' command to start versioning it.");
+                case CopyLinkAuto.Result.Success:
+                    return MH.GetMessage(MH.Op.COPY_LINK_AUTO, MH.Res.SUCCESS,
+                             "You can paste copied link by pressing CTRL+V shortcut in any text field.");
+                case CopyLinkAuto.Result.ErrorUnsupportedDocFormat:
+                    return MH.GetMessage(MH.Op.COPY_LINK_AUTO, MH.Res.ERROR,
+                             "Document format is not supported.");
+                // The string is verbatim, so \line stays a literal RTF line-break control word in
+                // the message rather than being read as a C# escape.
+                case CopyLinkAuto.Result.ErrorUnsupportedCopyLinkForFileProtocol:
+                    return MH.GetMessage(MH.Op.COPY_LINK_AUTO, MH.Res.ERROR,
+                        @"Copying of local repository links (starting from file://) is not supported.\line To enable accessing documents by links via Internet please use repository accessible through http(s) or svn protocol.");
+                case CopyLinkAuto.Result.ErrorOpenedByUrl:
+                    return MH.GetMessage(MH.Op.COPY_LINK_AUTO, MH.Res.ERROR,
+                                                      "Working with documents opened by URLs is not supported.");
+                default:
+                    throw new UnknownEnumValueException(result);
+            }
+        }
+
+
+
+        /// <summary>
+        /// Taking a lock the user already holds is reported as an error, not a success.
+        /// </summary>
+        public static string GetMessage(GetLockAuto.Result result)
+        {
+            switch (result)
+            {
+                case GetLockAuto.Result.ErrorNewDocNotUnderSvn:
+                    return MH.GetMessage(MH.Op.GET_LOCK_AUTO, MH.Res.ERROR,
+                                         "This document is not under Subversion control. Please execute 'Commit' command to start versioning it.");
+                case GetLockAuto.Result.ErrorNoOpenDocument:
+                    return MH.GetMessage(MH.Op.GET_LOCK_AUTO, MH.Res.ERROR,
+                                         "There is no open document available.");
+                case GetLockAuto.Result.ErrorActiveDocNotUnderSvn:
+                    return MH.GetMessage(MH.Op.GET_LOCK_AUTO, MH.Res.ERROR,
+                                         "This document is not under Subversion control. Please execute 'Commit' command to start versioning it.");
+                case GetLockAuto.Result.ErrorOperationCancelledByUser:
+                    return MH.GetMessage(MH.Op.GET_LOCK_AUTO, MH.Res.ERROR,
+                                         "Operation cancelled by user.");
+                case GetLockAuto.Result.ErrorUnsupportedDocFormat:
+                    return MH.GetMessage(MH.Op.GET_LOCK_AUTO, MH.Res.ERROR,
+                                         "Document format is not supported.");
+                case GetLockAuto.Result.ErrorDocumentIsAlreadyLockedByMe:
+                    return MH.GetMessage(MH.Op.GET_LOCK_AUTO, MH.Res.ERROR,
+                                         "Document is already locked by you.");
+                case GetLockAuto.Result.ErrorOpenedByUrl:
+                    return
+                        MH.GetMessage(MH.Op.GET_LOCK_AUTO, MH.Res.ERROR,
+                                                      "Working with documents opened by URLs is not supported.");
+                case GetLockAuto.Result.Success:
+                    return MH.GetMessage(MH.Op.GET_LOCK_AUTO, MH.Res.SUCCESS);
+                default:
+                    throw new UnknownEnumValueException(result);
+            }
+        }
+
+
+
+        /// <summary>
+        /// This enum names its cancel value OperationCancelledByUser without the Error prefix, but
+        /// it is still reported with MH.Res.ERROR.
+        /// </summary>
+        public static string GetMessage(ReleaseLockAuto.Result result)
+        {
+            switch (result)
+            {
+                case ReleaseLockAuto.Result.ErrorNewDocNotUnderSvn:
+                    return
+                        MH.GetMessage(MH.Op.RELEASE_LOCK_AUTO, MH.Res.ERROR,
+                                      "This document is not under Subversion control. Please execute 'Commit' command to start versioning it.");
+                case ReleaseLockAuto.Result.ErrorNoOpenDocument:
+                    return MH.GetMessage(MH.Op.RELEASE_LOCK_AUTO, MH.Res.ERROR, "There is no open document available.");
+                case ReleaseLockAuto.Result.ErrorActiveDocNotUnderSvn:
+                    return
+                        MH.GetMessage(MH.Op.RELEASE_LOCK_AUTO, MH.Res.ERROR,
+                                      "This document is not under Subversion control. Please execute 'Commit' command to start versioning it.");
+                case ReleaseLockAuto.Result.ErrorUnsupportedDocFormat:
+                    return MH.GetMessage(MH.Op.RELEASE_LOCK_AUTO, MH.Res.ERROR, "Document format is not supported.");
+                case ReleaseLockAuto.Result.OperationCancelledByUser:
+                    return MH.GetMessage(MH.Op.RELEASE_LOCK_AUTO, MH.Res.ERROR, "Operation cancelled by user.");
+                case ReleaseLockAuto.Result.ErrorDocumentWasNotLocked:
+                    return MH.GetMessage(MH.Op.RELEASE_LOCK_AUTO, MH.Res.ERROR, "Document was not locked.");
+                case ReleaseLockAuto.Result.ErrorOpenedByUrl:
+                    return
+                        MH.GetMessage(MH.Op.RELEASE_LOCK_AUTO, MH.Res.ERROR,
+                                                      "Working with documents opened by URLs is not supported.");
+                case ReleaseLockAuto.Result.Success:
+                    return MH.GetMessage(MH.Op.RELEASE_LOCK_AUTO, MH.Res.SUCCESS);
+                default:
+                    throw new UnknownEnumValueException(result);
+            }
+        }
+
+
+        /// <summary>
+        /// Private, so it is reachable only through the generic dispatcher with
+        /// MH.Op.TOGGLE_NEEDS_LOCK_AUTO.
+        /// </summary>
+        static string GetMessage(ToggleNeedsLockAuto.Result result)
+        {
+            switch (result)
+            {
+                case ToggleNeedsLockAuto.Result.Success:
+                    return MH.GetMessage(MH.Op.TOGGLE_NEEDS_LOCK_AUTO, MH.Res.SUCCESS);
+                case ToggleNeedsLockAuto.Result.ErrorNoOpenDocument:
+                    return MH.GetMessage(MH.Op.TOGGLE_NEEDS_LOCK_AUTO, MH.Res.ERROR, "There is no open document available.");
+                case ToggleNeedsLockAuto.Result.ErrorNewDocNotUnderSvn:
+                    return MH.GetMessage(MH.Op.TOGGLE_NEEDS_LOCK_AUTO, MH.Res.ERROR,
+                             "This document is not under Subversion control. Please execute 'Commit' command to start versioning it.");
+                case ToggleNeedsLockAuto.Result.ErrorUnsupportedDocFormat:
+                    return MH.GetMessage(MH.Op.TOGGLE_NEEDS_LOCK_AUTO, MH.Res.ERROR,
+                             "Document format is not supported.");
+                case ToggleNeedsLockAuto.Result.ErrorActiveDocNotUnderSvn:
+                    return MH.GetMessage(MH.Op.TOGGLE_NEEDS_LOCK_AUTO, MH.Res.ERROR,
+                             "This document is not under Subversion control. Please execute 'Commit' command to start versioning it.");
+                case ToggleNeedsLockAuto.Result.ErrorOpenedByUrl:
+                    return
+                        MH.GetMessage(MH.Op.TOGGLE_NEEDS_LOCK_AUTO, MH.Res.ERROR,
+                                                      "Working with documents opened by URLs is not supported.");
+                default:
+                    throw new UnknownEnumValueException(result);
+            }
+        }
+
+        /// <summary>
+        /// SuccessNoChangesAfterConflict counts as success because resolving to the repository
+        /// version leaves nothing to send.
+        /// </summary>
+        public static string GetMessage(CommitAuto.Result result)
+        {
+            switch (result)
+            {
+                // This overload has no Success-only fallback. Any CommitAuto.Result without a case
+                // here throws.
+                case CommitAuto.Result.Success:
+                    return MH.GetMessage(MH.Op.COMMIT_AUTO, MH.Res.SUCCESS);
+                case CommitAuto.Result.SuccessNoChangesAfterConflict:
+                    return MH.GetMessage(MH.Op.COMMIT_AUTO, MH.Res.SUCCESS, "Nothing to commit: conflict resolved with current repository version.");
+                case CommitAuto.Result.ErrorNoOpenDocument:
+                    return MH.GetMessage(MH.Op.COMMIT_AUTO, MH.Res.ERROR, "There is no open document available.");
+                case CommitAuto.Result.ErrorOperationCancelledByUser:
+                    return MH.GetMessage(MH.Op.COMMIT_AUTO, MH.Res.ERROR, "Operation cancelled by user.");
+                case CommitAuto.Result.ErrorDocIsNotModified:
+                    return MH.GetMessage(MH.Op.COMMIT_AUTO, MH.Res.ERROR, "Document has no changes.");
+                case CommitAuto.Result.ErrorDocumentIsNotUnderSvnAndIsInTreeConflict:
+                    return
+                        MH.GetMessage(MH.Op.COMMIT_AUTO, MH.Res.ERROR,
+                                      "This document cannot not be processed. Document is in tree conflict state.");
+                case CommitAuto.Result.ErrorUnsupportedDocFormat:
+                    return MH.GetMessage(MH.Op.COMMIT_AUTO, MH.Res.ERROR, "Document format is not supported.");
+                case CommitAuto.Result.ErrorOpenedByUrl:
+                    return
+                        MH.GetMessage(MH.Op.COMMIT_AUTO, MH.Res.ERROR,
+                                                      "Working with documents opened by URLs is not supported.");
+                default:
+                    throw new UnknownEnumValueException(result);
+            }
+        }
+
+        #endregion
+        #region Automatic behavior handling
+
+        /// <summary>
+        /// Maps a failure category from the Subversion tool to a user message for any operation.
+        /// The operation only labels the message, and the text depends on the result alone.
+        /// </summary>
+        public static string GetMessage(MH.Op operation, SvnToolResult result, Exception innerException)
+        {
+            // There is no default case inside the switch, so unlisted values fall out to the throw
+            // after it.
+            switch (result)
+            {
+                // This is the only case that uses innerException and the only one that passes the
+                // extra true argument to MH.GetMessage. When innerException is null, only the
+                // short "Internal error." text is shown.
+                case SvnToolResult.UnknownError:
+                    // The full exception chain text goes through RtfHelper.FormatPath before being
+                    // placed after an RTF \line break. Inserting raw exception text here would
+                    // bypass that formatting.
+                    return MH.GetMessage(operation, MH.Res.ERROR, innerException != null ? String.Format(@"Internal error:\line {0}", RtfHelper.FormatPath(ExceptionHelper.GetFullExceptionMessage(innerException))) : "Internal error.", true);
+                // A local usage error is always presented as a locked working copy and routes the
+                // user to Cleanup.
+                case SvnToolResult.LocalUsageError:
+                    return
+                        MH.GetMessage(operation, MH.Res.ERROR,
+                                      "Working copy is locked. Please execute Cleanup command.");
+                case SvnToolResult.OutOfDateError:
+                    return
+                        MH.GetMessage(operation, MH.Res.ERROR,
+                                      "Document is out of date. Please execute Update command.");
+                case SvnToolResult.ConflictError:
+                    return
+                        MH.GetMessage(operation, MH.Res.ERROR,
+                                      "Document is in conflict state.");
+                case SvnToolResult.OperationCancelledByUser:
+                    return
+                        MH.GetMessage(operation, MH.Res.ERROR,
+                                      "Operation cancelled by user.");
+                case SvnToolResult.AuthorizationIsRequired:
+                    return
+                        MH.GetMessage(operation, MH.Res.ERROR,
+                                      "Authorization failed. Please execute command again and enter your credentials.");
+                case SvnToolResult.LockError:
+                    return
+                        MH.GetMessage(operation, MH.Res.ERROR,
+                                      "Document is locked by somebody else.");
+                // Verbatim pieces end in \line to break lines in RTF. The last piece is a normal
+                // string because it needs no break and holds no backslash.
+                case SvnToolResult.NetworkError:
+                    return
+                        MH.GetMessage(operation, MH.Res.ERROR,
+                                      @"Cannot connect to repository. Possible reasons are:\line " +
+                                      @"1. Document is locked by somebody else. Ask them to release the lock or execute Get Lock command and confirm stealing lock.\line " +
+                                      @"2. Document with the same name already exists in the repository. Rename the document and update folder.\line " +
+                                      "3. Repository is not available. Check your network connection.");
+                case SvnToolResult.ConnectionClosed:
+                    return
+                        MH.GetMessage(operation, MH.Res.ERROR,
+                                      "Connection failed.");
+                case SvnToolResult.EntryExistsError:
+                    return
+                        MH.GetMessage(operation, MH.Res.ERROR,
+                                      "The same document already exists in the repository. Please rename it and try again.");
+                // A Subversion obstruction is reported here as a locking problem, listing several
+                // possible causes because the result alone does not tell which one applies.
+                case SvnToolResult.ObstructionError:
+                    return
+                        MH.GetMessage(operation, MH.Res.ERROR,
+                                      @"Locking error occurs. Possible reasons and solutions:\line " +
+                                      @"1. There's already a lock on the document.\line " +
+                                      @"2. Lock is not found.\line " +
+                                      @"3. You might not have sufficient rights.\line " +
+                                      "Depends on what you are doing try to execute either 'Get lock' or 'Release lock' command to steal or break it.");
+                case SvnToolResult.ResourceLocked:
+                    return
+                        MH.GetMessage(operation, MH.Res.ERROR,
+                                      "Same file is being used by another process.");
+                case SvnToolResult.EntryNotFoundError:
+                    return
+                        MH.GetMessage(operation, MH.Res.ERROR,
+                                      "File with specified name not found: it might have been renamed.");
+                case SvnToolResult.FileIsOutOfWorkingCopyError:
+                    return
+                        MH.GetMessage(operation, MH.Res.ERROR,
+                                      "This document cannot be placed under Subversion control in its current location. Please save the document into working copy folder and execute 'Commit' command. " +
+                                      @"To learn how to create a working copy please visit http://www.docs.example/startusing.html");
+                // The advice here escalates from closing documents, to cleanup, to a fresh
+                // checkout.
+                case SvnToolResult.LogRunTimeAccessProblem:
+                    return MH.GetMessage(operation, MH.Res.ERROR,
+                             @"Problem running internal Subversion log. Possible reasons are:\line " +
+                             @"1.Some opened document(s) must have prevented operation from successfull execution. Please try closing all open documents except current one. Do it either in current folder or in all working copy depending on operation.\line " +
+                             @"2.Working copy corrupted. Try to execute cleanup first. If it doesn't help do a fresh checkout.");
+                // Refers to the progress window, which lists the files that block the update.
+                case SvnToolResult.NodeIsNotEmptyError:
+                    return MH.GetMessage(operation, MH.Res.ERROR,
+                             @"Some document(s) exist on disk when updating. Please move file(s) shown in the progress window out of the working copy folder and perform update again.");
+                case SvnToolResult.LockTokenNotFound:
+                    return MH.GetMessage(operation, MH.Res.ERROR,
+                                         @"Lock for this document not found.");
+            }
+            // Reached for any SvnToolResult without a case, including values added to the enum
+            // later.
+            throw new UnknownEnumValueException(result);
+        }
+
+        #endregion
+    }
+}

@@ -1,0 +1,10 @@
+namespace Addin.Logic.Enums
+{
+    /// <summary>
+    /// Kinds of information read from a selection.
+    /// </summary>
+    public enum DocumentInformationType
+    {
+        ActiveEndAdjustedPageNumber,
+    }
+}

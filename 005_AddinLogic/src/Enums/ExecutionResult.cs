@@ -1,0 +1,14 @@
+namespace Addin.Logic.Enums
+{
+    /// <summary>
+    /// How an execution finished, including quit and restart.
+    /// </summary>
+    public enum ExecutionResult
+    {
+        Ok,
+        Cancel,
+        Exception, 
+        Quit,
+        Restart
+    }
+}

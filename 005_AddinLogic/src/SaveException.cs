@@ -1,0 +1,11 @@
+using System;
+
+namespace Addin.Logic
+{
+    /// <summary>
+    /// Signals that saving a document failed.
+    /// </summary>
+    public class SaveException : Exception
+    {
+    }
+}

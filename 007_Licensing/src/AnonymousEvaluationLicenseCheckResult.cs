@@ -1,0 +1,11 @@
+namespace Licensing
+{
+    internal enum AnonymousEvaluationLicenseCheckResult
+    {
+        Unknown,
+        InvalidDate,
+        Expired,
+        SoftwareNeedsUpdate,
+        Valid
+    }
+}

@@ -1,0 +1,12 @@
+namespace Licensing
+{
+    public enum AnonymousPersonalLicenseCheckResult
+    {
+        Unknown,
+        InvalidDate,
+        SoftwareMajorUpdateNotAllowed,
+        SoftwareMinorUpdateNotAllowedBecauseOfPeriodExpired,
+        SoftwareNeedsUpdate, //software update needed
+        Valid
+    }
+}

@@ -1,0 +1,11 @@
+namespace Licensing
+{
+    internal enum AutoEvaluationLicenseCheckResult
+    {
+        Unknown,
+        Valid,
+        Expired,
+        InvalidDate,
+        LicenseNeedsUpdate
+    }
+}

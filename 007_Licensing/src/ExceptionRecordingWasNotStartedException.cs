@@ -1,0 +1,8 @@
+using System;
+
+namespace Licensing
+{
+    internal class ExceptionRecordingWasNotStartedException : Exception
+    {
+    }
+}

@@ -1,0 +1,8 @@
+using System;
+namespace Licensing
+{
+    public interface IDateProvider
+    {
+        DateTime GetCurrentDateUtc();
+    }
+}

@@ -1,0 +1,8 @@
+namespace Licensing
+{
+    public interface ILicenseInformationStorer
+    {
+        StoredLicenseInformation ReadLicenseInformation();
+        void WriteLicenseInformation(StoredLicenseInformation licenseInformation);
+    }
+}

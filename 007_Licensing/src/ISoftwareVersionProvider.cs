@@ -1,0 +1,9 @@
+using System;
+namespace Licensing
+{
+    public interface ISoftwareVersionProvider
+    {
+        System.Version GetCurrentVersion();
+        DateTime GetCurrentVersionBuildDate();
+    }
+}

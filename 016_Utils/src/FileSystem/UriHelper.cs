@@ -1,0 +1,10 @@
+namespace Utils.FileSystem
+{
+    public static class UriHelper
+    {
+        public static bool IsUri(string uripath)
+        {
+            return uripath.Contains(@":\\") || uripath.Contains(@"://");
+        }
+    }
+}
