@@ -1,5 +1,4 @@
 using System;
-using Utils.Model;
 
 #region Core delegates
 

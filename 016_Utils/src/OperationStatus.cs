@@ -98,6 +98,29 @@ namespace Utils
 		/// <summary>
 		/// Undefined Error.
 		/// </summary>
-		ErrorUndefined = 18
+		ErrorUndefined = 18,
+
+		// Other names of the values above, as Core and the add-in use them.
+		Removed = Deleted,
+		LockFailed = ErrorLockingFailed,
+		RevertFailed = ErrorRevertFailed,
+		Exists = ErrorAlreadyExists,
+		Conflict = ErrorConflicted,
+		Obstructed = ErrorObstructed,
+		Error = ErrorUndefined,
+		None = Undefined,
+
+		TreeConflict = 19,
+		UpdateStarted = 20,
+		ExternalFailed = 21,
+		Unversioned = 22,
+		Imported = 23,
+		Committed = 24,
+		NotVersioned = 25,
+		Locked = 26,
+		Missing = 27,
+		External = 28,
+		Ignored = 29,
+		Unchanged = 30
 	}
 }

@@ -26,6 +26,13 @@ namespace Utils
                 case OperationStatus.PropertyChanged: return "Property Changed";
                 case OperationStatus.Modified: return "Modified";
                 case OperationStatus.Copied: return "Copied";
+                case OperationStatus.UpdateStarted: return "Update Started";
+                case OperationStatus.Unversioned: return "Unversioned";
+                case OperationStatus.Imported: return "Imported";
+                case OperationStatus.Committed: return "Committed";
+                case OperationStatus.External: return "External";
+                case OperationStatus.Ignored: return "Ignored";
+                case OperationStatus.Unchanged: return "Unchanged";
                     
                 case OperationStatus.ErrorConflicted: return "Conflicted!";
                 case OperationStatus.ErrorObstructed: return "Obstructed!";
@@ -33,6 +40,11 @@ namespace Utils
                 case OperationStatus.ErrorRevertFailed: return "Revert Failed!";
                 case OperationStatus.ErrorAlreadyExists: return "Already Exists!";
                 case OperationStatus.ErrorUndefined: return "Error!";
+                case OperationStatus.TreeConflict: return "Tree Conflict!";
+                case OperationStatus.ExternalFailed: return "External Failed!";
+                case OperationStatus.NotVersioned: return "Not Versioned!";
+                case OperationStatus.Locked: return "Locked!";
+                case OperationStatus.Missing: return "Missing!";
 
                 // Every status needs a case here, otherwise this throws.
                 default:

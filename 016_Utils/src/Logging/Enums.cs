@@ -30,7 +30,12 @@ namespace Utils.Logging
 		/// <summary>
 		/// Critical errors (application has been crashed).
 		/// </summary>
-		Error = 4
+		Error = 4,
+
+		/// <summary>
+		/// Lowest level: every category is logged.
+		/// </summary>
+		All = Debug
 	}
 
 	/// <summary>
@@ -71,7 +76,22 @@ namespace Utils.Logging
 		/// <summary>
 		/// Source is licensing.
 		/// </summary>
-		Licensing = 6
+		Licensing = 6,
+
+		Client = 7,
+		SvnTools = 8,
+		InstallerUtils = 9,
+		Interop = 10,
+		MSISetup = 11,
+		UICommands = 12,
+		Logic = 13,
+		UI = 14,
+		SlikSvn = 15,
+		PRIROVAN = 16,
+		UIController = 17,
+		General = 18,
+		SVNSharp = 19,
+		FileSystem = 20
 	}
 
 }
