@@ -11,6 +11,10 @@ namespace Licensing
     LicenseOutdated,
     RestrictedMajorUpdate,
 		RestrictedMinorUpdateAfterUpdatesExpiration,
-    Invalid
+    Invalid,
+    InvalidLicenseFormat = Invalid,
+    TooOldLicenseVersion = LicenseOutdated,
+    SoftwareMajorUpdateNotAllowed = RestrictedMajorUpdate,
+    SoftwareMinorUpdateNotAllowedBecauseOfPeriodExpired = RestrictedMinorUpdateAfterUpdatesExpiration
 	}
 }

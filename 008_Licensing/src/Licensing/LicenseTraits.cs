@@ -12,7 +12,10 @@ namespace Licensing
 			Unknown,
 			Evaluation,
 			Personal,
-			Corporate
+			Corporate,
+			TrialEvaluation = Evaluation,
+			UpdatesOnly = Personal,
+			Permanent = Corporate
 		}
 		public LicenseTypeEnum LicenseType;
 		public string UserOrCompanyName;

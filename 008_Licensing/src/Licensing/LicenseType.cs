@@ -9,6 +9,9 @@ namespace Licensing
     AutoEvaluation,
     AnonymousEvaluation,
     AnonymousPersonal,
-    AnonymousCorporate
+    AnonymousCorporate,
+    Evaluation = AnonymousEvaluation,
+    Personal = AnonymousPersonal,
+    Corporate = AnonymousCorporate
 	}
 }
