@@ -591,10 +591,8 @@ namespace Core
                     exportArgs.Notify += (sender, e) => CallFiltered(notification, e);
 
                     SvnUpdateResult exportResult;
-                    // The source is the given revision of the working-copy path. The second target
-                    // is the same path without a revision, passed as the peg.
-                    client.Export(new SvnPathTarget(normalized, revision), new SvnPathTarget(normalized),
-                                  exportedTo, exportArgs, out exportResult);
+                    // The source is the given revision of the working-copy path.
+                    client.Export(new SvnPathTarget(normalized, revision), exportedTo, exportArgs, out exportResult);
                 }
                 cancelled = wasCancelled;
                 return exportedTo;
@@ -782,7 +780,7 @@ namespace Core
                         e.Cancel = wasCancelled;
                     };
                     SvnInfoEventArgs eventArgs;
-                    if (client.GetInfo(target, out eventArgs))
+                    if (client.GetInfo(target, args, out eventArgs))
                     {
                         result.Uri = eventArgs.Uri.ToString();
                         result.ScheduledToAddToSvn = eventArgs.Schedule == SvnSchedule.Add;
