@@ -1,10 +1,9 @@
 using System;
 using Addin.Resources;
 using Addin.Logic.Automata;
-using Addin.Logic.TypedSvnTasks;
-using Addin.Utils;
-using Addin.Utils.Exceptions;
-using Addin.Core.Exceptions;
+using Utils;
+using Utils.Exceptions;
+using Core.Exceptions;
 
 namespace Addin.Logic
 {
@@ -522,57 +521,57 @@ namespace Addin.Logic
                 // This is the only case that uses innerException and the only one that passes the
                 // extra true argument to MH.GetMessage. When innerException is null, only the
                 // short "Internal error." text is shown.
-                case SvnToolResult.UnknownError:
+                case SvnToolResult.Unexpected:
                     // The full exception chain text goes through RtfHelper.FormatPath before being
                     // placed after an RTF \line break. Inserting raw exception text here would
                     // bypass that formatting.
                     return MH.GetMessage(operation, MH.Res.ERROR, innerException != null ? String.Format(@"Internal error:\line {0}", RtfHelper.FormatPath(ExceptionHelper.GetFullExceptionMessage(innerException))) : "Internal error.", true);
                 // A local usage error is always presented as a locked working copy and routes the
                 // user to Cleanup.
-                case SvnToolResult.LocalUsageError:
+                case SvnToolResult.WorkingCopyLocked:
                     return
                         MH.GetMessage(operation, MH.Res.ERROR,
                                       "Working copy is locked. Please execute Cleanup command.");
-                case SvnToolResult.OutOfDateError:
+                case SvnToolResult.DocumentOutOfDate:
                     return
                         MH.GetMessage(operation, MH.Res.ERROR,
                                       "Document is out of date. Please execute Update command.");
-                case SvnToolResult.ConflictError:
+                case SvnToolResult.DocumentInConflict:
                     return
                         MH.GetMessage(operation, MH.Res.ERROR,
                                       "Document is in conflict state.");
-                case SvnToolResult.OperationCancelledByUser:
+                case SvnToolResult.UserCancelledOperation:
                     return
                         MH.GetMessage(operation, MH.Res.ERROR,
                                       "Operation cancelled by user.");
-                case SvnToolResult.AuthorizationIsRequired:
+                case SvnToolResult.AuthorizationFailed:
                     return
                         MH.GetMessage(operation, MH.Res.ERROR,
                                       "Authorization failed. Please execute command again and enter your credentials.");
-                case SvnToolResult.LockError:
+                case SvnToolResult.DocumentIsLocked:
                     return
                         MH.GetMessage(operation, MH.Res.ERROR,
                                       "Document is locked by somebody else.");
                 // Verbatim pieces end in \line to break lines in RTF. The last piece is a normal
                 // string because it needs no break and holds no backslash.
-                case SvnToolResult.NetworkError:
+                case SvnToolResult.CannotConnectToRepository:
                     return
                         MH.GetMessage(operation, MH.Res.ERROR,
                                       @"Cannot connect to repository. Possible reasons are:\line " +
                                       @"1. Document is locked by somebody else. Ask them to release the lock or execute Get Lock command and confirm stealing lock.\line " +
                                       @"2. Document with the same name already exists in the repository. Rename the document and update folder.\line " +
                                       "3. Repository is not available. Check your network connection.");
-                case SvnToolResult.ConnectionClosed:
+                case SvnToolResult.ConnectionFailed:
                     return
                         MH.GetMessage(operation, MH.Res.ERROR,
                                       "Connection failed.");
-                case SvnToolResult.EntryExistsError:
+                case SvnToolResult.SameDocumentAlreadyExistsInTheRepository:
                     return
                         MH.GetMessage(operation, MH.Res.ERROR,
                                       "The same document already exists in the repository. Please rename it and try again.");
-                // A Subversion obstruction is reported here as a locking problem, listing several
-                // possible causes because the result alone does not tell which one applies.
-                case SvnToolResult.ObstructionError:
+                // A failed lock or unlock lists several possible causes, because the result alone
+                // does not tell which one applies.
+                case SvnToolResult.LockError:
                     return
                         MH.GetMessage(operation, MH.Res.ERROR,
                                       @"Locking error occurs. Possible reasons and solutions:\line " +
@@ -580,31 +579,31 @@ namespace Addin.Logic
                                       @"2. Lock is not found.\line " +
                                       @"3. You might not have sufficient rights.\line " +
                                       "Depends on what you are doing try to execute either 'Get lock' or 'Release lock' command to steal or break it.");
-                case SvnToolResult.ResourceLocked:
+                case SvnToolResult.ExportErrorFileAccessDenied:
                     return
                         MH.GetMessage(operation, MH.Res.ERROR,
                                       "Same file is being used by another process.");
-                case SvnToolResult.EntryNotFoundError:
+                case SvnToolResult.FileNotFound:
                     return
                         MH.GetMessage(operation, MH.Res.ERROR,
                                       "File with specified name not found: it might have been renamed.");
-                case SvnToolResult.FileIsOutOfWorkingCopyError:
+                case SvnToolResult.OutOfWorkingCopy:
                     return
                         MH.GetMessage(operation, MH.Res.ERROR,
                                       "This document cannot be placed under Subversion control in its current location. Please save the document into working copy folder and execute 'Commit' command. " +
                                       @"To learn how to create a working copy please visit http://www.docs.example/startusing.html");
                 // The advice here escalates from closing documents, to cleanup, to a fresh
                 // checkout.
-                case SvnToolResult.LogRunTimeAccessProblem:
+                case SvnToolResult.FileLockedInWorkingCopy:
                     return MH.GetMessage(operation, MH.Res.ERROR,
                              @"Problem running internal Subversion log. Possible reasons are:\line " +
                              @"1.Some opened document(s) must have prevented operation from successfull execution. Please try closing all open documents except current one. Do it either in current folder or in all working copy depending on operation.\line " +
                              @"2.Working copy corrupted. Try to execute cleanup first. If it doesn't help do a fresh checkout.");
                 // Refers to the progress window, which lists the files that block the update.
-                case SvnToolResult.NodeIsNotEmptyError:
+                case SvnToolResult.FileObstucted:
                     return MH.GetMessage(operation, MH.Res.ERROR,
                              @"Some document(s) exist on disk when updating. Please move file(s) shown in the progress window out of the working copy folder and perform update again.");
-                case SvnToolResult.LockTokenNotFound:
+                case SvnToolResult.MissingLock:
                     return MH.GetMessage(operation, MH.Res.ERROR,
                                          @"Lock for this document not found.");
             }

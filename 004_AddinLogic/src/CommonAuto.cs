@@ -50,11 +50,11 @@ namespace Addin.Logic
             // progress, so information queries show no UI. The command helper below never reports
             // cancellation and forwards notifications only to the status watcher, not to the
             // progress display.
-            ISvnInformationHelper sih = new SvnInformationHelper(null,
+            ISvnInformationHelper sih = new SvnInformationHelper((IWin32Window)null,
                                                                 delegate { /* do nothing */ });
 
             ICommonAutoSvnCommandHelper sch = new CommonAutoSvnCommandHelper(operationContext.Data.DocumentContent,
-                                                                            null,
+                                                                            (IWin32Window)null,
                                                                             delegate { return false; },
                                                                             delegate(NotificationArgs args)
                                                                             {
@@ -600,7 +600,7 @@ namespace Addin.Logic
                         // Only the "not within any working copy" error is turned into the offer to
                         // save into a working copy. A refusal there becomes a user cancellation so
                         // the automaton stops quietly. Any other error propagates.
-                        if (e.ErrorCode == Core.Exceptions.SvnToolResult.DocumentNotWithinAnyWorkingCopy)
+                        if (e.ErrorCode == Core.Exceptions.SvnToolResult.OutOfWorkingCopy)
                         {
                             if (!SaveDocumentToWorkingCopySub(documentController))
                             {
@@ -625,7 +625,7 @@ namespace Addin.Logic
                     {
                         // When another user holds the lock or it is already locked, the lock is
                         // stolen and the commit is tried once more. A second failure propagates.
-                        if (e.ErrorCode == SvnToolResult.ErrorResourceLocked || e.ErrorCode == SvnToolResult.AlreadyLocked)
+                        if (e.ErrorCode == SvnToolResult.LockError || e.ErrorCode == SvnToolResult.DocumentIsLocked)
                         {
                             StealLockSub();
                             CommitChoosingLevelAndDefaultComment(oc.Data.RibbonData.UserCommitMessage, oc.Data.DocumentContent.GetFullName());
@@ -643,7 +643,7 @@ namespace Addin.Logic
                     }
                     catch (SvnToolException e)
                     {
-                        if (e.ErrorCode == SvnToolResult.ErrorResourceLocked || e.ErrorCode == SvnToolResult.AlreadyLocked)
+                        if (e.ErrorCode == SvnToolResult.LockError || e.ErrorCode == SvnToolResult.DocumentIsLocked)
                         {
                             StealLockSub();
                             CommitChoosingLevelAndDefaultComment(oc.Data.RibbonData.UserCommitMessage, oc.Data.DocumentContent.GetFullName());
@@ -790,7 +790,7 @@ namespace Addin.Logic
                         // During a steal-lock operation a locked error is rethrown instead of
                         // stealing again. Otherwise StealLockSub would start another steal-lock
                         // run from inside one.
-                        if (operation != Op.StealLock && (e.ErrorCode == SvnToolResult.ErrorResourceLocked || e.ErrorCode == SvnToolResult.AlreadyLocked))
+                        if (operation != Op.StealLock && (e.ErrorCode == SvnToolResult.LockError || e.ErrorCode == SvnToolResult.DocumentIsLocked))
                         {
                             StealLockSub();
                         }
@@ -809,7 +809,7 @@ namespace Addin.Logic
                     {
                         // Same rule as the no-unblock variant: no nested steal while the running
                         // operation is the steal itself.
-                        if (operation != Op.StealLock && (e.ErrorCode == SvnToolResult.ErrorResourceLocked || e.ErrorCode == SvnToolResult.AlreadyLocked))
+                        if (operation != Op.StealLock && (e.ErrorCode == SvnToolResult.LockError || e.ErrorCode == SvnToolResult.DocumentIsLocked))
                         {
                             StealLockSub();
                         }

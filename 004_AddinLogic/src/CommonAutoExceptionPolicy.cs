@@ -57,10 +57,10 @@ namespace Addin.Logic {
 					uic.ShowError(MH.GetMessage(
 						operation, MH.Res.ErrAlreadyReported,
 						@"Internal error.", true));
-				} else if(ex.ErrorCode == SvnToolResult.Failed) {
+				} else if(ex.ErrorCode == SvnToolResult.Unexpected) {
 					uic.ShowError(AutoMH.GetMessage(operation, ex.ErrorCode, ex.InnerException));
 				} else {
-					// Any code other than Unknown or Failed is shown as a warning with an
+					// Any code other than Unknown or Unexpected is shown as a warning with an
 					// automatic message.
 					uic.ShowWarning(AutoMH.GetMessage(operation, ex.ErrorCode, ex.InnerException));
 				}

@@ -3,7 +3,6 @@
 using System;
 
 using Addin.Logic;
-using Core.Interfaces;
 using Utils.FileSystem;
 
 #endregion

@@ -37,6 +37,10 @@ namespace Addin.Logic
                 case OperationStatus.Reverted:
                 case OperationStatus.Imported:
                 case OperationStatus.Committed:
+                case OperationStatus.Updated:
+                case OperationStatus.Copied:
+                case OperationStatus.PropertyChanged:
+                case OperationStatus.Restored:
                     this.hasChanges = true;
                     break;
 
@@ -46,6 +50,11 @@ namespace Addin.Logic
                 case OperationStatus.Skipped:
                 case OperationStatus.Locked:
                 case OperationStatus.Missing:
+                case OperationStatus.TreeConflict:
+                case OperationStatus.LockFailed:
+                case OperationStatus.RevertFailed:
+                case OperationStatus.Exists:
+                case OperationStatus.ExternalFailed:
                     this.hasErrors = true;
                     break;
 
@@ -56,6 +65,9 @@ namespace Addin.Logic
                 case OperationStatus.Unchanged:
                 case OperationStatus.Obstructed:
                 case OperationStatus.Replaced:
+                case OperationStatus.Resolved:
+                case OperationStatus.UpdateStarted:
+                case OperationStatus.Unknown:
                     break;
 
                 default:

@@ -1,7 +1,6 @@
 #region
 
-using Addin.Resources;
-using Addin.Resources.MH;
+using Op = Addin.Resources.MH.Op;
 
 #endregion
 

@@ -88,12 +88,12 @@ namespace Addin.Logic
         /// </summary>
         public bool WereErrors()
         {
-            return this.statusWatcher.GetReport().HasErrors;
+            return this.statusWatcher.GetReport(null).HasErrors;
         }
 
         public bool WereChanges()
         {
-            return this.statusWatcher.GetReport().HasChanges;
+            return this.statusWatcher.GetReport(null).HasChanges;
         }
     }
 }

@@ -1,5 +1,4 @@
 using System;
-using Utils.Diagnostics;
 using Utils.Win32;
 
 namespace Addin.Logic

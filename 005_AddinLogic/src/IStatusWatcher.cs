@@ -1,6 +1,5 @@
 using System.Windows.Forms;
 using Utils;
-using Utils.Diagnostics;
 using Utils.Win32;
 
 namespace Addin.Logic

@@ -1,5 +1,3 @@
-using Utils.Diagnostics;
-
 namespace Addin.Logic 
 {
     /// <summary>

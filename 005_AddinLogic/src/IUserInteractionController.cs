@@ -13,7 +13,9 @@ namespace Addin.Logic
         UseLocal,
         UseRepository,
         MergeLocalToRepo,
-        MergeRepoToLocal
+        MergeRepoToLocal,
+        Cancel = None, UseMineFully = UseLocal, UseLocalDocument = UseLocal,
+        UseTheirFully = UseRepository, UseRepositoryDocument = UseRepository
     }
 
     public enum RichQuestionResult
@@ -21,7 +23,9 @@ namespace Addin.Logic
         Unknown,
         Button1Pressed,
         Button2Pressed,
-        CancelPressed
+        CancelPressed,
+        Button1 = Button1Pressed, Yes = Button1Pressed, Button2 = Button2Pressed, ButtonSmall1 = Button2Pressed,
+        No = Button2Pressed, Cancel = CancelPressed
     }
 
     /// <summary>

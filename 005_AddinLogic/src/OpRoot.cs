@@ -9,6 +9,9 @@ namespace Addin.Logic
 		Document,
 		DocumentFolder,
 		Autodetect,
-        None
+        None,
+        WorkingCopy,
+        Multiple = Autodetect, BaseUrl = Document, UpdateShowLogTaskpane = Document, DocumentDir = DocumentFolder,
+        NoFile = None
 	}
 }

@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using Utils;
-using Utils.Diagnostics;
 
 namespace Addin.Logic
 {

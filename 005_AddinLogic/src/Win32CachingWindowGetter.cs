@@ -1,7 +1,6 @@
 using System;
 using System.Windows.Forms;
 using Utils;
-using Utils.Diagnostics;
 using Utils.Win32;
 
 namespace Addin.Logic

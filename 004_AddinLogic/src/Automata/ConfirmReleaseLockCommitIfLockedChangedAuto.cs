@@ -16,7 +16,8 @@ namespace Addin.Logic.Automata {
 			ErrorUnsupportedDocFormat,
 			ErrorActiveDocNotUnderSvn,
 			ErrorActiveDocNotLockedNotModified,
-			ErrorCancelClosing
+			ErrorCancelClosing,
+			UserRejectedCommit = ErrorCancelClosing
 		};
 
 		private enum State {

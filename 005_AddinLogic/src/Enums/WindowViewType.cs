@@ -11,6 +11,7 @@ namespace Addin.Logic.Enums
         PrintPreview,
         PrintView,
         ReadingView,
-        WebView
+        WebView,
+        PrintLayoutView = PrintView
     }
 }

@@ -8,6 +8,7 @@ namespace Addin.Logic.Views
 		Unknown,
 		Success,
 		Warning,
-		Error
+		Error,
+		Ok = Success
 	}
 }

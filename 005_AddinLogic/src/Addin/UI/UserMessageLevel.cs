@@ -10,6 +10,8 @@ namespace Addin.UI
 		Info,
 		Warning,
 		Error,
-		Question
+		Question,
+		RichText,
+		Information = Info
 	}
 }

@@ -104,6 +104,11 @@ namespace Addin.Resources
 		}
 
 		// default messages
+		public static string GetMessage(Op operation, Res operationResult)
+		{
+			return GetMessage(operation, operationResult, NoMsg);
+		}
+
 		public static string GetMessage(Op operation, Res operationResult, string description)
 		{
 			// Same as the four-argument overload with detailsLogged set to false, so no log
@@ -169,7 +174,21 @@ namespace Addin.Resources
 			UpdateStatusSilent,
 			BreakLock,
 			StealLock,
-			ConfirmReleaseLockIfLocked
+			ConfirmReleaseLockIfLocked,
+
+			// Other names of the values above, as the automata messages and the UI handlers use them.
+			COPY_LINK_AUTO = CopyLink, SHOW_LOG_AUTO = ShowLog, COMMIT_AUTO = Commit, UPDATE_AUTO = Update,
+			UPDATE_DOCUMENT_FOLDER_AUTO = UpdateDocumentFolder, RESOLVE_CONFLICTS_AUTO = ResolveConflicts,
+			REVERT_AUTO = Revert, CLEANUP_AUTO = Cleanup, GET_LOCK_AUTO = GetLock, RELEASE_LOCK_AUTO = ReleaseLock,
+			TOGGLE_NEEDS_LOCK_AUTO = ToggleNeedsLock, STEAL_LOCK_AUTO = StealLock, MergeWith = MergeFrom,
+			UpdateStatus = UpdateStatusSilent, LogicUpdateSvnStatus = UpdateStatusSilent,
+			LogicConfirmReleaseLockCommitIfLockedChanged = ConfirmReleaseLockIfLocked, Init = AddinEvent,
+			Ribbon_GetEnabled = RibbonEvent, Ribbon_GetCustomUI = RibbonEvent, UpdateShowLogTaskpane = ShowLog,
+			ExecCopyLinkClick = CopyLink, ExecCommitClick = Commit, ExecUpdateClick = Update,
+			ExecUpdateFolderClick = UpdateDocumentFolder, ExecRevertClick = Revert, ExecShowLogClick = ShowLog,
+			ExecCleanupClick = Cleanup, ExecAboutClick = About, ExecFeedbackClick = SendFeedback,
+			ExecMergeFromClick = MergeFrom, ExecRegisterClick = Register, ExecGetLockClick = GetLock,
+			ExecReleaseLockClick = ReleaseLock, ExecToggleNeedsLockClick = ToggleNeedsLock
 		}
 
 		/// <summary>
@@ -181,6 +200,12 @@ namespace Addin.Resources
 			CannotPerform,
 			Unexpected,
 			Success,
+
+			// Other names of the values above: errors the user can act on are CannotPerform, failures
+			// already logged are Unexpected.
+			SUCCESS = Success, ERROR = CannotPerform, Error = CannotPerform, State = CannotPerform,
+			Info = CannotPerform, NoDocumentOpened = CannotPerform, ErrAlreadyReported = Unexpected,
+			Err_AddinInitFailed = Unexpected
 		}
 
 		// operation name
