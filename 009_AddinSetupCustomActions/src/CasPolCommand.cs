@@ -2,7 +2,7 @@ using System;
 using System.Diagnostics;
 using System.IO;
 using Addin.Setup.CustomActions.Exceptions;
-using SolbeRa.Utils.Logging;
+using Utils.Logging;
 
 namespace Addin.Setup.CustomActions
 {

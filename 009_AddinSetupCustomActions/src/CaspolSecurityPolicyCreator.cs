@@ -4,8 +4,8 @@ using System.IO;
 using System.Security;
 using System.Security.Permissions;
 using System.Text;
-using SolbeRa.Utils.Framework;
-using SolbeRa.Utils.Logging;
+using Utils.Framework;
+using Utils.Logging;
 
 namespace Addin.Setup.CustomActions
 {
@@ -153,7 +153,7 @@ namespace Addin.Setup.CustomActions
             }
             catch (Exception e)
             {
-                string message = string.Format(Messages.SecurityCodeGroupCreationErrorFormat, rootGroupName);
+                string message = string.Format(Messages.SecurityCodeGroupCreationErrorFormat, rootGroupName, "Nothing");
                 throw new SecurityException(message, e);
             }
         }
@@ -169,7 +169,7 @@ namespace Addin.Setup.CustomActions
             }
             catch (Exception e)
             {
-                string message = string.Format(Messages.SecurityCodeGroupCreationErrorFormat, groupName);
+                string message = string.Format(Messages.SecurityCodeGroupCreationErrorFormat, groupName, "Nothing");
                 throw new SecurityException(message, e);
             }
         }
@@ -190,7 +190,7 @@ namespace Addin.Setup.CustomActions
             }
             catch (Exception e)
             {
-                string message = string.Format(Messages.SecurityCodeGroupCreationErrorFormat, addinName);
+                string message = string.Format(Messages.SecurityCodeGroupCreationErrorFormat, addinName, "FullTrust");
                 throw new SecurityException(message, e);
             }
         }
@@ -249,7 +249,7 @@ namespace Addin.Setup.CustomActions
             }
             catch (Exception ex)
             {
-                string message = string.Format(Messages.SecurityCodeGroupRemovingErrorFormat, codeGroupName);
+                string message = string.Format(Messages.SecurityCodeGroupRemovingErrorFormat, codeGroupName, ex.Message);
                 throw new SecurityException(message, ex);
             }
         }

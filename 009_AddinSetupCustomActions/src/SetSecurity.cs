@@ -11,8 +11,8 @@ namespace Addin.Setup.CustomActions
     using System.Windows.Forms;
     using Addin.Setup.CustomActions.Exceptions;
     using Addin.Setup.CustomActions.Svn;
-    using Utils.Logging;
-    using Utils.Win32;
+    using global::Utils.Logging;
+    using global::Utils.Win32;
 
     /// <summary>
     /// Runs as an installer custom action and demands full trust, because it changes machine or

@@ -3,8 +3,8 @@ using System.ComponentModel;
 using System.Drawing;
 using System.Windows.Forms;
 using System.Threading;
-using Addin.Utils.FileSystem;
-using Addin.Resources;
+using Utils.FileSystem;
+using Resources;
 
 namespace Addin.Setup.CustomActions.Svn
 {

@@ -3,9 +3,9 @@ using System.IO;
 using System.Security.AccessControl;
 using System.Windows.Forms;
 
-using Addin.Core;
-using Addin.Utils.Logging;
-using Addin.Utils.Security;
+using Core;
+using Utils.Logging;
+using Utils.Security;
 
 namespace Addin.Setup.CustomActions.Svn
 {

@@ -3,17 +3,12 @@ using System.IO;
 using System.Security.AccessControl;
 using System.Windows.Forms;
 
-using Addin.Core;
-using Addin.Utils.Logging;
-using Addin.Utils.Security;
+using Core;
+using Utils.Logging;
+using Utils.Security;
 
 namespace Addin.Setup.CustomActions.Svn
 {
-  internal interface IOpenWorkingCopyProvider
-  {
-    void Open(string dir);
-  }
-
   internal class ExploreWorkingCopyProvider : IOpenWorkingCopyProvider
   {
     #region Implementation of IOpenWorkingCopyProvider

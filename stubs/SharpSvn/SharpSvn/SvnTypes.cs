@@ -40,7 +40,7 @@ namespace SharpSvn
     public class SvnUriTarget : SvnTarget
     {
         readonly string uri;
-        public SvnUriTarget(string uri) { this.uri = uri; }
+        public SvnUriTarget(string uri) { this.uri = new Uri(uri).AbsoluteUri; }
         internal override string Argument { get { return uri; } }
     }
 
