@@ -20,12 +20,12 @@ namespace SolbeRa.Excel.SharedAddin
             // The lambda defers the lookup, so a fresh wrapper is created and cast each time the
             // getter asks. The cast throws InvalidCastException if the wrapper does not implement
             // IWin32Application.
-            return new Addin.Logic.Win32CachingWindowGetter(() => (Utils.Win32.IWin32Application)GetApplication());
+            return new Addin.Logic.Win32CachingWindowGetter(() => (global::Utils.Win32.IWin32Application)GetApplication());
         }
 
-        private Utils.Win32.IWin32Application Win32Application
+        private global::Utils.Win32.IWin32Application Win32Application
         {
-            get { return (Utils.Win32.IWin32Application)GetApplication(); }
+            get { return (global::Utils.Win32.IWin32Application)GetApplication(); }
         }
 
     }

@@ -181,6 +181,21 @@ namespace SolbeRa.Taskpane.ShowLog
 			InvokeInternal( () => showLog.Clear() );
 		}
 
+		/****************************************************************************/
+
+		public bool TaskPaneVisible
+		{
+			get { return Visible; }
+			set { InvokeInternal( () => Visible = value ); }
+		}
+
+		/****************************************************************************/
+
+		public void StopActiveShowLogView()
+		{
+			Stop();
+		}
+
 		#endregion
 
 		/****************************************************************************/

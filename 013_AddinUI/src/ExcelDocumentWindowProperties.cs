@@ -11,6 +11,7 @@ namespace Addin.UI
     using Logic.Enums;
     using Microsoft.Office.Core;
     using Microsoft.Office.Interop.Excel;
+    using WindowState = Logic.Enums.WindowState;
 
     #endregion
 

@@ -15,7 +15,6 @@ using Utils;
 using Utils.FileSystem;
 using Utils.Logging;
 using Utils.Win32;
-using ProductInfo = global::ProductInfo;
 using _CustomTaskPane=Microsoft.Office.Core._CustomTaskPane;
 using COMAddIn=Microsoft.Office.Core.COMAddIn;
 
@@ -439,7 +438,7 @@ namespace Addin.UI
             Logger.WriteDebugFormat(LogSource.PRIROVAN, "Manufacturer: {0}", ProductInfo.Manufacturer ?? "n/a");
             Logger.WriteDebugFormat(LogSource.PRIROVAN, "Version: {0}", ProductInfo.Version);
             Logger.WriteDebugFormat(LogSource.PRIROVAN, "Build Date: {0}", ProductInfo.BuildDate.Date);
-            Logger.WriteDebugFormat(LogSource.PRIROVAN, "Is X64 Version: {0}", ProductInfo.IsX64);
+            Logger.WriteDebugFormat(LogSource.PRIROVAN, "Is X64 Version: {0}", ProductInfo.IsX64Version);
             Logger.WriteDebugFormat(LogSource.PRIROVAN, "--------------------------------");
         }
     }

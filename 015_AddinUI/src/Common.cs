@@ -44,14 +44,13 @@ namespace Addin.UI
             WdInformation infoType;
             switch (type)
             {
-                case Logic.Enums.DocumentInformationType.CapsLock:
+                case Logic.Enums.DocumentInformationType.ActiveEndAdjustedPageNumber:
                     {
-                        infoType = Microsoft.Office.Interop.Word.WdInformation.wdCapsLock;
+                        infoType = Microsoft.Office.Interop.Word.WdInformation.wdActiveEndAdjustedPageNumber;
                     }
                     break;
                 default:
-                    // Only Caps Lock is mapped; any other requested type fails here before Word is
-                    // queried.
+                    // Any other requested type fails here before Word is queried.
                     throw new NotSupportedException("Type " + type + " is not supported yet");
             }
 

@@ -1,7 +1,6 @@
 namespace Addin.Logic
 {
-	using global::Addin.Utils.FileSystem;
-	using global::Addin.Logic.Interfaces;
+	using global::Utils.FileSystem;
 	using global::Addin.Logic.Exceptions;
 	using System.IO;
 

@@ -3,7 +3,6 @@ namespace Addin.Logic
 	using System;
 
 	using global::Addin.Logic.Enums;
-	using global::Addin.Logic.Interfaces;
 	using global::Addin.Logic.Exceptions;
 
 	/// <summary>

@@ -63,7 +63,8 @@ namespace Addin.Logic
             // Assigns the field, since no parameter of this name shadows it.
             statusWatcher = new StatusWatcher();
             // Runs last, after every field is set, and stays off until Dispose turns it back on.
-            screenUpdatingA(false);
+            if (screenUpdatingA != null)
+                screenUpdatingA(false);
         }
 
         public void Dispose()
@@ -91,6 +92,7 @@ namespace Addin.Logic
             switch (settings.OperationRoot)
             {
                 case OpRoot.None:
+                case OpRoot.Multiple:
                     return null;
                 case OpRoot.Document:
                     // The full path of the document, or null when no document is attached.

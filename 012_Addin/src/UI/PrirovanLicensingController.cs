@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 using Licensing;
-using Licensing.LicenseTraits;
+using LicenseTypeEnum = Licensing.LicenseTraits.LicenseTypeEnum;
 using Utils.Logging;
 
 namespace Addin.UI
@@ -33,13 +33,13 @@ namespace Addin.UI
                 {LicenseTypeEnum.Evaluation, "Evaluation"},
                 {LicenseTypeEnum.Personal, "Personal"},
                 {LicenseTypeEnum.Corporate, "Corporate"},
-                {LicenseTypeEnum.Invalid, "Invalid"}
+                {LicenseTypeEnum.Unknown, "Invalid"}
             };
         }
 
         /// <summary>
         /// Absent and invalid licences are both replaced by a freshly generated auto-evaluation
-        /// licence, so the caller then sees Evaluation rather than InvalidCurrent.
+        /// licence, so the caller then sees a valid evaluation rather than Invalid.
         /// </summary>
         public Addin.Logic.UILicenseInformation HandleLicensing()
         {
@@ -52,17 +52,17 @@ namespace Addin.UI
                 if (this.licensingFacade.CheckIsLicenseAbsent())
                 {
                     licenseTraits = this.licensingFacade.GenerateAndSetAutoEvaluationLicense();
-                    licenseCheckResult = LicenseCheckResult.Evaluation;
+                    licenseCheckResult = LicenseCheckResult.Valid;
                 }
                 else
                 {
                     licenseCheckResult = this.licensingFacade.CheckCurrentLicense(out licenseTraits);
-                    // Only InvalidCurrent triggers the fallback; expired results are passed
+                    // Only Invalid triggers the fallback; expired results are passed
                     // through so the UI can report them.
-                    if (licenseCheckResult == LicenseCheckResult.InvalidCurrent)
+                    if (licenseCheckResult == LicenseCheckResult.Invalid)
                     {
                         licenseTraits = this.licensingFacade.GenerateAndSetAutoEvaluationLicense();
-                        licenseCheckResult = LicenseCheckResult.Evaluation;
+                        licenseCheckResult = LicenseCheckResult.Valid;
                     }
                 }
                 return this.Translate(licenseTraits, licenseCheckResult);
@@ -70,12 +70,12 @@ namespace Addin.UI
             catch (LicenseException ex)
             {
                 Logger.WriteInfo(LogSource.SVNSharp, "While Checking License: " + ex.ToString());
-                return Addin.Logic.UILicenseInformation.GetUnknown(this.licenseTypeNames[LicenseTypeEnum.Invalid]);
+                return Addin.Logic.UILicenseInformation.GetUnknown(this.licenseTypeNames[LicenseTypeEnum.Unknown]);
             }
             catch (Exception ex)
             {
                 Addin.Logic.UIExceptionPolicy.HandleException(ex);
-                return Addin.Logic.UILicenseInformation.GetUnknown(this.licenseTypeNames[LicenseTypeEnum.Invalid]);
+                return Addin.Logic.UILicenseInformation.GetUnknown(this.licenseTypeNames[LicenseTypeEnum.Unknown]);
             }
         }
 
@@ -163,26 +163,26 @@ namespace Addin.UI
         }
 
         /// <summary>
-        /// Any check result not listed here maps to UILicenseUnknown.
+        /// Any check result not listed here maps to Unknown.
         /// </summary>
         private Addin.Logic.UILicenseInformation.UILicenseStatus Translate(LicenseCheckResult checkResult)
         {
             switch (checkResult)
             {
-                case LicenseCheckResult.Evaluation:
-                    return Addin.Logic.UILicenseInformation.UILicenseStatus.UILicenseEvaluation;
-                case LicenseCheckResult.Regular:
-                    return Addin.Logic.UILicenseInformation.UILicenseStatus.UILicenseRegular;
-                case LicenseCheckResult.InvalidCurrent:
-                    return Addin.Logic.UILicenseInformation.UILicenseStatus.UILicenseInvalidCurrent;
-                case LicenseCheckResult.SoftwareExpired:
-                    return Addin.Logic.UILicenseInformation.UILicenseStatus.UILicenseSoftwareExpired;
-                case LicenseCheckResult.UserExpired:
-                    return Addin.Logic.UILicenseInformation.UILicenseStatus.UILicenseUserExpired;
-                case LicenseCheckResult.UserExpiringSoon:
-                    return Addin.Logic.UILicenseInformation.UILicenseStatus.UILicenseUserExpiringSoon;
+                case LicenseCheckResult.Valid:
+                    return Addin.Logic.UILicenseInformation.UILicenseStatus.Valid;
+                case LicenseCheckResult.Invalid:
+                    return Addin.Logic.UILicenseInformation.UILicenseStatus.Invalid;
+                case LicenseCheckResult.LicenseOutdated:
+                    return Addin.Logic.UILicenseInformation.UILicenseStatus.Outdated;
+                case LicenseCheckResult.Expired:
+                    return Addin.Logic.UILicenseInformation.UILicenseStatus.Expired;
+                case LicenseCheckResult.RestrictedMajorUpdate:
+                    return Addin.Logic.UILicenseInformation.UILicenseStatus.RestrictedMajorUpdate;
+                case LicenseCheckResult.RestrictedMinorUpdateAfterUpdatesExpiration:
+                    return Addin.Logic.UILicenseInformation.UILicenseStatus.RestrictedMinorUpdateAfterUpdatesExpiration;
                 default:
-                    return Addin.Logic.UILicenseInformation.UILicenseStatus.UILicenseUnknown;
+                    return Addin.Logic.UILicenseInformation.UILicenseStatus.Unknown;
             }
         }
     }

@@ -4,7 +4,7 @@ using System.ComponentModel;
 using System.Reflection;
 using System.Runtime.InteropServices;
 using Addin.Logic;
-using Addin.Logic.Core;
+using Addin.Logic.UICommands;
 using Addin.Resources;
 using Addin.UI.Exceptions;
 using Microsoft.Office.Core;

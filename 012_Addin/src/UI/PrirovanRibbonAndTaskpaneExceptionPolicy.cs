@@ -1,7 +1,6 @@
 using System;
 using System.Windows.Forms;
 using Addin.Logic;
-using Addin.Logic.Selector;
 using Addin.Resources;
 using Utils;
 using Utils.Logging;

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using Addin.Logic;
 using Addin.Logic.Views;
+using Addin.UI.Controls;
 using Microsoft.Office.Core;
 using Utils.Logging;
 using Utils.Win32;
@@ -35,6 +36,26 @@ namespace Addin.UI
         {
             get { return factory; }
             set { factory = value; }
+        }
+
+        /// <summary>
+        /// One pane per host window: created through the factory on first use, its control given
+        /// the controllers, and shown.
+        /// </summary>
+        public IShowLogView GetView()
+        {
+            int handle = win32CachingWindowGetter.GetWin32Window().Handle.ToInt32();
+            CustomTaskPane taskPane;
+            if (!showLogTaskpanes.TryGetValue(handle, out taskPane))
+            {
+                taskPane = (CustomTaskPane)factory.CreateTaskPane("SolbeRa.Taskpane.ShowLog", "Show Log", true);
+                ((IPrirovanTaskpane)taskPane.ContentControl).Init(
+                    new UserInteractionController(viewFactory, win32CachingWindowGetter), application, applicationController, this);
+                showLogTaskpanes.Add(handle, taskPane);
+                application.DocumentBeforeClose += OnAppDocumentBeforeClose;
+            }
+            taskPane.Visible = true;
+            return (IShowLogView)taskPane.ContentControl;
         }
 
         /// <summary>

@@ -237,6 +237,7 @@ namespace Addin.Resources
 		
 		// default messages
 		public const string NoMsg = "";
+		public const string Error = "Error";
 
 		public const string DocumentUnsupportedFormat = "Document format is not supported.";
 		public const string DocIsNotModifiedMsg = "Document has no changes.";
