@@ -15,6 +15,9 @@ using Xunit;
 using Excel = Microsoft.Office.Interop.Excel;
 using Word = Microsoft.Office.Interop.Word;
 
+// Mono's WinForms runs on one thread: the host tests' classes must not run in parallel.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
 namespace Addin.Tests
 {
     /// <summary>
@@ -144,7 +147,8 @@ namespace Addin.Tests
             ((Button)form.Controls.Find(button, true).Single()).PerformClick();
         }
 
-        protected static void Run(string program, params string[] args)
+        /// <summary>Runs the program to its end and returns what it wrote; it must succeed.</summary>
+        protected static string Run(string program, params string[] args)
         {
             var start = new ProcessStartInfo(program, string.Join(" ", args.Select(a => "\"" + a + "\"")))
             {
@@ -153,9 +157,10 @@ namespace Addin.Tests
             using (Process process = Process.Start(start))
             {
                 string error = process.StandardError.ReadToEnd();
-                process.StandardOutput.ReadToEnd();
+                string output = process.StandardOutput.ReadToEnd();
                 process.WaitForExit();
                 Assert.True(process.ExitCode == 0, program + " " + string.Join(" ", args) + ": " + error);
+                return output;
             }
         }
 
