@@ -30,6 +30,9 @@ namespace Addin.UI.Forms
             text.Name = "text";
             text.Dock = DockStyle.Fill;
             text.ReadOnly = true;
+            // The buttons take the focus: a focused text box's caret crashes Mono's X11 driver
+            // when the form runs on the command's thread while the progress view paints.
+            text.TabStop = false;
             try
             {
                 text.Rtf = rtf;
