@@ -11,7 +11,7 @@ namespace Addin.Logic
 		Autodetect,
         None,
         WorkingCopy,
-        Multiple = Autodetect, BaseUrl = Document, UpdateShowLogTaskpane = Document, DocumentDir = DocumentFolder,
+        Multiple = Autodetect, BaseUrl = DocumentFolder, UpdateShowLogTaskpane = Document, DocumentDir = DocumentFolder,
         NoFile = None
 	}
 }

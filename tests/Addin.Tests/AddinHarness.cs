@@ -147,6 +147,11 @@ namespace Addin.Tests
             ((Button)form.Controls.Find(button, true).Single()).PerformClick();
         }
 
+        protected static IEnumerable<Control> Descendants(Control control)
+        {
+            return control.Controls.Cast<Control>().SelectMany(c => new[] { c }.Concat(Descendants(c)));
+        }
+
         /// <summary>Runs the program to its end and returns what it wrote; it must succeed.</summary>
         protected static string Run(string program, params string[] args)
         {

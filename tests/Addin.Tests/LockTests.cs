@@ -38,11 +38,6 @@ namespace Addin.Tests
             };
         }
 
-        private static Control[] Descendants(Control control)
-        {
-            return control.Controls.Cast<Control>().SelectMany(c => new[] { c }.Concat(Descendants(c))).ToArray();
-        }
-
         private string Svn(params string[] args)
         {
             return Run("svn", args.Concat(new[] { document }).ToArray());

@@ -48,7 +48,7 @@ namespace SharpSvn
 
         public bool CheckOut(SvnUriTarget url, string path)
         {
-            Svn(null, "checkout", url.Argument, path);
+            Svn(null, "checkout", url.Argument, System.IO.Path.GetFullPath(path));
             return true;
         }
 
@@ -63,7 +63,7 @@ namespace SharpSvn
         public bool Export(SvnTarget from, string toPath, SvnExportArgs args, out SvnUpdateResult result)
         {
             result = Result(Svn(args, "export", args.Overwrite ? "--force" : null, args.Revision == null ? null : "-r",
-                                args.Revision == null ? null : args.Revision.ToString(), from.Argument, toPath),
+                                args.Revision == null ? null : args.Revision.ToString(), from.Argument, System.IO.Path.GetFullPath(toPath)),
                             r => new SvnUpdateResult(r));
             return true;
         }
@@ -78,7 +78,16 @@ namespace SharpSvn
 
         public bool Add(string path, SvnAddArgs args)
         {
-            Svn(args, "add", args.AddParents ? "--parents" : null, args.Force ? "--force" : null, Peg(path));
+            try
+            {
+                Svn(args, "add", args.AddParents ? "--parents" : null, args.Force ? "--force" : null, Peg(path));
+            }
+            // With parents the library looks up to the root for a versioned folder and reports
+            // none; the svn program stops at the first folder with "is not a working copy".
+            catch (SvnException e) when (args.AddParents && e.SvnErrorCode == SvnErrorCode.SVN_ERR_WC_NOT_WORKING_COPY)
+            {
+                throw SvnException.Create(SvnErrorCode.SVN_ERR_CLIENT_NO_VERSIONED_PARENT, e.Message);
+            }
             return true;
         }
 
@@ -224,7 +233,7 @@ namespace SharpSvn
     {
         public bool CreateRepository(string path)
         {
-            SvnProcess.Run("svnadmin", null, false, new[] { "create", path });
+            SvnProcess.Run("svnadmin", null, false, new[] { "create", System.IO.Path.GetFullPath(path) });
             return true;
         }
 
@@ -251,6 +260,8 @@ namespace SharpSvn
                 StandardErrorEncoding = Encoding.UTF8
             };
             start.EnvironmentVariables["LC_ALL"] = "C.UTF-8";
+            // svn reports paths relative to its working folder (commit: to the folder both share).
+            start.WorkingDirectory = "/";
             var lines = new BlockingCollection<string>();
             var output = new StringBuilder();
             var errors = new StringBuilder();
@@ -286,6 +297,12 @@ namespace SharpSvn
                     SvnException.ThrowIfFailed(process.ExitCode, errors.ToString());
             }
             return output.ToString();
+        }
+
+        /// <summary>A path as the program, run at the root, reports it.</summary>
+        internal static string FullPath(string printed)
+        {
+            return System.IO.Path.GetFullPath(System.IO.Path.Combine("/", printed));
         }
 
         static SvnException Cancelled()

@@ -97,13 +97,13 @@ namespace SharpSvn
                 var action = m.Groups[3].Value == "C" ? SvnNotifyAction.TreeConflict
                     : content >= 0 ? ContentActions[content] : SvnNotifyAction.UpdateUpdate;
                 var state = PropertyStates[" UCG".IndexOf(m.Groups[2].Value[0])];
-                return new SvnNotifyEventArgs { Action = action, Path = System.IO.Path.GetFullPath(m.Groups[4].Value), PropertyState = state };
+                return new SvnNotifyEventArgs { Action = action, Path = SvnProcess.FullPath(m.Groups[4].Value), PropertyState = state };
             }
             foreach (var entry in Lines)
             {
                 m = entry.Item1.Match(line);
                 if (m.Success)
-                    return new SvnNotifyEventArgs { Action = entry.Item2, Path = m.Groups["p"].Success ? m.Groups["p"].Value : null, PropertyState = SvnNotifyState.None };
+                    return new SvnNotifyEventArgs { Action = entry.Item2, Path = m.Groups["p"].Success ? SvnProcess.FullPath(m.Groups["p"].Value) : null, PropertyState = SvnNotifyState.None };
             }
             return null;
         }
@@ -178,7 +178,7 @@ namespace SharpSvn
     {
         internal SvnInfoEventArgs(XElement e)
         {
-            FullPath = System.IO.Path.GetFullPath((string)e.Attribute("path"));
+            FullPath = SvnProcess.FullPath((string)e.Attribute("path"));
             Uri = new Uri((string)e.Element("url"));
             RepositoryRoot = new Uri((string)e.Element("repository").Element("root"));
             long revision;
@@ -213,7 +213,7 @@ namespace SharpSvn
     {
         internal SvnStatusEventArgs(XElement e)
         {
-            FullPath = System.IO.Path.GetFullPath((string)e.Attribute("path"));
+            FullPath = SvnProcess.FullPath((string)e.Attribute("path"));
             var wc = e.Element("wc-status");
             LocalContentStatus = ParseStatus((string)wc.Attribute("item"));
             LocalPropertyStatus = ParseStatus((string)wc.Attribute("props"));
