@@ -93,12 +93,15 @@ namespace SharpSvn
 
         public bool Lock(string path, SvnLockArgs args)
         {
+            // Locking names each path from the folder of the targets.
+            args.Folder = System.IO.Path.GetDirectoryName(System.IO.Path.GetFullPath(path));
             Svn(args, "lock", args.StealLock ? "--force" : null, args.Comment == null ? null : "-m", args.Comment, Peg(path));
             return true;
         }
 
         public bool Unlock(string path, SvnUnlockArgs args)
         {
+            args.Folder = System.IO.Path.GetDirectoryName(System.IO.Path.GetFullPath(path));
             Svn(args, "unlock", args.BreakLock ? "--force" : null, Peg(path));
             return true;
         }
@@ -300,9 +303,9 @@ namespace SharpSvn
         }
 
         /// <summary>A path as the program, run at the root, reports it.</summary>
-        internal static string FullPath(string printed)
+        internal static string FullPath(string printed, string folder = "/")
         {
-            return System.IO.Path.GetFullPath(System.IO.Path.Combine("/", printed));
+            return System.IO.Path.GetFullPath(System.IO.Path.Combine(folder, printed));
         }
 
         static SvnException Cancelled()

@@ -88,7 +88,7 @@ namespace SharpSvn
         public SvnNotifyState PropertyState { get; private set; }
 
         /// <summary>The notification a line of the program's output reports, or null.</summary>
-        internal static SvnNotifyEventArgs Parse(string line)
+        internal static SvnNotifyEventArgs Parse(string line, string folder)
         {
             var m = Columns.Match(line);
             if (m.Success && m.Groups[1].Value + m.Groups[2].Value + m.Groups[3].Value != "   ")
@@ -103,7 +103,7 @@ namespace SharpSvn
             {
                 m = entry.Item1.Match(line);
                 if (m.Success)
-                    return new SvnNotifyEventArgs { Action = entry.Item2, Path = m.Groups["p"].Success ? SvnProcess.FullPath(m.Groups["p"].Value) : null, PropertyState = SvnNotifyState.None };
+                    return new SvnNotifyEventArgs { Action = entry.Item2, Path = m.Groups["p"].Success ? SvnProcess.FullPath(m.Groups["p"].Value, folder) : null, PropertyState = SvnNotifyState.None };
             }
             return null;
         }
@@ -122,9 +122,12 @@ namespace SharpSvn
             return e.Cancel;
         }
 
+        /// <summary>The folder the program names notified paths from: its working folder, the root.</summary>
+        internal string Folder = "/";
+
         internal void OnOutputLine(string line)
         {
-            var e = Notify != null ? SvnNotifyEventArgs.Parse(line) : null;
+            var e = Notify != null ? SvnNotifyEventArgs.Parse(line, Folder) : null;
             if (e != null)
                 Notify(this, e);
         }
