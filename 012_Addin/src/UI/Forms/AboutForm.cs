@@ -33,11 +33,11 @@ namespace Addin.UI.Forms
             ShowInTaskbar = false;
 
             FlowLayoutPanel row = ViewLayout.AddButtonRow(this);
-            AcceptButton = ViewLayout.AddButton(row, "okButton", "OK", (s, e) => Raise(OkClick));
-            ViewLayout.AddButton(row, "registerButton", "&Register Key...", (s, e) => Raise(RegisterKeyClick));
-            ViewLayout.AddButton(row, "buyButton", "&Buy", (s, e) => Raise(BuyClick));
-            ViewLayout.AddButton(row, "supportButton", "&Support", (s, e) => Raise(MailtoSupportClick));
-            ViewLayout.AddButton(row, "websiteButton", "&Website", (s, e) => Raise(GotoWebsiteClick));
+            AcceptButton = ViewLayout.AddButton(row, "okButton", "OK", (s, e) => ViewLayout.Raise(this, OkClick));
+            ViewLayout.AddButton(row, "registerButton", "&Register Key...", (s, e) => ViewLayout.Raise(this, RegisterKeyClick));
+            ViewLayout.AddButton(row, "buyButton", "&Buy", (s, e) => ViewLayout.Raise(this, BuyClick));
+            ViewLayout.AddButton(row, "supportButton", "&Support", (s, e) => ViewLayout.Raise(this, MailtoSupportClick));
+            ViewLayout.AddButton(row, "websiteButton", "&Website", (s, e) => ViewLayout.Raise(this, GotoWebsiteClick));
 
             expirationLabel = ViewLayout.AddLabel(this, "expirationLabel", DockStyle.Top);
             licenseLabel = ViewLayout.AddLabel(this, "licenseLabel", DockStyle.Top);
@@ -67,20 +67,9 @@ namespace Addin.UI.Forms
             }
         }
 
-        private void Raise(EventHandler handler)
-        {
-            if (handler != null)
-            {
-                handler(this, EventArgs.Empty);
-            }
-        }
-
         public void Execute(IWin32Window parent)
         {
-            using (this)
-            {
-                ShowDialog(parent);
-            }
+            ViewLayout.ShowDialogOnce(this, parent);
         }
 
         public void Stop()

@@ -33,9 +33,9 @@ namespace Addin.UI.Forms
             ShowInTaskbar = false;
 
             FlowLayoutPanel row = ViewLayout.AddButtonRow(this);
-            CancelButton = ViewLayout.AddButton(row, "cancelButton", "Cancel", (s, e) => Raise(CancelClick));
+            CancelButton = ViewLayout.AddButton(row, "cancelButton", "Cancel", (s, e) => ViewLayout.Raise(this, CancelClick));
             AcceptButton = ViewLayout.AddButton(row, "okButton", "OK", OnOkClick);
-            ViewLayout.AddButton(row, "buyButton", "&Buy", (s, e) => Raise(BuyClick));
+            ViewLayout.AddButton(row, "buyButton", "&Buy", (s, e) => ViewLayout.Raise(this, BuyClick));
 
             messageLabel = ViewLayout.AddLabel(this, "messageLabel", DockStyle.Bottom);
             keyTextBox = new TextBox();
@@ -54,7 +54,7 @@ namespace Addin.UI.Forms
 
         private void OnOkClick(object sender, EventArgs e)
         {
-            Raise(OkClick);
+            ViewLayout.Raise(this, OkClick);
             if (licensingController.Register(nameTextBox.Text, keyTextBox.Text))
             {
                 Close();
@@ -63,20 +63,9 @@ namespace Addin.UI.Forms
             messageLabel.Text = "The license key is not valid for this name. Please check both and try again.";
         }
 
-        private void Raise(EventHandler handler)
-        {
-            if (handler != null)
-            {
-                handler(this, EventArgs.Empty);
-            }
-        }
-
         public void Execute(IWin32Window parent)
         {
-            using (this)
-            {
-                ShowDialog(parent);
-            }
+            ViewLayout.ShowDialogOnce(this, parent);
         }
 
         public void Stop()

@@ -8,6 +8,24 @@ namespace Addin.UI.Forms
     /// </summary>
     internal static class ViewLayout
     {
+        /// <summary>Raises a view's event for its listeners, if any.</summary>
+        public static void Raise(object view, EventHandler handler)
+        {
+            if (handler != null)
+            {
+                handler(view, EventArgs.Empty);
+            }
+        }
+
+        /// <summary>Shows the view as a dialog and disposes of it once it closes.</summary>
+        public static void ShowDialogOnce(Form view, IWin32Window parent)
+        {
+            using (view)
+            {
+                view.ShowDialog(parent);
+            }
+        }
+
         public static FlowLayoutPanel AddButtonRow(Form form)
         {
             FlowLayoutPanel row = new FlowLayoutPanel();

@@ -57,8 +57,8 @@ namespace Addin.UI.Forms
             closeButton = ViewLayout.AddButton(row, "closeButton", "C&lose", (s, e) => Close());
             cancelButton = ViewLayout.AddButton(row, "cancelButton", "&Cancel", OnCancelClick);
             quitButton = ViewLayout.AddButton(row, "quitButton", "&Quit Application", OnQuitClick);
-            detailsButton = ViewLayout.AddButton(row, "detailsButton", "&Details", (s, e) => Raise(DetailsClick));
-            openFolderButton = ViewLayout.AddButton(row, "openFolderButton", "&Open Folder", (s, e) => Raise(OpenFolderClick));
+            detailsButton = ViewLayout.AddButton(row, "detailsButton", "&Details", (s, e) => ViewLayout.Raise(this, DetailsClick));
+            openFolderButton = ViewLayout.AddButton(row, "openFolderButton", "&Open Folder", (s, e) => ViewLayout.Raise(this, OpenFolderClick));
             closeButton.Enabled = false;
             detailsButton.Enabled = false;
             openFolderButton.Enabled = false;
@@ -98,15 +98,7 @@ namespace Addin.UI.Forms
                 e.Cancel = true;
                 return;
             }
-            Raise(CloseClick);
-        }
-
-        private void Raise(EventHandler handler)
-        {
-            if (handler != null)
-            {
-                handler(this, EventArgs.Empty);
-            }
+            ViewLayout.Raise(this, CloseClick);
         }
 
         /// <summary>
@@ -130,10 +122,7 @@ namespace Addin.UI.Forms
 
         public void Execute(IWin32Window parent)
         {
-            using (this)
-            {
-                ShowDialog(parent);
-            }
+            ViewLayout.ShowDialogOnce(this, parent);
         }
 
         public void Stop()
