@@ -67,9 +67,14 @@ namespace Addin.Tests
             return true;
         }
 
+        /// <summary>
+        /// The file name box gives up its focus first: Mono keeps drawing the caret of a box
+        /// closed with the focus, and that crashes in X11.
+        /// </summary>
         private static bool Enter(Form form)
         {
-            form.AcceptButton.PerformClick();
+            ((Control)form.AcceptButton).Focus();
+            form.BeginInvoke((MethodInvoker)form.AcceptButton.PerformClick);
             return true;
         }
 
