@@ -5,6 +5,7 @@ using System.Linq;
 using System.Windows.Forms;
 using Microsoft.Win32;
 using Xunit;
+using Word = Microsoft.Office.Interop.Word;
 
 namespace Addin.Tests
 {
@@ -125,8 +126,10 @@ namespace Addin.Tests
             Assert.Equal(kept, File.Exists(outside));
         }
     
-        [Fact]
-        public void ACommitRefusedForSomeoneElsesLockStealsTheLockAndCommits()
+        [Theory]
+        [InlineData("button1", true)]
+        [InlineData("cancelButton", false)]
+        public void ACommitRefusedForSomeoneElsesLockStealsTheLockOrStopsAndTheHostGoesOn(string button, bool committed)
         {
             string document = CommittedDocument("report.docx");
             string other = Path.Combine(temp, "other");
@@ -136,12 +139,18 @@ namespace Addin.Tests
             Load("word");
             Open(document);
             Callback("cbComments", "onChange", "Mine now.");
-            answer = form => Press(form, "button1");
+            answer = form => form.Text == "Document is locked" && Press(form, button);
 
             Callback("btnCommit", "onAction");
 
             Assert.Contains(dialogs, d => d == "Document is locked");
-            Assert.Contains("<msg>Mine now.</msg>", Svn("log", "--xml", "-r", "HEAD", document));
+            Assert.Equal(committed, Svn("log", "--xml", "-r", "HEAD", document).Contains("<msg>Mine now.</msg>"));
+            // The host goes on: its window takes clicks, the document is open and the next command runs.
+            Assert.True(host.MainWindow.Enabled && !host.MainWindow.IsDisposed);
+            Assert.Equal(document, ((Word.Application)host).ActiveDocument.FullName);
+            answer = Progress;
+            Callback("btnUpdate", "onAction");
+            Assert.StartsWith("'Update' operation completed successfully.", result);
         }
     
         /// <summary>The document changed here and in the repository: Update ends in a conflict.</summary>

@@ -33,14 +33,20 @@ namespace Addin.UI.Forms
             // The buttons take the focus: a focused text box's caret crashes Mono's X11 driver
             // when the form runs on the command's thread while the progress view paints.
             text.TabStop = false;
-            try
+            // Set on Load, once the box has its handle: Mono's RichTextBox lays text given before
+            // that out again in its own font and colour, losing the rich text's, and that layout
+            // throws for some texts and widths (and Mono then quits the host).
+            Load += delegate
             {
-                text.Rtf = rtf;
-            }
-            catch (ArgumentException)
-            {
-                text.Text = plain;
-            }
+                try
+                {
+                    text.Rtf = rtf;
+                }
+                catch (ArgumentException)
+                {
+                    text.Text = plain;
+                }
+            };
             Controls.Add(text);
 
             FlowLayoutPanel row = ViewLayout.AddButtonRow(this);
