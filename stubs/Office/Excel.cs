@@ -1,6 +1,6 @@
 // Stand-in for the Excel host and its interop types (Microsoft.Office.Interop.Excel): the members the
-// add-in calls, over the plain host of Host.cs. A workbook has one sheet whose cells are the file's
-// text read as comma-separated lines (a new workbook's sheet is empty); workbooks are never shared.
+// add-in calls, over the plain host of Host.cs. A workbook has one sheet whose cells are its text
+// read as comma-separated lines (a new workbook's sheet is empty); workbooks are never shared.
 using System;
 using System.Collections;
 using System.Linq;
@@ -226,12 +226,10 @@ namespace Microsoft.Office.Interop.Excel
     public class WorkbookClass : HostDocument, Workbook
     {
         private readonly BookWindow window;
-        private readonly Worksheet sheet;
 
         internal WorkbookClass(ApplicationClass app, string path, string name, byte[] content) : base(app, path, name, content)
         {
             window = new BookWindow(this);
-            sheet = new Worksheet(content);
         }
 
         public Application Application
@@ -246,7 +244,7 @@ namespace Microsoft.Office.Interop.Excel
 
         public Sheets Sheets
         {
-            get { return new SheetCollection { sheet }; }
+            get { return new SheetCollection { new Worksheet(Content) }; }
         }
 
         public Windows Windows

@@ -1,5 +1,6 @@
 // Stand-in for the Office host applications (Word, Excel) behind the interop stand-in types: one
-// WinForms main window whose Text is the application's Caption, listing the open documents.
+// WinForms main window whose Text is the application's Caption, listing the open documents above
+// the active one's content as plain text, which the user can edit (typing leaves it unsaved).
 // Documents are real files, read when opened and written back when saved; opening, creating,
 // saving and closing a document and activating the window raise the application's events. Calls
 // from other threads are carried out on the window's thread, as COM does for Office.
@@ -11,6 +12,7 @@ using System.IO;
 using System.Linq;
 using System.Reflection;
 using System.Runtime.InteropServices;
+using System.Text;
 using System.Windows.Forms;
 
 namespace Microsoft.Office.Core
@@ -21,7 +23,9 @@ namespace Microsoft.Office.Core
         internal const int SaveChanges = -1, DoNotSaveChanges = 0, PromptToSaveChanges = -2;
 
         private readonly List<HostDocument> documents = new List<HostDocument>();
-        private readonly ListBox list = new ListBox { Dock = DockStyle.Fill, IntegralHeight = false };
+        private readonly ListBox list = new ListBox { Dock = DockStyle.Top, Height = 80, IntegralHeight = false };
+        private readonly TextBox editor = new TextBox { Name = "document", Dock = DockStyle.Fill, Multiline = true, ScrollBars = ScrollBars.Both };
+        private HostDocument shown;
         private readonly string newName;
         private int created;
         private string caption;
@@ -32,6 +36,7 @@ namespace Microsoft.Office.Core
         {
             this.newName = newName;
             MainWindow = new Form { Width = 1000, Height = 700 };
+            MainWindow.Controls.Add(editor);
             MainWindow.Controls.Add(list);
             Caption = caption;
             CommandBars = new HostCommandBars();
@@ -45,6 +50,12 @@ namespace Microsoft.Office.Core
                 if (doc == null || doc == Active) return;
                 Activate(doc);
                 OnWindowActivate(doc);
+            };
+            editor.TextChanged += (s, e) =>
+            {
+                if (shown == null || editor.Text == shown.Text) return;
+                shown.Content = Encoding.UTF8.GetBytes(editor.Text);
+                shown.Saved = false;
             };
         }
 
@@ -118,6 +129,10 @@ namespace Microsoft.Office.Core
                 list.Items.AddRange(OpenDocuments);
                 list.SelectedItem = doc;
                 list.EndUpdate();
+                if (doc == shown) return;
+                shown = doc;
+                editor.Text = doc == null ? "" : doc.Text;
+                editor.Enabled = doc != null;
             });
         }
 
@@ -224,7 +239,7 @@ namespace Microsoft.Office.Core
     public abstract class HostDocument
     {
         internal readonly HostApplication App;
-        internal readonly byte[] Content;
+        internal byte[] Content;
         private readonly string newName;
 
         internal HostDocument(HostApplication app, string path, string newName, byte[] content)
@@ -255,6 +270,12 @@ namespace Microsoft.Office.Core
         }
 
         public bool Saved { get; set; }
+
+        /// <summary>The content as the host's editor shows it.</summary>
+        internal string Text
+        {
+            get { return Encoding.UTF8.GetString(Content); }
+        }
 
         /// <summary>Taken from the file's read-only attribute when opened or saved.</summary>
         public bool ReadOnly { get; private set; }
@@ -366,7 +387,7 @@ namespace Microsoft.Office.Core
             box = new GroupBox { Text = title, Width = 340, Dock = DockStyle.Right, Visible = false };
             box.Controls.Add(content);
             app.MainWindow.Controls.Add(box);
-            // Docked after the controls above it (the ribbon) and before the document list.
+            // Docked after the controls above it (the ribbon, the document list), before the text.
             app.MainWindow.Controls.SetChildIndex(box, 1);
         }
 

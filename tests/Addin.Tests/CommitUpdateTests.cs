@@ -34,6 +34,22 @@ namespace Addin.Tests
             Assert.Contains("<msg>" + (comment ?? "No comment.") + "</msg>", Svn("log", "--xml", "-r", "HEAD", document));
         }
     
+        [Fact]
+        public void CommitSavesTheTextTypedIntoTheDocumentFirst()
+        {
+            string document = CommittedDocument("report.docx");
+            Load("word");
+            Open(document);
+            host.MainWindow.Controls.Find("document", true).Single().Text = "typed text";
+            Callback("cbComments", "onChange", "Typed in the host.");
+            answer = Progress;
+
+            Callback("btnCommit", "onAction");
+
+            Assert.Equal("typed text", Svn("cat", "-r", "HEAD", document));
+            Assert.Contains("<msg>Typed in the host.</msg>", Svn("log", "--xml", "-r", "HEAD", document));
+        }
+
         private string result;
 
         /// <summary>The progress view: its result is read when it finishes, then the button and Close are pressed.</summary>
