@@ -434,13 +434,15 @@ namespace Core
                             if (status.LocalContentStatus == SvnStatus.Missing)
                             {
                                 Revert(status.FullPath, cancelling, out cancelled);
+                                wasCancelled |= cancelled;
                             }
                         }
                     }
-                    cancelled = false;
-                    // Returns true so the commit goes ahead. It returns false only when the policy
-                    // swallows an error, and then Commit stops without committing.
-                    return true;
+                    cancelled = wasCancelled;
+                    // Returns true so the commit goes ahead, unless the scan or a revert was
+                    // cancelled. It returns false also when the policy swallows an error, and
+                    // then Commit stops without committing.
+                    return !wasCancelled;
                 }
             }
             catch (Exception x)
@@ -732,6 +734,10 @@ namespace Core
         public SvnRemoteInfoResult GetRemoteInfo(string uripath, IsCancellingDelegate cancelling, out bool cancelled, NotificationDelegate notification)
         {
             var result = GetInfo(uripath, true, cancelling, out cancelled, notification);
+            if (result == null)
+            {
+                return null;
+            }
             return new SvnRemoteInfoResult { IsRemoteUpdated = result.IsRemoteUpdated };
         }
 
@@ -799,6 +805,11 @@ namespace Core
                         // This status pass cannot be cancelled and its cancel flag is ignored, so
                         // only the info call's answer reaches the caller.
                         var statusResult = CheckStatus(changedUriPath, isRemote, () => false, out localCancelled, notification);
+                        if (statusResult == null)
+                        {
+                            cancelled = wasCancelled;
+                            return null;
+                        }
                         result.IsConflicted = statusResult.IsConflicted;
                         result.IsTreeConflict = statusResult.IsTreeConflict;
                         result.IsModified = statusResult.IsModified;

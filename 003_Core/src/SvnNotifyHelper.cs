@@ -79,10 +79,10 @@ namespace Core
                 case SvnNotifyAction.RevisionPropertyDeleted:
                 case SvnNotifyAction.MergeCompleted:
                     return SvnOperationStatus.Unknown;
-                // An action missing from the lists throws, so a new notify action must be added to
-                // one of the cases.
+                // Any other action, such as a committed copy or a skipped obstruction, is reported
+                // as Unknown too.
                 default:
-                    throw new ArgumentOutOfRangeException("action");
+                    return SvnOperationStatus.Unknown;
             }
         }
 
@@ -91,7 +91,6 @@ namespace Core
         /// </summary>
         public static NotificationArgs Translate(SvnNotifyEventArgs e)
         {
-            // Throws ArgumentOutOfRangeException for any action Translate does not list.
             return new NotificationArgs(Translate(e.Action), e.Path);
         }
 

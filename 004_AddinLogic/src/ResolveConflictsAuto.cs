@@ -91,10 +91,9 @@ namespace Addin.Logic
                                         CommonAutoRequest.DocumentSave);
                                     break;
                                 case AutoDriver.SaveRequestResult.DontSaveChanges:
-                                    // This goes straight to Execution and skips CheckingSvnInfo,
-                                    // so the under-Subversion and conflict checks are never run on
-                                    // this path.
-                                    sm.MoveToStateWithRequest(State.Execution, CommonAutoRequest.DocumentUnblockSaveToTemp);
+                                    // The changes are put aside, then the under-Subversion and
+                                    // conflict checks run as on the other paths.
+                                    sm.MoveToStateWithRequest(State.CheckingSvnInfo, CommonAutoRequest.DocumentUnblockSaveToTemp);
                                     break;
                                 case AutoDriver.SaveRequestResult.Cancel:
                                 default:

@@ -125,7 +125,7 @@ namespace Addin.Logic
                     {
                         if (!checker.IsDocumentUnderSvn())
                         {
-                            sm.MoveToStateWithResult(State.FinishError, Result.ErrorNewDocNotUnderSvn);
+                            sm.MoveToStateWithResult(State.FinishError, Result.ErrorActiveDocNotUnderSvn);
                         }
                         else if (!driver.GetUserConfirmation())
                         {

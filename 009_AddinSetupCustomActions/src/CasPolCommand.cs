@@ -61,18 +61,20 @@ namespace Addin.Setup.CustomActions
                     RedirectStandardOutput = true,
                     UseShellExecute = false
                 };
-                Process process = Process.Start(processInfo);
-                // Standard output is read to the end before WaitForExit. If the order were
-                // reversed, a full output pipe could block caspol while this process waits for it
-                // to exit.
-                output = process.StandardOutput.ReadToEnd();
-                Logger.WriteDebugFormat(LogSource.InstallerUtils, "CasPol.exe output: {0}", output);
-                // WaitForExit without a timeout blocks until caspol ends. The HasExited check
-                // below therefore always passes, and exitCode stays 0 only on a zero exit.
-                process.WaitForExit();
-                if (process.HasExited)
+                using (Process process = Process.Start(processInfo))
                 {
-                    exitCode = process.ExitCode;
+                    // Standard output is read to the end before WaitForExit. If the order were
+                    // reversed, a full output pipe could block caspol while this process waits for it
+                    // to exit.
+                    output = process.StandardOutput.ReadToEnd();
+                    Logger.WriteDebugFormat(LogSource.InstallerUtils, "CasPol.exe output: {0}", output);
+                    // WaitForExit without a timeout blocks until caspol ends. The HasExited check
+                    // below therefore always passes, and exitCode stays 0 only on a zero exit.
+                    process.WaitForExit();
+                    if (process.HasExited)
+                    {
+                        exitCode = process.ExitCode;
+                    }
                 }
             }
             catch (Exception e)

@@ -126,7 +126,7 @@ namespace Addin.Setup.CustomActions
         private static void AddRootGroup(string rootGroupName, string rootGroupDescription, string policyLevel, string frameworkFolder, string parentCodeGroup)
         {
             // Try to set the policy assuming the group already exists:
-            string arguments = policyLevel + " -q -cg " + rootGroupName + " -allcode Nothing";
+            string arguments = policyLevel + " -q -cg \"" + EscapeQuoted(rootGroupName) + "\" -allcode Nothing";
             try
             {
                 Logger.WriteInfo(LogSource.InstallerUtils, "Trying to set the security policy in the previously created group...");
@@ -164,7 +164,7 @@ namespace Addin.Setup.CustomActions
             {
                 // The URL condition grants Nothing. The group only narrows matching to the install
                 // directory, and FullTrust is granted by the child groups alone.
-                string arguments = policyLevel + " -q -ag " + parentCodeGroup + " -url \"" + EscapeQuoted(solutionInstallationUrl) + "\" Nothing -n \"" + EscapeQuoted(groupName) + "\" -d \"" + EscapeQuoted(groupDescription) + "\"";
+                string arguments = policyLevel + " -q -ag \"" + EscapeQuoted(parentCodeGroup) + "\" -url \"" + EscapeQuoted(solutionInstallationUrl) + "\" Nothing -n \"" + EscapeQuoted(groupName) + "\" -d \"" + EscapeQuoted(groupDescription) + "\"";
                 CasPolCommand.Execute(frameworkFolder, arguments);
             }
             catch (Exception e)

@@ -205,8 +205,8 @@ namespace Addin.Setup.CustomActions
             if (!fullTrustAssembliesFileNames.Contains("SolbeRa.Excel.SharedAddin.dll"))
                 fullTrustAssembliesFileNames.Add("SolbeRa.Excel.SharedAddin.dll");
 
-            // A policy failure is logged but does not fail the install. The method returns before
-            // any repository or working copy step.
+            // A policy failure is logged and fails the install or repair before any repository or
+            // working copy step.
             try
             {
                 CaspolSecurityPolicyCreator.AddSecurityPolicy(
@@ -221,12 +221,12 @@ namespace Addin.Setup.CustomActions
             catch (SecurityException ex)
             {
                 Logger.WriteErrorFormat(LogSource.Interop, "Error during add security policy: {0}", ex.ToString());
-                return;
+                throw;
             }
             catch (Exception ex)
             {
                 Logger.WriteErrorFormat(LogSource.Interop, "Unexpected exception: {0}", ex.ToString());
-                return;
+                throw;
             }
 
             // NOTE we have not to create any repository or checkothut working copy on repair, only update packages
@@ -389,7 +389,7 @@ namespace Addin.Setup.CustomActions
 
         public override void Commit(IDictionary savedState)
         {
-            MessageBox.Show("Commit");
+            Logger.WriteDebug(LogSource.Interop, "Commit");
             base.Commit(savedState);
 
             previous = new Dictionary<string, string>();
@@ -398,15 +398,17 @@ namespace Addin.Setup.CustomActions
 
             // One Process object is reused for each entry, with its start info replaced every
             // time.
-            System.Diagnostics.Process p = new System.Diagnostics.Process();
-            foreach (KeyValuePair<string, string> pair in previous)
+            using (System.Diagnostics.Process p = new System.Diagnostics.Process())
             {
-                p.StartInfo = new System.Diagnostics.ProcessStartInfo(util, String.Format(argsFormat, pair.Value));
-                MessageBox.Show(p.StartInfo.Arguments);
-                p.StartInfo.UseShellExecute = true;
-                p.StartInfo.WindowStyle = System.Diagnostics.ProcessWindowStyle.Hidden;
-                p.Start();
-                p.WaitForExit(timeout);
+                foreach (KeyValuePair<string, string> pair in previous)
+                {
+                    p.StartInfo = new System.Diagnostics.ProcessStartInfo(util, String.Format(argsFormat, pair.Value));
+                    Logger.WriteDebug(LogSource.Interop, p.StartInfo.Arguments);
+                    p.StartInfo.UseShellExecute = true;
+                    p.StartInfo.WindowStyle = System.Diagnostics.ProcessWindowStyle.Hidden;
+                    p.Start();
+                    p.WaitForExit(timeout);
+                }
             }
         }
     }

@@ -41,6 +41,7 @@ namespace Addin.Tests
         protected object connect;
         protected XElement ribbon;
         protected Timer dialogTimer;
+        protected readonly RibbonUI ribbonUI = new RibbonUI();
 
         protected AddinHarness()
         {
@@ -115,7 +116,7 @@ namespace Addin.Tests
             ((ICustomTaskPaneConsumer)connect).CTPFactoryAvailable(host.CTPFactory);
             ((IDTExtensibility2)connect).OnStartupComplete(ref custom);
             ribbon = XElement.Parse(((IRibbonExtensibility)connect).GetCustomUI(word ? "Microsoft.Word.Document" : "Microsoft.Excel.Workbook"));
-            Call((string)ribbon.Attribute("onLoad"), new RibbonUI());
+            Call((string)ribbon.Attribute("onLoad"), ribbonUI);
         }
 
         protected void Open(string path)

@@ -198,6 +198,19 @@ namespace Addin.Tests
             Assert.DoesNotContain("C", Svn("status", document));
             Assert.Contains(dialogs, d => d == "Conflicting changes detected!");
         }
+
+        [Fact]
+        public void UpdateWithAConflictWhoseQuestionIsClosedLeavesTheConflictForLater()
+        {
+            string document = ConflictingDocument("word", "report.docx");
+            answer = Progress;
+
+            Callback("btnUpdate", "onAction");
+
+            Assert.Contains(dialogs, d => d == "Conflicting changes detected!");
+            Assert.StartsWith("C", Svn("status", document));
+            Assert.Equal("Cannot perform 'update' operation. \nOperation cancelled by user.", result);
+        }
     
         /// <summary>Someone else adds notes.docx beside the document; Update document folder is asked.</summary>
         private string UpdateDocumentFolder(Func<Form, bool> progress)

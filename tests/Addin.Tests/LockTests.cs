@@ -172,6 +172,11 @@ namespace Addin.Tests
 
             Assert.Equal(true, Callback("btnToggleNeedsLock", "getPressed"));
             Assert.Equal("Status: Normal", Callback("edStatus", "getLabel"));
+            // Queries that show what is already shown ask the ribbon for no refresh.
+            int invalidations = ribbonUI.Invalidations;
+            Callback("btnToggleNeedsLock", "getPressed");
+            Callback("edStatus", "getLabel");
+            Assert.Equal(invalidations, ribbonUI.Invalidations);
 
             ((Excel.Application)host).ActiveWorkbook.Saved = false;
             DateTime end = DateTime.Now.AddSeconds(8);

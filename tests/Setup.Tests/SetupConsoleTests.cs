@@ -39,9 +39,9 @@ public class SetupConsoleTests : IDisposable
         return Path.Combine(AppDomain.CurrentDomain.BaseDirectory, file);
     }
 
-    string[] Args(string mode)
+    string[] Args(string mode, string rootGroup = "solbera")
     {
-        return new[] { "/installmode=" + mode, "solutionCodeGroupName=solbera", "solutionCodeGroupDescription=add-in root group",
+        return new[] { "/installmode=" + mode, "solutionCodeGroupName=" + rootGroup, "solutionCodeGroupDescription=add-in root group",
             "assemblyCodeGroupName=solbera_addin", "assemblyCodeGroupDescription=add-in group", "assemblypath=" + Path.Combine(bin, "addin.setup.customactions.dll"),
             "setupWindowTitle=setup", "uilevel=2", "reppath=" + repo, "wcdst=" + wc };
     }
@@ -82,17 +82,19 @@ public class SetupConsoleTests : IDisposable
         Assert.Equal("file://" + repo, Run("svn", new[] { "info", "--show-item", "repos-root-url", wc }).Item2.Trim());
     }
 
-    [Fact]
-    public void RepairReplacesPolicyAndTouchesNoRepository()
+    [Theory]
+    [InlineData("solbera")]
+    [InlineData("solbera tools")]
+    public void RepairReplacesPolicyAndTouchesNoRepository(string rootGroup)
     {
         File.Copy(Here("Addin.Setup.CustomActions.dll"), Path.Combine(bin, "SolbeRa.Old.dll"));
-        Setup(Args("repair"));
+        Setup(Args("repair", rootGroup));
         File.Delete(Path.Combine(bin, "SolbeRa.Old.dll"));
 
-        Tuple<int, string> result = Setup(Args("repair"));
+        Tuple<int, string> result = Setup(Args("repair", rootGroup));
 
         Assert.True(result.Item1 == 0, result.Item2);
-        Assert.Equal(AddinGroups.OrderBy(n => n, StringComparer.Ordinal), Groups());
+        Assert.Equal(AddinGroups.Select(n => n == "solbera" ? rootGroup : n).OrderBy(n => n, StringComparer.Ordinal), Groups());
         Assert.False(Directory.Exists(repo));
         Assert.False(Directory.Exists(wc));
     }
@@ -106,6 +108,18 @@ public class SetupConsoleTests : IDisposable
 
         Assert.True(result.Item1 == 0, result.Item2);
         Assert.Equal(new[] { "solbera" }, Groups());
+    }
+
+    [Fact]
+    public void InstallFailsWhenThePolicyCannotBeSetAndTouchesNoRepository()
+    {
+        File.Delete(Path.Combine(bin, "SharpSvn.UI.dll"));
+
+        Tuple<int, string> result = Setup(Args("install"));
+
+        Assert.NotEqual(0, result.Item1);
+        Assert.Contains("Setup failed.", result.Item2);
+        Assert.False(Directory.Exists(repo));
     }
 
     [Fact]

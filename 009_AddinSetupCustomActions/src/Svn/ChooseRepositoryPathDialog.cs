@@ -84,9 +84,8 @@ namespace Addin.Setup.CustomActions.Svn
             var selectDirectoryThread = new Thread(SelectRepositoryDirectory);
             selectDirectoryThread.SetApartmentState(ApartmentState.STA);
             selectDirectoryThread.Start();
-            // Waits at most 10 seconds (10000 ms). If the browser is still open then, the text box
-            // gets whatever RepositoryPath holds at that moment.
-            selectDirectoryThread.Join(10000);
+            // Waits until the browser is closed, so the text box gets the folder picked in it.
+            selectDirectoryThread.Join();
 
             // A changed value raises TextChanged, which also runs UpdateUI.
             tbCustom.Text = RepositoryPath;
@@ -98,14 +97,16 @@ namespace Addin.Setup.CustomActions.Svn
         /// </summary>
         private void SelectRepositoryDirectory()
         {
-            var folderBrowse = new FolderBrowserDialog();
-            folderBrowse.ShowNewFolderButton = true;
-            // Opens the browser at the current selection.
-            folderBrowse.SelectedPath = RepositoryPath;
-            var result = folderBrowse.ShowDialog();
+            using (var folderBrowse = new FolderBrowserDialog())
+            {
+                folderBrowse.ShowNewFolderButton = true;
+                // Opens the browser at the current selection.
+                folderBrowse.SelectedPath = RepositoryPath;
+                var result = folderBrowse.ShowDialog();
 
-            if (result == DialogResult.OK)
-                RepositoryPath = folderBrowse.SelectedPath;
+                if (result == DialogResult.OK)
+                    RepositoryPath = folderBrowse.SelectedPath;
+            }
         }
 
         private void OnBackClick(object sender, EventArgs e)

@@ -60,6 +60,7 @@ namespace Addin.UI
 		
 		private readonly List<string> commentList;
 		private string comment;
+		private bool shownNeedsLock;
 
 		private ComPtr<IRibbonUI> ribbon;
 
@@ -980,9 +981,14 @@ namespace Addin.UI
 				DocumentStatus retval = StatusCache.TryGetValue(docid, out found);
 				if (found)
 				{
-					// On a cache hit the toggle control is invalidated so its pressed state is
-					// fetched again from the refreshed status.
-					ribbon.Ptr.InvalidateControl(btnToggleNeedsLockControlId);
+					// On a cache hit with another needs-lock flag than the toggle control last
+					// showed, it is invalidated so its pressed state is fetched again; an unchanged
+					// flag asks for no refresh, else each query would start the next.
+					if (retval.NeedsLock != shownNeedsLock)
+					{
+						shownNeedsLock = retval.NeedsLock;
+						ribbon.Ptr.InvalidateControl(btnToggleNeedsLockControlId);
+					}
 					return retval;
 				}
 				Logger.WriteLine(LogSource.UI, LogCategory.Info,

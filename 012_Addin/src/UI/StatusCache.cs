@@ -90,9 +90,12 @@ namespace Addin.UI
 
         public IEnumerator<KeyValuePair<DocumentId, DocumentStatus>> GetEnumerator()
         {
-            // Enumeration does not take the lock, so a concurrent Update or Remove can break
-            // iteration.
-            return svnStatusCache.GetEnumerator();
+            // A copy taken under the lock is enumerated, so a concurrent Update or Remove cannot
+            // break iteration.
+            lock (syncObj)
+            {
+                return new List<KeyValuePair<DocumentId, DocumentStatus>>(svnStatusCache).GetEnumerator();
+            }
         }
 
         System.Collections.IEnumerator IEnumerable.GetEnumerator()

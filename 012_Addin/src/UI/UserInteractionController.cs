@@ -151,11 +151,11 @@ namespace Addin.UI
                     }
                     return ResolveConflictMode.UseLocalDocument;
                 case RtfFormBaseResult.Cancel:
+                // Unknown counts as Cancel, as in ShowRichQuestion: the form was closed without a
+                // button choice.
+                case RtfFormBaseResult.Unknown:
                     return ResolveConflictMode.Cancel;
                 default:
-                    // Any result other than Button1, Button2 or Cancel throws here, including
-                    // RtfFormBaseResult.Unknown, unlike ShowRichQuestion which maps Unknown to
-                    // Cancel.
                     throw new ArgumentOutOfRangeException();
             }
         }

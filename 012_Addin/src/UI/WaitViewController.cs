@@ -160,10 +160,13 @@ namespace Addin.UI
                                         e,
                                         ea) =>
                                         {
-                                            // Closing from the window clears the view without
-                                            // going through CloseDialog or taking syncObj.
-                                            waitView = null;
-                                            result = default(CommandResult);
+                                            // Closing from the window clears the view under
+                                            // syncObj, without going through CloseDialog.
+                                            lock (syncObj)
+                                            {
+                                                waitView = null;
+                                                result = default(CommandResult);
+                                            }
                                         });
             // Blocks until the wait view closes.
             waitView.Execute(win32CachingWindowGetter.GetWin32Window());
@@ -201,13 +204,19 @@ namespace Addin.UI
 
         public void UpdateProgressStatus(NotificationArgs args)
         {
-            waitView.UpdateFileStatus(args.FileName, OperationStatusHelper.GetStatusString(args.Status));
+            lock (syncObj)
+            {
+                // A notification after the view closed has nowhere to go.
+                if (waitView != null)
+                    waitView.UpdateFileStatus(args.FileName, OperationStatusHelper.GetStatusString(args.Status));
+            }
         }
 
         //NOTE: we set the result only if no result have arrived.
         public bool SetCommandStatusResult(CommandResultEnum commandResult, string message)
         {
-            lock (syncObjResult)
+            // The result is kept under syncObj, the lock that resets it when the view closes.
+            lock (syncObj)
             {
                 // The default result value 0 means "no result yet". Any nonzero value blocks later
                 // results until the view closes or is hidden.
@@ -217,10 +226,9 @@ namespace Addin.UI
                 }
                 result.Result = commandResult;
                 result.Message = message;
+                if (this.waitView != null)
+                    this.waitView.SetCommandResult(result);
             }
-            // Called outside the result lock. A null waitView at this point throws
-            // NullReferenceException.
-            this.waitView.SetCommandResult(result);
             return true;
         }
 

@@ -158,9 +158,10 @@ namespace Addin.UI.Ribbons
             {
                 for (int i = 0; i < objs.Length; i++)
                 {
-                    // This cast assumes every child is an IAccessible; a child returned as a plain
-                    // id would throw here.
-                    IAccessible child = (IAccessible)objs[i];
+                    // A child returned as a plain id, or a slot left null, is skipped.
+                    IAccessible child = objs[i] as IAccessible;
+                    if (child == null)
+                        continue;
                     if (((RoleNumber)child.get_accRole(0) != RoleNumber.ROLE_SYSTEM_GRAPHIC) &&
                         ((RoleNumber)child.get_accRole(0) != RoleNumber.ROLE_SYSTEM_STATICTEXT))
                     {
