@@ -52,5 +52,21 @@ namespace Win32.Tests
                 Assert.Same(application.Form, owner);
             }
         }
+
+        [Fact]
+        public void GetWindowPlacementGivesTheWindowsBounds()
+        {
+            using (var form = new Form())
+            {
+                var panel = new Panel { Bounds = new System.Drawing.Rectangle(10, 20, 120, 80) };
+                form.Controls.Add(panel);
+                form.Show();
+                Application.DoEvents();
+
+                WindowPlacement placement;
+                Assert.True(NativeMethods.GetWindowPlacement(panel.Handle, out placement));
+                Assert.Equal(panel.Bounds, placement.NormalPosition);
+            }
+        }
     }
 }

@@ -34,9 +34,17 @@ namespace Utils.Win32
 		public PointApi MaxPosition;
 
 		/// <summary>
+		/// NormalPosition as the native RECT holds it: left, top, right, bottom.
+		/// </summary>
+		private int normalLeft, normalTop, normalRight, normalBottom;
+
+		/// <summary>
 		/// NormalPosition.
 		/// </summary>
-		public System.Drawing.Rectangle NormalPosition;
+		public System.Drawing.Rectangle NormalPosition {
+			get { return System.Drawing.Rectangle.FromLTRB(normalLeft, normalTop, normalRight, normalBottom); }
+			set { normalLeft = value.Left; normalTop = value.Top; normalRight = value.Right; normalBottom = value.Bottom; }
+		}
 
 		/// <summary>
 		/// Gets a new Utils.Win32.WindowPlacement.
