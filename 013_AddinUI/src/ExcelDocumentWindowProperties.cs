@@ -168,6 +168,7 @@ namespace Addin.UI
 		{
 			WindowPlacement windowPlacement = new WindowPlacement();
 			windowPlacement.Length = Marshal.SizeOf(typeof (WindowPlacement));
+			windowPlacement.NormalPosition = rectangle;
 			windowPlacement.ShowCmd = ShowWindowCommand.ShowNoActivate;
 
 			NativeMethods.SetWindowPlacement(win32Window.Handle, ref windowPlacement);

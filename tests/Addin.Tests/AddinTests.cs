@@ -50,6 +50,22 @@ namespace Addin.Tests
         }
 
         [Fact]
+        public void ExcelsWindowTakesTheRestoreBoundsItIsGiven()
+        {
+            Load("excel");
+            string book = Path.Combine(temp, "budget.xlsx");
+            File.WriteAllText(book, "a,b");
+            Open(book);
+            var bounds = new System.Drawing.Rectangle(40, 30, 320, 240);
+
+            using (Addin.Logic.IDocumentWrapper document = Addin.UI.ExcelApplication.Create((Excel.Application)host).GetActiveDocument())
+            {
+                document.WindowProperties.SetWindowRestoreBounds(host.MainWindow, bounds);
+                Assert.Equal(bounds, document.WindowProperties.GetWindowRestoreBounds(host.MainWindow));
+            }
+        }
+
+        [Fact]
         public void AboutShowsTheEvaluationLicenceItGeneratedWithItsDaysLeft()
         {
             Load("word");
