@@ -185,7 +185,7 @@ namespace Addin.UI
 					windowPlacement.ShowCmd = ShowWindowCommand.Normal;
 					break;
 				case WindowState.Minimized:
-					windowPlacement.ShowCmd = ShowWindowCommand.Maximized;
+					windowPlacement.ShowCmd = ShowWindowCommand.Minimized;
 					break;
 				case WindowState.Maximized:
 					windowPlacement.ShowCmd = ShowWindowCommand.Maximized;

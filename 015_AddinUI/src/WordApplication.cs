@@ -302,11 +302,12 @@ namespace Addin.UI
         }
 
         /// <summary>
-        /// As for spreadsheets, a minimized window comes back maximized.
+        /// As for spreadsheets, a minimized window comes back minimized.
         /// </summary>
         public void SetWindowRestoreBounds(IWin32Window win32Window, Rectangle rectangle, WindowState state)
         {
-            SetWindowPlacement(win32Window, rectangle, state == WindowState.Normal ? ShowWindowCommand.Normal : ShowWindowCommand.Maximized);
+            SetWindowPlacement(win32Window, rectangle, state == WindowState.Normal ? ShowWindowCommand.Normal
+                : state == WindowState.Minimized ? ShowWindowCommand.Minimized : ShowWindowCommand.Maximized);
         }
 
         private static void SetWindowPlacement(IWin32Window win32Window, Rectangle rectangle, ShowWindowCommand command)

@@ -6,6 +6,7 @@ namespace Utils.Win32
 	public enum ShowWindowCommand
 	{
 		Normal = 1,
+		Minimized = 2,
 		Maximized = 3,
 		ShowNoActivate = 4
 	}
