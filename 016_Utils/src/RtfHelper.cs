@@ -1,4 +1,5 @@
 using System;
+using System.Text.RegularExpressions;
 
 namespace Utils
 {
@@ -22,10 +23,9 @@ namespace Utils
         /// <returns>Processed string.</returns>
         public static string StripRtfToPlainText(string rtf)
         {
-            // "\line " is replaced first so its trailing space, which delimits the control word,
-            // is dropped together with it.
-            rtf = rtf.Replace(@"\line ", "\r\n");
-            rtf = rtf.Replace(@"\line", "\r\n");
+            // "\line" becomes a line break, its delimiting space dropped with it; an escaped
+            // backslash is matched first and kept, so "\\line" stays a backslash and text.
+            rtf = Regex.Replace(rtf, @"\\\\|\\line ?", m => m.Value == @"\\" ? m.Value : "\r\n");
 
             int i = 0; // pointer
             string plainText = string.Empty;
@@ -106,12 +106,11 @@ namespace Utils
                 return string.Empty;
             }
 
-            // Newlines, both real and written as "\r\n" text, become a placeholder so that
-            // backslash escaping does not touch the \line tags added at the end.
-            plainText = plainText.Replace("\r\n", "[NL]")
-               .Replace(@"\r\n", "[NL]");
-            plainText = plainText.Replace("\r", "[NL]").Replace(@"\r", "[NL]");
-            plainText = plainText.Replace("\n", "[NL]").Replace(@"\n", "[NL]");
+            // Newlines become a placeholder so that backslash escaping does not touch the \line
+            // tags added at the end; a backslash and a letter, as in a path, stay as they are.
+            plainText = plainText.Replace("\r\n", "[NL]");
+            plainText = plainText.Replace("\r", "[NL]");
+            plainText = plainText.Replace("\n", "[NL]");
             // Each backslash is doubled so that StripRtfToPlainText reads it back as a single
             // literal one.
             plainText = plainText.Replace(@"\", @"\\");

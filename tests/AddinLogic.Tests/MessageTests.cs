@@ -56,5 +56,13 @@ namespace AddinLogic.Tests
             Assert.Contains("Locking error occurs.", AutoMH.GetMessage(MH.Op.GetLock, SvnToolResult.LockError, null));
             Assert.Contains(@"Internal error:\line svn: E000001", AutoMH.GetMessage(MH.Op.Commit, SvnToolResult.Unexpected, new Exception("svn: E000001")));
         }
+
+        [Theory]
+        [InlineData(@"C:\repo\new\report.docx")]
+        [InlineData(@"C:\lines\budget.xlsx")]
+        public void APathInAMessageReadsBackAsItWas(string path)
+        {
+            Assert.Equal(path, Utils.RtfHelper.StripRtfToPlainText(Utils.RtfHelper.FormatPath(path)));
+        }
     }
 }
