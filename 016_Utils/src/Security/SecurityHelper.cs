@@ -153,7 +153,7 @@ namespace Utils.Security
 			// IsRuleAppliedToUser holds.
 			AuthorizationRuleCollection rules = directorySecurity.GetAccessRules(true, true, typeof(SecurityIdentifier));
 			// result stays true until some rule that matches the user grants every requested
-			// right; the method returns its negation.
+			// right; the method returns its negation, unless a matching rule denies one of them.
 			bool result = true;
 
 			for (int i = 0; i < rules.Count; i++)
@@ -162,8 +162,12 @@ namespace Utils.Security
 
 				if (rule != null && IsRuleAppliedToUser(user, principal, rule))
 				{
-					// A deny rule only leaves result as it is. It does not cancel an allow rule
-					// for the same user, so one allow is enough for a true return.
+					// A deny rule for the user or one of the user's groups that holds any requested
+					// right wins over every allow rule, as the system checks it.
+					if (rule.AccessControlType.Equals(AccessControlType.Deny) && (rule.FileSystemRights & rights) != 0)
+					{
+						return false;
+					}
 					result &= !IsRightsAppliedToRule(rule, rights);
 				}
 			}
