@@ -103,11 +103,13 @@ namespace Utils.Security
 		{
 			try
 			{
-				WindowsIdentity identity = WindowsIdentity.GetCurrent();
-				if (identity != null)
+				using (WindowsIdentity identity = WindowsIdentity.GetCurrent())
 				{
-					// Returns the SID string form, such as "S-1-5-21-...", not the account name.
-					return identity.User.Value;
+					if (identity != null)
+					{
+						// Returns the SID string form, such as "S-1-5-21-...", not the account name.
+						return identity.User.Value;
+					}
 				}
 
 				return null;
