@@ -50,8 +50,9 @@ namespace Utils.Logging
             if (listener != null)
             {
                 // Removing the previous listener stops lines going to two files after a second
-                // Init.
+                // Init; closing it releases its file.
                 Trace.Listeners.Remove(listener);
+                listener.Close();
             }
             listener = new TextWriterTraceListener(fileName);
             Trace.Listeners.Add(listener);
