@@ -54,8 +54,8 @@ namespace Utils.FileSystem
         }
 
         /// <summary>
-        /// Returns a local path for assemblies loaded from a file URI; otherwise the calling
-        /// assembly's display name is returned, not a path.
+        /// Returns a local path for assemblies loaded from a file URI; otherwise the assembly's
+        /// display name is returned, not a path.
         /// </summary>
         public static string GetAssemblyFullName(Assembly assembly)
         {
@@ -64,7 +64,7 @@ namespace Utils.FileSystem
             {
                 return ConvertFileProtocolToFullPath(assemblyLocation);
             }
-            return Assembly.GetCallingAssembly().FullName;
+            return assembly.FullName;
         }
 
         public static bool IsFileProtocolFormat(string uri)
