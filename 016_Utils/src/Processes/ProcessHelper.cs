@@ -14,12 +14,14 @@ namespace Utils.Processes
         {
             try
             {
-                var proc = new Process();
-                proc.StartInfo = new ProcessStartInfo(path, args);
-                proc.EnableRaisingEvents = true;
-                // False also means an existing process was reused.
-                bool started = proc.Start();
-                return started;
+                using (var proc = new Process())
+                {
+                    proc.StartInfo = new ProcessStartInfo(path, args);
+                    proc.EnableRaisingEvents = true;
+                    // False also means an existing process was reused.
+                    bool started = proc.Start();
+                    return started;
+                }
             }
             catch (Exception ex)
             {
