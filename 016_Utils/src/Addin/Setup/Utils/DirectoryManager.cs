@@ -42,9 +42,8 @@ namespace Addin.Setup.Utils
         ///</summary>
         public static bool IsValidSubversionProtocol(string path)
         {
-            // The pattern is not anchored, so a scheme with "://" anywhere in the string makes it
-            // match.
-            const string pattern = @"(svn(\+ssh)?|https?|file):\/\/.+";
+            // The pattern is anchored, so the whole string must start with a known scheme and "://".
+            const string pattern = @"^(svn(\+ssh)?|https?|file):\/\/.+$";
             Regex regex = new Regex(pattern, RegexOptions.CultureInvariant | RegexOptions.IgnoreCase);
             return regex.IsMatch(path);
         }
