@@ -322,12 +322,20 @@ namespace Addin.UI
             {
                 // The show-log controller is given this object as its pane factory only once
                 // startup is complete. If OnConnection failed before the controller was created,
-                // the resulting exception goes to the policy.
+                // the resulting exception goes to the policy, or only to the log when OnConnection
+                // stopped before the policy was built.
                 this.showLogController.Factory = this;
             }
             catch (Exception ex)
             {
-                aep.HandleException(MH.Op.Init, new TaskPaneInitializationException(ex));
+                if (aep != null)
+                {
+                    aep.HandleException(MH.Op.Init, new TaskPaneInitializationException(ex));
+                }
+                else
+                {
+                    Logger.WriteException(LogSource.PRIROVAN, ex);
+                }
             }
             finally
             {
@@ -417,13 +425,14 @@ namespace Addin.UI
             Logger.WriteDebugFormat(LogSource.PRIROVAN, "Installed frameworks: {0}", RuntimeEnvironment.GetSystemVersion());
 
             // A Process from GetCurrentProcess has no StartInfo set by the launcher, so the
-            // working directory and file name logged below are empty.
+            // working directory and file name logged below come from the environment and the
+            // process's main module.
             Process process = Process.GetCurrentProcess();
 
             Logger.WriteDebugFormat(LogSource.PRIROVAN, "----------Process Info----------");
             Logger.WriteDebugFormat(LogSource.PRIROVAN, "Name: {0}", process.ProcessName);
-            Logger.WriteDebugFormat(LogSource.PRIROVAN, "Working directory: {0}", process.StartInfo.WorkingDirectory);
-            Logger.WriteDebugFormat(LogSource.PRIROVAN, "File name: {0}", process.StartInfo.FileName);
+            Logger.WriteDebugFormat(LogSource.PRIROVAN, "Working directory: {0}", Environment.CurrentDirectory);
+            Logger.WriteDebugFormat(LogSource.PRIROVAN, "File name: {0}", process.MainModule.FileName);
 
             string[] args = Environment.GetCommandLineArgs();
             // The null check guards the join, so the log line is always written.
