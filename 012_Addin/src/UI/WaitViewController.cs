@@ -60,7 +60,6 @@ namespace Addin.UI
         public event EventHandler Shown;
 
         private readonly Object syncObj = new Object();
-        private readonly Object syncObjResult = new Object();
         private IWaitView waitView;
         private Boolean quitting;
         private CommandResult result;
