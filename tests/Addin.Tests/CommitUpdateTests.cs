@@ -61,8 +61,9 @@ namespace Addin.Tests
         private bool Progress(Form form, string button)
         {
             if (form.GetType().Name != "WaitForm") return false;
+            progressView = form;
             Control status = form.Controls.Find("statusLabel", true).Single();
-            status.TextChanged += delegate
+            EventHandler finished = delegate
             {
                 if (!status.Text.StartsWith("Finished")) return;
                 result = Text(form, "resultText");
@@ -72,8 +73,13 @@ namespace Addin.Tests
                     if (!form.IsDisposed) Click(form, "closeButton");
                 });
             };
+            status.TextChanged += finished;
+            // The command may have finished before the view was first seen: no change comes then.
+            finished(status, EventArgs.Empty);
             return true;
         }
+
+        private Form progressView;
 
         /// <summary>Presses the button of that name or text if the dialog has it.</summary>
         private static bool Press(Form form, string button)
@@ -212,8 +218,14 @@ namespace Addin.Tests
             Assert.Equal("Cannot perform 'update' operation. \nOperation cancelled by user.", result);
         }
     
-        /// <summary>Someone else adds notes.docx beside the document; Update document folder is asked.</summary>
-        private string UpdateDocumentFolder(Func<Form, bool> progress)
+        /// <summary>
+        /// Someone else adds notes.docx beside the document; Update document folder is asked.
+        /// With a gate, the working copy reaches its repository through an svn+ssh tunnel that
+        /// waits while the gate file exists (30 s at most, so a broken Cancel fails, not hangs):
+        /// the command still runs when Cancel takes effect. Cancel is pressed on every tick and
+        /// takes effect once the view takes clicks (not while the confirmation is up).
+        /// </summary>
+        private string UpdateDocumentFolder(string gate = null)
         {
             string document = CommittedDocument("report.docx");
             string other = Path.Combine(temp, "other");
@@ -223,7 +235,18 @@ namespace Addin.Tests
             Svn("commit", "-q", "-m", "notes", other);
             Load("word");
             Open(document);
-            answer = form => progress(form) || Press(form, "Yes");
+            answer = form => Progress(form) || Press(form, "Yes");
+            if (gate != null)
+            {
+                string tunnel = Path.Combine(temp, "tunnel");
+                File.WriteAllText(tunnel, "#!/bin/sh\nwhile [ \"$1\" != svnserve ]; do shift; done\n" +
+                    "for i in $(seq 300); do [ -e '" + gate + "' ] || break; sleep 0.1; done\nexec \"$@\"\n");
+                Run("chmod", "+x", tunnel);
+                Environment.SetEnvironmentVariable("SVN_SSH", tunnel);
+                Svn("relocate", "svn+ssh://localhost" + Path.Combine(temp, "repo"), Path.GetDirectoryName(document));
+                File.WriteAllText(gate, "");
+                dialogTimer.Tick += delegate { if (progressView != null) Press(progressView, "cancelButton"); };
+            }
 
             Callback("btnUpdateDocumentFolder", "onAction");
             return Path.Combine(Path.GetDirectoryName(document), "notes.docx");
@@ -232,17 +255,26 @@ namespace Addin.Tests
         [Fact]
         public void UpdateDocumentFolderBringsTheFolderToTheNewestRevision()
         {
-            Assert.Equal("notes", File.ReadAllText(UpdateDocumentFolder(Progress)));
+            Assert.Equal("notes", File.ReadAllText(UpdateDocumentFolder()));
             Assert.StartsWith("'Update document folder' operation completed successfully.", result);
         }
 
         [Fact]
         public void CancelInTheProgressViewStopsTheCommand()
         {
-            string notes = UpdateDocumentFolder(form => Progress(form) && Press(form, "cancelButton"));
+            string gate = Path.Combine(temp, "gate");
+            try
+            {
+                string notes = UpdateDocumentFolder(gate);
 
-            Assert.False(File.Exists(notes));
-            Assert.Contains("cancel", result);
+                Assert.False(File.Exists(notes));
+                Assert.Contains("cancel", result);
+            }
+            finally
+            {
+                File.Delete(gate);
+                Environment.SetEnvironmentVariable("SVN_SSH", null);
+            }
         }
     
         [Fact]
