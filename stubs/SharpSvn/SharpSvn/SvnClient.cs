@@ -9,6 +9,7 @@ using System.Collections.ObjectModel;
 using System.Diagnostics;
 using System.Linq;
 using System.Net;
+using System.Runtime.InteropServices;
 using System.Text;
 using System.Text.RegularExpressions;
 using System.Xml.Linq;
@@ -293,8 +294,14 @@ namespace SharpSvn
                 }
                 finally
                 {
+                    // Stopped as Ctrl+C stops it, svn ends at its next cancel check and releases
+                    // its working copy lock, as the library's cancel does; if it can't, it is killed.
                     if (!process.HasExited)
-                        process.Kill();
+                    {
+                        kill(process.Id, SIGINT);
+                        if (!process.WaitForExit(3000))
+                            process.Kill();
+                    }
                 }
                 lock (errors)
                     SvnException.ThrowIfFailed(process.ExitCode, errors.ToString());
@@ -307,6 +314,11 @@ namespace SharpSvn
         {
             return System.IO.Path.GetFullPath(System.IO.Path.Combine(folder, printed));
         }
+
+        const int SIGINT = 2;
+
+        [DllImport("libc")]
+        static extern int kill(int pid, int signal);
 
         static SvnException Cancelled()
         {
