@@ -25,8 +25,8 @@ namespace Addin.Setup.CustomActions.Svn
         // inside it.
         if (allUsers)
         {
-          SecurityHelper.EnsureDirectoryAccess(SecurityHelper.GetGroupNameBySid("S-1-5-32-544"), repositoryFolderInfo, FileSystemRights.FullControl, AccessControlType.Allow);
-          SecurityHelper.EnsureDirectoryAccess(SecurityHelper.GetGroupNameBySid("S-1-5-32-545"), repositoryFolderInfo, FileSystemRights.FullControl, AccessControlType.Allow);
+          SecurityHelper.EnsureDirectoryAccess(SecurityHelper.GetGroupNameBySid(SecurityConstants.GROUP_ADMINISTRATORS_SID), repositoryFolderInfo, FileSystemRights.FullControl, AccessControlType.Allow);
+          SecurityHelper.EnsureDirectoryAccess(SecurityHelper.GetGroupNameBySid(SecurityConstants.GROUP_USERS_SID), repositoryFolderInfo, FileSystemRights.FullControl, AccessControlType.Allow);
         }
 
         svnClient.CreateRepository(targetPath);
@@ -38,7 +38,7 @@ namespace Addin.Setup.CustomActions.Svn
         // The "\\line" sequences give a literal \line, a rich-text line break, so this text is
         // meant for a rich-text display and differs from the plain line breaks in
         // WorkingCopyMaker.
-        return new SubversionOperationResult(string.Format("Error during creating repository:\\line {0}\\line \\line See log for more details.", ex.Message)); ;
+        return new SubversionOperationResult(string.Format("Error during creating repository:\\line {0}\\line \\line See log for more details.", ex.Message));
       }
     }
   }

@@ -61,8 +61,8 @@ namespace Addin.Setup.CustomActions.Svn
           DirectoryInfo workingCopyFolderInfo = Directory.Exists(targetPath) ? new DirectoryInfo(targetPath) : Directory.CreateDirectory(targetPath);
           // S-1-5-32-544 and S-1-5-32-545 are the built-in Administrators and Users SIDs, resolved
           // to names so this works on localized Windows.
-          SecurityHelper.EnsureDirectoryAccess(SecurityHelper.GetGroupNameBySid("S-1-5-32-544"), workingCopyFolderInfo, FileSystemRights.FullControl, AccessControlType.Allow);
-          SecurityHelper.EnsureDirectoryAccess(SecurityHelper.GetGroupNameBySid("S-1-5-32-545"), workingCopyFolderInfo, FileSystemRights.FullControl, AccessControlType.Allow);
+          SecurityHelper.EnsureDirectoryAccess(SecurityHelper.GetGroupNameBySid(SecurityConstants.GROUP_ADMINISTRATORS_SID), workingCopyFolderInfo, FileSystemRights.FullControl, AccessControlType.Allow);
+          SecurityHelper.EnsureDirectoryAccess(SecurityHelper.GetGroupNameBySid(SecurityConstants.GROUP_USERS_SID), workingCopyFolderInfo, FileSystemRights.FullControl, AccessControlType.Allow);
         }
 
         ISvnClient svnClient = new LibSvnClient(owner);
