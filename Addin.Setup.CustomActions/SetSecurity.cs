@@ -307,7 +307,7 @@ namespace Addin.Setup.CustomActions
                         startUsingGuideDocumentFilePath,
                         argAllUsers,
                         setupWizardOwner,
-                        isSilentUI ? (IOpenWorkingCopyProvider)new NoOpenWorkingCopyProvider() : (IOpenWorkingCopyProvider)new ExploreWorkingCopyProvider());
+                        isSilentUI ? (IOpenWorkingCopyProvider)new NoOpenWorkingCopyProvider() : new ExploreWorkingCopyProvider());
 
                     if (!workingCopyMakingResult.IsSuccess)
                     {
@@ -339,7 +339,7 @@ namespace Addin.Setup.CustomActions
         /// Expands placeholders in the configured path. For example, "%MYDOCUMENTS%\WC" becomes the
         /// user's Documents folder followed by "\WC".
         /// </summary>
-        private string GetDeafultWorkingCopyDirPath()
+        private string GetDefaultWorkingCopyDirPath()
         {
             return Properties.Settings.Default.DefaultWorkingCopyDirectoryPath
                 .Replace("%MYDOCUMENTS%", Environment.GetFolderPath(Environment.SpecialFolder.Personal))
@@ -350,7 +350,7 @@ namespace Addin.Setup.CustomActions
         /// Uses the same placeholder expansion as the working copy path, applied to the repository
         /// setting.
         /// </summary>
-        private string GetDefaultDirectoryPath()
+        private string GetDefaultRepositoryPath()
         {
             return Properties.Settings.Default.DefaultRepositoryPath
                 .Replace("%MYDOCUMENTS%", Environment.GetFolderPath(Environment.SpecialFolder.Personal))
