@@ -9,8 +9,7 @@ namespace Addin.Setup.CustomActionsConsole
             try
             {
                 // The true argument makes the match case-insensitive.
-                T enumValue = (T)Enum.Parse(typeof(T), valueToParse, true);
-                returnValue = enumValue;
+                returnValue = (T)Enum.Parse(typeof(T), valueToParse, true);
                 return true;
             }
             catch
