@@ -27,29 +27,29 @@ namespace Addin.Logic
                 // Each case casts to the operation's own Result enum so overload resolution picks
                 // the matching private or public GetMessage below. Adding an operation needs both
                 // a case here and a new overload.
-                case MH.Op.COPY_LINK_AUTO:
+                case MH.Op.CopyLink:
                     return GetMessage((CopyLinkAuto.Result) Convert.ChangeType(result, typeof (CopyLinkAuto.Result)));
-                case MH.Op.SHOW_LOG_AUTO:
+                case MH.Op.ShowLog:
                     return GetMessage((ShowLogAuto.Result) Convert.ChangeType(result, typeof (ShowLogAuto.Result)));
-                case MH.Op.COMMIT_AUTO:
+                case MH.Op.Commit:
                     return GetMessage((CommitAuto.Result) Convert.ChangeType(result, typeof (CommitAuto.Result)));
-                case MH.Op.UPDATE_AUTO:
+                case MH.Op.Update:
                     return GetMessage((UpdateAuto.Result) Convert.ChangeType(result, typeof (UpdateAuto.Result)));
-                case MH.Op.UPDATE_DOCUMENT_FOLDER_AUTO:
+                case MH.Op.UpdateDocumentFolder:
                     return GetMessage((UpdateDocumentFolderAuto.Result) Convert.ChangeType(result, typeof (UpdateDocumentFolderAuto.Result)));
-                case MH.Op.RESOLVE_CONFLICTS_AUTO:
+                case MH.Op.ResolveConflicts:
                     return GetMessage((ResolveConflictsAuto.Result) Convert.ChangeType(result, typeof(ResolveConflictsAuto.Result)));
-                case MH.Op.REVERT_AUTO:
+                case MH.Op.Revert:
                     return GetMessage((RevertAuto.Result) Convert.ChangeType(result, typeof (RevertAuto.Result)));
-                case MH.Op.CLEANUP_AUTO:
+                case MH.Op.Cleanup:
                     return GetMessage((CleanupAuto.Result) Convert.ChangeType(result, typeof (CleanupAuto.Result)));
-                case MH.Op.GET_LOCK_AUTO:
+                case MH.Op.GetLock:
                     return GetMessage((GetLockAuto.Result) Convert.ChangeType(result, typeof (GetLockAuto.Result)));
-                case MH.Op.RELEASE_LOCK_AUTO:
+                case MH.Op.ReleaseLock:
                     return GetMessage((ReleaseLockAuto.Result) Convert.ChangeType(result, typeof (ReleaseLockAuto.Result)));
-                case MH.Op.TOGGLE_NEEDS_LOCK_AUTO:
+                case MH.Op.ToggleNeedsLock:
                     return GetMessage((ToggleNeedsLockAuto.Result) Convert.ChangeType(result, typeof (ToggleNeedsLockAuto.Result)));
-                case MH.Op.STEAL_LOCK_AUTO:
+                case MH.Op.StealLock:
                     return GetMessage((StealLockAuto.Result) Convert.ChangeType(result, typeof (StealLockAuto.Result)));
                 default:
                     // Operations without an automatic handler end here rather than returning an
@@ -60,29 +60,29 @@ namespace Addin.Logic
 
         /// <summary>
         /// Private, so it is reachable only through the generic dispatcher with
-        /// MH.Op.STEAL_LOCK_AUTO.
+        /// MH.Op.StealLock.
         /// </summary>
         private static string GetMessage(StealLockAuto.Result result)
         {
             switch (result)
             {
                 case StealLockAuto.Result.Success:
-                    return MH.GetMessage(MH.Op.STEAL_LOCK_AUTO, MH.Res.SUCCESS);
+                    return MH.GetMessage(MH.Op.StealLock, MH.Res.SUCCESS);
                 // The "not under Subversion" text is shared word for word across operations, and
                 // the new-document and active-document cases show the same message. Edit every
                 // copy together to keep the wording consistent.
                 case StealLockAuto.Result.ErrorNoOpenDocument:
-                    return MH.GetMessage(MH.Op.STEAL_LOCK_AUTO, MH.Res.ERROR, "There is no open document available.");
+                    return MH.GetMessage(MH.Op.StealLock, MH.Res.ERROR, "There is no open document available.");
                 case StealLockAuto.Result.ErrorNewDocNotUnderSvn:
-                    return MH.GetMessage(MH.Op.STEAL_LOCK_AUTO, MH.Res.ERROR,
+                    return MH.GetMessage(MH.Op.StealLock, MH.Res.ERROR,
                              "This document is not under Subversion control. Please execute 'Commit' command to start versioning it.");
                 case StealLockAuto.Result.ErrorUnsupportedDocFormat:
-                    return MH.GetMessage(MH.Op.STEAL_LOCK_AUTO, MH.Res.ERROR, "Document format is not supported.");
+                    return MH.GetMessage(MH.Op.StealLock, MH.Res.ERROR, "Document format is not supported.");
                 case StealLockAuto.Result.ErrorActiveDocNotUnderSvn:
-                    return MH.GetMessage(MH.Op.STEAL_LOCK_AUTO, MH.Res.ERROR,
+                    return MH.GetMessage(MH.Op.StealLock, MH.Res.ERROR,
                              "This document is not under Subversion control. Please execute 'Commit' command to start versioning it.");
                 case StealLockAuto.Result.ErrorOperationCancelledByUser:
-                    return MH.GetMessage(MH.Op.STEAL_LOCK_AUTO, MH.Res.ERROR, "Operation cancelled by user.");
+                    return MH.GetMessage(MH.Op.StealLock, MH.Res.ERROR, "Operation cancelled by user.");
                 default:
                     // Unlike the other overloads, an unlisted value throws
                     // ArgumentOutOfRangeException here, not UnknownEnumValueException. Callers
@@ -100,33 +100,33 @@ namespace Addin.Logic
             switch (result)
             {
                 case UpdateAuto.Result.ErrorUnsupportedDocFormat:
-                    return MH.GetMessage(MH.Op.UPDATE_AUTO, MH.Res.ERROR, "Document format is not supported.");
+                    return MH.GetMessage(MH.Op.Update, MH.Res.ERROR, "Document format is not supported.");
                 case UpdateAuto.Result.ErrorNewDocNotUnderSvn:
                     return
-                        MH.GetMessage(MH.Op.UPDATE_AUTO, MH.Res.ERROR,
+                        MH.GetMessage(MH.Op.Update, MH.Res.ERROR,
                                       "This document is not under Subversion control. Please execute 'Commit' command to start versioning it.");
                 case UpdateAuto.Result.ErrorNoOpenDocument:
-                    return MH.GetMessage(MH.Op.UPDATE_AUTO, MH.Res.ERROR, "There is no open document available.");
+                    return MH.GetMessage(MH.Op.Update, MH.Res.ERROR, "There is no open document available.");
                 case UpdateAuto.Result.ErrorOpenedByUrl:
                     return
-                        MH.GetMessage(MH.Op.UPDATE_AUTO, MH.Res.ERROR,
+                        MH.GetMessage(MH.Op.Update, MH.Res.ERROR,
                                       "Working with documents opened by URLs is not supported.");
                 case UpdateAuto.Result.ErrorActiveDocNotUnderSvn:
                     return
-                        MH.GetMessage(MH.Op.UPDATE_AUTO, MH.Res.ERROR,
+                        MH.GetMessage(MH.Op.Update, MH.Res.ERROR,
                                       "This document is not under Subversion control. Please execute 'Commit' command to start versioning it.");
                 case UpdateAuto.Result.ErrorWorkingCopyIsLocked:
-                    return MH.GetMessage(MH.Op.UPDATE_AUTO, MH.Res.ERROR, "Working copy is locked. Please execute Cleanup command.");
+                    return MH.GetMessage(MH.Op.Update, MH.Res.ERROR, "Working copy is locked. Please execute Cleanup command.");
                 case UpdateAuto.Result.ErrorOperationCancelledByUser:
-                    return MH.GetMessage(MH.Op.UPDATE_AUTO, MH.Res.ERROR, "Operation cancelled by user.");
+                    return MH.GetMessage(MH.Op.Update, MH.Res.ERROR, "Operation cancelled by user.");
                 // Reported as an error even though the user's edits were kept, because the
                 // requested update did not happen.
                 case UpdateAuto.Result.ErrorUpdateCancelledChangesSavedToAnotherFile:
                     return
-                        MH.GetMessage(MH.Op.UPDATE_AUTO, MH.Res.ERROR,
+                        MH.GetMessage(MH.Op.Update, MH.Res.ERROR,
                                       "Update cancelled. Original document closed. Modifications of the original document were saved to the opened document.");
                 case UpdateAuto.Result.Success:
-                    return MH.GetMessage(MH.Op.UPDATE_AUTO, MH.Res.SUCCESS);
+                    return MH.GetMessage(MH.Op.Update, MH.Res.SUCCESS);
                 default:
                     throw new UnknownEnumValueException(result);
             }
@@ -141,43 +141,43 @@ namespace Addin.Logic
             switch (result)
             {
                 case UpdateDocumentFolderAuto.Result.ErrorUnsupportedDocFormat:
-                    return MH.GetMessage(MH.Op.UPDATE_DOCUMENT_FOLDER_AUTO, MH.Res.ERROR, "Document format is not supported.");
+                    return MH.GetMessage(MH.Op.UpdateDocumentFolder, MH.Res.ERROR, "Document format is not supported.");
                 case UpdateDocumentFolderAuto.Result.ErrorNewDocNotUnderSvn:
                     return
-                        MH.GetMessage(MH.Op.UPDATE_DOCUMENT_FOLDER_AUTO, MH.Res.ERROR,
+                        MH.GetMessage(MH.Op.UpdateDocumentFolder, MH.Res.ERROR,
                                       "This document is not under Subversion control. Please execute 'Commit' command to start versioning it.");
                 case UpdateDocumentFolderAuto.Result.ErrorNoOpenDocument:
-                    return MH.GetMessage(MH.Op.UPDATE_DOCUMENT_FOLDER_AUTO, MH.Res.ERROR, "There is no open document available.");
+                    return MH.GetMessage(MH.Op.UpdateDocumentFolder, MH.Res.ERROR, "There is no open document available.");
                 // Refers to the folder, not the document, because this operation works on the
                 // whole containing folder.
                 case UpdateDocumentFolderAuto.Result.ErrorDocumentFolderNotUnderSvn:
                     return
-                        MH.GetMessage(MH.Op.UPDATE_DOCUMENT_FOLDER_AUTO, MH.Res.ERROR,
+                        MH.GetMessage(MH.Op.UpdateDocumentFolder, MH.Res.ERROR,
                                       "Document folder is not under Subversion control. To add the folder with current document under Subversion control please execute 'Commit' command." + @"To learn how to start versioning your documents with SolbeRa please visit http://www.docs.example/startusing.html");
                 case UpdateDocumentFolderAuto.Result.ErrorWorkingCopyIsLocked:
                     return
-                        MH.GetMessage(MH.Op.UPDATE_DOCUMENT_FOLDER_AUTO, MH.Res.ERROR,
+                        MH.GetMessage(MH.Op.UpdateDocumentFolder, MH.Res.ERROR,
                                       "Working copy is locked. Please execute Cleanup command.");
                 case UpdateDocumentFolderAuto.Result.ErrorOperationCancelledByUser:
                     return
-                        MH.GetMessage(MH.Op.UPDATE_DOCUMENT_FOLDER_AUTO,
+                        MH.GetMessage(MH.Op.UpdateDocumentFolder,
                                       MH.Res.ERROR, "Operation cancelled by user.");
                 case UpdateDocumentFolderAuto.Result.ErrorInOperationLog:
-                    return MH.GetMessage(MH.Op.UPDATE_DOCUMENT_FOLDER_AUTO, MH.Res.ERROR, "");
+                    return MH.GetMessage(MH.Op.UpdateDocumentFolder, MH.Res.ERROR, "");
                 case UpdateDocumentFolderAuto.Result.ErrorOpenedByUrl:
                     return
-                        MH.GetMessage(MH.Op.UPDATE_DOCUMENT_FOLDER_AUTO, MH.Res.ERROR,
+                        MH.GetMessage(MH.Op.UpdateDocumentFolder, MH.Res.ERROR,
                                       "Working with documents opened by URLs is not supported.");
 
                 // Both success cases pass explanatory text, while most other successes rely on the
                 // default text from MH.GetMessage.
                 case UpdateDocumentFolderAuto.Result.SuccessNoChanges:
                     return
-                        MH.GetMessage(MH.Op.UPDATE_DOCUMENT_FOLDER_AUTO, MH.Res.SUCCESS,
+                        MH.GetMessage(MH.Op.UpdateDocumentFolder, MH.Res.SUCCESS,
                                       "No changes were made during update. Your working copy is up-to-date.");
                 case UpdateDocumentFolderAuto.Result.SuccessWithChanges:
                     return
-                        MH.GetMessage(MH.Op.UPDATE_DOCUMENT_FOLDER_AUTO, MH.Res.SUCCESS, "Some files or folders were changed (added, deleted, renamed, replaced, restored or modified) during the update." + "Your working copy is up-to-date now.");
+                        MH.GetMessage(MH.Op.UpdateDocumentFolder, MH.Res.SUCCESS, "Some files or folders were changed (added, deleted, renamed, replaced, restored or modified) during the update." + "Your working copy is up-to-date now.");
                 default:
                     throw new UnknownEnumValueException(result);
             }
@@ -193,30 +193,30 @@ namespace Addin.Logic
             {
                 case ResolveConflictsAuto.Result.UserCancelled:
                     return
-                        MH.GetMessage(MH.Op.RESOLVE_CONFLICTS_AUTO, MH.Res.ERROR, "Operation cancelled by user.");
+                        MH.GetMessage(MH.Op.ResolveConflicts, MH.Res.ERROR, "Operation cancelled by user.");
                 case ResolveConflictsAuto.Result.ErrorActiveDocNotUnderSvn:
-                    return MH.GetMessage(MH.Op.RESOLVE_CONFLICTS_AUTO, MH.Res.ERROR,
+                    return MH.GetMessage(MH.Op.ResolveConflicts, MH.Res.ERROR,
                              "This document is not under Subversion control. Please execute 'Commit' command to start versioning it.");
 
                 // Raised only for documents that are under version control but have nothing to
                 // resolve.
                 case ResolveConflictsAuto.Result.ErrorActiveDocNotInConflictState:
-                    return MH.GetMessage(MH.Op.RESOLVE_CONFLICTS_AUTO, MH.Res.ERROR, "Document is not in conflict state.");
+                    return MH.GetMessage(MH.Op.ResolveConflicts, MH.Res.ERROR, "Document is not in conflict state.");
 
                 case ResolveConflictsAuto.Result.ErrorNoOpenDocument:
-                    return MH.GetMessage(MH.Op.RESOLVE_CONFLICTS_AUTO, MH.Res.ERROR, "There is no open document available.");
+                    return MH.GetMessage(MH.Op.ResolveConflicts, MH.Res.ERROR, "There is no open document available.");
                 case ResolveConflictsAuto.Result.ErrorNewDocument:
-                    return MH.GetMessage(MH.Op.RESOLVE_CONFLICTS_AUTO, MH.Res.ERROR, "This document is not under Subversion control. Please execute 'Commit' command to start versioning it.");
+                    return MH.GetMessage(MH.Op.ResolveConflicts, MH.Res.ERROR, "This document is not under Subversion control. Please execute 'Commit' command to start versioning it.");
                 case ResolveConflictsAuto.Result.ErrorUnsupportedDocFormat:
-                    return MH.GetMessage(MH.Op.RESOLVE_CONFLICTS_AUTO, MH.Res.ERROR, "Document format is not supported.");
+                    return MH.GetMessage(MH.Op.ResolveConflicts, MH.Res.ERROR, "Document format is not supported.");
                 case ResolveConflictsAuto.Result.ErrorOpenedByUrl:
                     return
-                        MH.GetMessage(MH.Op.RESOLVE_CONFLICTS_AUTO, MH.Res.ERROR,
+                        MH.GetMessage(MH.Op.ResolveConflicts, MH.Res.ERROR,
                                       "Working with documents opened by URLs is not supported.");
                 case ResolveConflictsAuto.Result.ErrorOperationCancelledByUser:
-                    return MH.GetMessage(MH.Op.RESOLVE_CONFLICTS_AUTO, MH.Res.ERROR, "Operation cancelled by user.");
+                    return MH.GetMessage(MH.Op.ResolveConflicts, MH.Res.ERROR, "Operation cancelled by user.");
                 case ResolveConflictsAuto.Result.Success:
-                    return MH.GetMessage(MH.Op.RESOLVE_CONFLICTS_AUTO, MH.Res.SUCCESS);
+                    return MH.GetMessage(MH.Op.ResolveConflicts, MH.Res.SUCCESS);
                 default:
                     throw new UnknownEnumValueException(result);
             }
@@ -233,27 +233,27 @@ namespace Addin.Logic
             {
                 case CleanupAuto.Result.ErrorNewDocNotUnderSvn:
                     return
-                        MH.GetMessage(MH.Op.CLEANUP_AUTO, MH.Res.ERROR,
+                        MH.GetMessage(MH.Op.Cleanup, MH.Res.ERROR,
                                       "This document is not under Subversion control. Please execute 'Commit' command to start versioning it.");
                 case CleanupAuto.Result.ErrorNoOpenDocument:
                     return
-                        MH.GetMessage(MH.Op.CLEANUP_AUTO, MH.Res.ERROR,
+                        MH.GetMessage(MH.Op.Cleanup, MH.Res.ERROR,
                                       "There is no open document available.");
                 case CleanupAuto.Result.ErrorActiveDocFolderNotUnderSvn:
                     return
-                        MH.GetMessage(MH.Op.CLEANUP_AUTO, MH.Res.ERROR,
+                        MH.GetMessage(MH.Op.Cleanup, MH.Res.ERROR,
                                       "Document folder is not under Subversion control. To add the folder with current document under Subversion control please execute 'Commit' command." + @"To learn how to start versioning your documents with SolbeRa please visit http://www.docs.example/startusing.html");
                 case CleanupAuto.Result.ErrorUnsupportedDocFormat:
                     return
-                        MH.GetMessage(MH.Op.CLEANUP_AUTO, MH.Res.ERROR,
+                        MH.GetMessage(MH.Op.Cleanup, MH.Res.ERROR,
                                       "Document format is not supported.");
                 case CleanupAuto.Result.ErrorOpenedByUrl:
                     return
-                        MH.GetMessage(MH.Op.CLEANUP_AUTO, MH.Res.ERROR,
+                        MH.GetMessage(MH.Op.Cleanup, MH.Res.ERROR,
                                       "Working with documents opened by URLs is not supported.");
                 case CleanupAuto.Result.Success:
                     return
-                        MH.GetMessage(MH.Op.CLEANUP_AUTO, MH.Res.SUCCESS);
+                        MH.GetMessage(MH.Op.Cleanup, MH.Res.SUCCESS);
                 default:
                     throw new UnknownEnumValueException(result);
             }
@@ -265,26 +265,26 @@ namespace Addin.Logic
             {
                 case ShowLogAuto.Result.ErrorNewDocNotUnderSvn:
                     return
-                        MH.GetMessage(MH.Op.SHOW_LOG_AUTO, MH.Res.ERROR,
+                        MH.GetMessage(MH.Op.ShowLog, MH.Res.ERROR,
                                       "This document is not under Subversion control. Please execute 'Commit' command to start versioning it.");
                 case ShowLogAuto.Result.ErrorNoOpenDocument:
                     return
-                        MH.GetMessage(MH.Op.SHOW_LOG_AUTO, MH.Res.ERROR, "There is no open document available.");
+                        MH.GetMessage(MH.Op.ShowLog, MH.Res.ERROR, "There is no open document available.");
                 case ShowLogAuto.Result.ErrorActiveDocNotUnderSvn:
                     return
-                        MH.GetMessage(MH.Op.SHOW_LOG_AUTO, MH.Res.ERROR,
+                        MH.GetMessage(MH.Op.ShowLog, MH.Res.ERROR,
                                       "This document is not under Subversion control. Please execute 'Commit' command to start versioning it.");
                 case ShowLogAuto.Result.ErrorUnsupportedDocFormat:
                     return
-                        MH.GetMessage(MH.Op.SHOW_LOG_AUTO, MH.Res.ERROR,
+                        MH.GetMessage(MH.Op.ShowLog, MH.Res.ERROR,
                                       "Document format is not supported.");
                 case ShowLogAuto.Result.ErrorOpenedByUrl:
                     return
-                        MH.GetMessage(MH.Op.SHOW_LOG_AUTO, MH.Res.ERROR,
+                        MH.GetMessage(MH.Op.ShowLog, MH.Res.ERROR,
                                       "Working with documents opened by URLs is not supported.");
                 case ShowLogAuto.Result.Success:
                     return
-                        MH.GetMessage(MH.Op.SHOW_LOG_AUTO, MH.Res.SUCCESS);
+                        MH.GetMessage(MH.Op.ShowLog, MH.Res.SUCCESS);
                 default:
                     throw new UnknownEnumValueException(result);
             }
@@ -296,35 +296,35 @@ namespace Addin.Logic
             {
                 case RevertAuto.Result.ErrorOperationCancelledByUser:
                     return
-                        MH.GetMessage(MH.Op.REVERT_AUTO, MH.Res.ERROR,
+                        MH.GetMessage(MH.Op.Revert, MH.Res.ERROR,
                                       "Operation cancelled by user.");
                 case RevertAuto.Result.ErrorNoOpenDocument:
                     return
-                        MH.GetMessage(MH.Op.REVERT_AUTO, MH.Res.ERROR,
+                        MH.GetMessage(MH.Op.Revert, MH.Res.ERROR,
                                       "There is no open document available.");
                 case RevertAuto.Result.ErrorDocIsNotModified:
                     return
-                        MH.GetMessage(MH.Op.REVERT_AUTO, MH.Res.ERROR,
+                        MH.GetMessage(MH.Op.Revert, MH.Res.ERROR,
                                       "Document has no changes.");
                 case RevertAuto.Result.ErrorUnsupportedDocFormat:
                     return
-                        MH.GetMessage(MH.Op.REVERT_AUTO, MH.Res.ERROR,
+                        MH.GetMessage(MH.Op.Revert, MH.Res.ERROR,
                                       "Document format is not supported.");
                 case RevertAuto.Result.ErrorNewDocNotUnderSvn:
                     return
-                        MH.GetMessage(MH.Op.REVERT_AUTO, MH.Res.ERROR,
+                        MH.GetMessage(MH.Op.Revert, MH.Res.ERROR,
                                       "This document is not under Subversion control. Please execute 'Commit' command to start versioning it.");
                 case RevertAuto.Result.ErrorActiveDocNotUnderSvn:
                     return
-                        MH.GetMessage(MH.Op.REVERT_AUTO, MH.Res.ERROR,
+                        MH.GetMessage(MH.Op.Revert, MH.Res.ERROR,
                                       "This document is not under Subversion control. Please execute 'Commit' command to start versioning it.");
                 case RevertAuto.Result.ErrorOpenedByUrl:
                     return
-                        MH.GetMessage(MH.Op.REVERT_AUTO, MH.Res.ERROR,
+                        MH.GetMessage(MH.Op.Revert, MH.Res.ERROR,
                                       "Working with documents opened by URLs is not supported.");
                 case RevertAuto.Result.Success:
                     return
-                        MH.GetMessage(MH.Op.REVERT_AUTO, MH.Res.SUCCESS);
+                        MH.GetMessage(MH.Op.Revert, MH.Res.SUCCESS);
                 default:
                     throw new UnknownEnumValueException(result);
             }
@@ -339,25 +339,25 @@ namespace Addin.Logic
             switch (result)
             {
                 case CopyLinkAuto.Result.ErrorNewDocHasNoLink:
-                    return MH.GetMessage(MH.Op.COPY_LINK_AUTO, MH.Res.ERROR, "This document is not under Subversion control. Please execute 'Commit' command to start versioning it.");
+                    return MH.GetMessage(MH.Op.CopyLink, MH.Res.ERROR, "This document is not under Subversion control. Please execute 'Commit' command to start versioning it.");
                 case CopyLinkAuto.Result.ErrorNoOpenDocument:
-                    return MH.GetMessage(MH.Op.COPY_LINK_AUTO, MH.Res.ERROR, "There is no open document available.");
+                    return MH.GetMessage(MH.Op.CopyLink, MH.Res.ERROR, "There is no open document available.");
                 case CopyLinkAuto.Result.ErrorActiveDocNotUnderSvn:
-                    return MH.GetMessage(MH.Op.COPY_LINK_AUTO, MH.Res.ERROR,
+                    return MH.GetMessage(MH.Op.CopyLink, MH.Res.ERROR,
                              "This document is not under Subversion control. Please execute 'Commit' command to start versioning it.");
                 case CopyLinkAuto.Result.Success:
-                    return MH.GetMessage(MH.Op.COPY_LINK_AUTO, MH.Res.SUCCESS,
+                    return MH.GetMessage(MH.Op.CopyLink, MH.Res.SUCCESS,
                              "You can paste copied link by pressing CTRL+V shortcut in any text field.");
                 case CopyLinkAuto.Result.ErrorUnsupportedDocFormat:
-                    return MH.GetMessage(MH.Op.COPY_LINK_AUTO, MH.Res.ERROR,
+                    return MH.GetMessage(MH.Op.CopyLink, MH.Res.ERROR,
                              "Document format is not supported.");
                 // The string is verbatim, so \line stays a literal RTF line-break control word in
                 // the message rather than being read as a C# escape.
                 case CopyLinkAuto.Result.ErrorUnsupportedCopyLinkForFileProtocol:
-                    return MH.GetMessage(MH.Op.COPY_LINK_AUTO, MH.Res.ERROR,
+                    return MH.GetMessage(MH.Op.CopyLink, MH.Res.ERROR,
                         @"Copying of local repository links (starting from file://) is not supported.\line To enable accessing documents by links via Internet please use repository accessible through http(s) or svn protocol.");
                 case CopyLinkAuto.Result.ErrorOpenedByUrl:
-                    return MH.GetMessage(MH.Op.COPY_LINK_AUTO, MH.Res.ERROR,
+                    return MH.GetMessage(MH.Op.CopyLink, MH.Res.ERROR,
                                                       "Working with documents opened by URLs is not supported.");
                 default:
                     throw new UnknownEnumValueException(result);
@@ -374,29 +374,29 @@ namespace Addin.Logic
             switch (result)
             {
                 case GetLockAuto.Result.ErrorNewDocNotUnderSvn:
-                    return MH.GetMessage(MH.Op.GET_LOCK_AUTO, MH.Res.ERROR,
+                    return MH.GetMessage(MH.Op.GetLock, MH.Res.ERROR,
                                          "This document is not under Subversion control. Please execute 'Commit' command to start versioning it.");
                 case GetLockAuto.Result.ErrorNoOpenDocument:
-                    return MH.GetMessage(MH.Op.GET_LOCK_AUTO, MH.Res.ERROR,
+                    return MH.GetMessage(MH.Op.GetLock, MH.Res.ERROR,
                                          "There is no open document available.");
                 case GetLockAuto.Result.ErrorActiveDocNotUnderSvn:
-                    return MH.GetMessage(MH.Op.GET_LOCK_AUTO, MH.Res.ERROR,
+                    return MH.GetMessage(MH.Op.GetLock, MH.Res.ERROR,
                                          "This document is not under Subversion control. Please execute 'Commit' command to start versioning it.");
                 case GetLockAuto.Result.ErrorOperationCancelledByUser:
-                    return MH.GetMessage(MH.Op.GET_LOCK_AUTO, MH.Res.ERROR,
+                    return MH.GetMessage(MH.Op.GetLock, MH.Res.ERROR,
                                          "Operation cancelled by user.");
                 case GetLockAuto.Result.ErrorUnsupportedDocFormat:
-                    return MH.GetMessage(MH.Op.GET_LOCK_AUTO, MH.Res.ERROR,
+                    return MH.GetMessage(MH.Op.GetLock, MH.Res.ERROR,
                                          "Document format is not supported.");
                 case GetLockAuto.Result.ErrorDocumentIsAlreadyLockedByMe:
-                    return MH.GetMessage(MH.Op.GET_LOCK_AUTO, MH.Res.ERROR,
+                    return MH.GetMessage(MH.Op.GetLock, MH.Res.ERROR,
                                          "Document is already locked by you.");
                 case GetLockAuto.Result.ErrorOpenedByUrl:
                     return
-                        MH.GetMessage(MH.Op.GET_LOCK_AUTO, MH.Res.ERROR,
+                        MH.GetMessage(MH.Op.GetLock, MH.Res.ERROR,
                                                       "Working with documents opened by URLs is not supported.");
                 case GetLockAuto.Result.Success:
-                    return MH.GetMessage(MH.Op.GET_LOCK_AUTO, MH.Res.SUCCESS);
+                    return MH.GetMessage(MH.Op.GetLock, MH.Res.SUCCESS);
                 default:
                     throw new UnknownEnumValueException(result);
             }
@@ -414,26 +414,26 @@ namespace Addin.Logic
             {
                 case ReleaseLockAuto.Result.ErrorNewDocNotUnderSvn:
                     return
-                        MH.GetMessage(MH.Op.RELEASE_LOCK_AUTO, MH.Res.ERROR,
+                        MH.GetMessage(MH.Op.ReleaseLock, MH.Res.ERROR,
                                       "This document is not under Subversion control. Please execute 'Commit' command to start versioning it.");
                 case ReleaseLockAuto.Result.ErrorNoOpenDocument:
-                    return MH.GetMessage(MH.Op.RELEASE_LOCK_AUTO, MH.Res.ERROR, "There is no open document available.");
+                    return MH.GetMessage(MH.Op.ReleaseLock, MH.Res.ERROR, "There is no open document available.");
                 case ReleaseLockAuto.Result.ErrorActiveDocNotUnderSvn:
                     return
-                        MH.GetMessage(MH.Op.RELEASE_LOCK_AUTO, MH.Res.ERROR,
+                        MH.GetMessage(MH.Op.ReleaseLock, MH.Res.ERROR,
                                       "This document is not under Subversion control. Please execute 'Commit' command to start versioning it.");
                 case ReleaseLockAuto.Result.ErrorUnsupportedDocFormat:
-                    return MH.GetMessage(MH.Op.RELEASE_LOCK_AUTO, MH.Res.ERROR, "Document format is not supported.");
+                    return MH.GetMessage(MH.Op.ReleaseLock, MH.Res.ERROR, "Document format is not supported.");
                 case ReleaseLockAuto.Result.OperationCancelledByUser:
-                    return MH.GetMessage(MH.Op.RELEASE_LOCK_AUTO, MH.Res.ERROR, "Operation cancelled by user.");
+                    return MH.GetMessage(MH.Op.ReleaseLock, MH.Res.ERROR, "Operation cancelled by user.");
                 case ReleaseLockAuto.Result.ErrorDocumentWasNotLocked:
-                    return MH.GetMessage(MH.Op.RELEASE_LOCK_AUTO, MH.Res.ERROR, "Document was not locked.");
+                    return MH.GetMessage(MH.Op.ReleaseLock, MH.Res.ERROR, "Document was not locked.");
                 case ReleaseLockAuto.Result.ErrorOpenedByUrl:
                     return
-                        MH.GetMessage(MH.Op.RELEASE_LOCK_AUTO, MH.Res.ERROR,
+                        MH.GetMessage(MH.Op.ReleaseLock, MH.Res.ERROR,
                                                       "Working with documents opened by URLs is not supported.");
                 case ReleaseLockAuto.Result.Success:
-                    return MH.GetMessage(MH.Op.RELEASE_LOCK_AUTO, MH.Res.SUCCESS);
+                    return MH.GetMessage(MH.Op.ReleaseLock, MH.Res.SUCCESS);
                 default:
                     throw new UnknownEnumValueException(result);
             }
@@ -442,28 +442,28 @@ namespace Addin.Logic
 
         /// <summary>
         /// Private, so it is reachable only through the generic dispatcher with
-        /// MH.Op.TOGGLE_NEEDS_LOCK_AUTO.
+        /// MH.Op.ToggleNeedsLock.
         /// </summary>
         static string GetMessage(ToggleNeedsLockAuto.Result result)
         {
             switch (result)
             {
                 case ToggleNeedsLockAuto.Result.Success:
-                    return MH.GetMessage(MH.Op.TOGGLE_NEEDS_LOCK_AUTO, MH.Res.SUCCESS);
+                    return MH.GetMessage(MH.Op.ToggleNeedsLock, MH.Res.SUCCESS);
                 case ToggleNeedsLockAuto.Result.ErrorNoOpenDocument:
-                    return MH.GetMessage(MH.Op.TOGGLE_NEEDS_LOCK_AUTO, MH.Res.ERROR, "There is no open document available.");
+                    return MH.GetMessage(MH.Op.ToggleNeedsLock, MH.Res.ERROR, "There is no open document available.");
                 case ToggleNeedsLockAuto.Result.ErrorNewDocNotUnderSvn:
-                    return MH.GetMessage(MH.Op.TOGGLE_NEEDS_LOCK_AUTO, MH.Res.ERROR,
+                    return MH.GetMessage(MH.Op.ToggleNeedsLock, MH.Res.ERROR,
                              "This document is not under Subversion control. Please execute 'Commit' command to start versioning it.");
                 case ToggleNeedsLockAuto.Result.ErrorUnsupportedDocFormat:
-                    return MH.GetMessage(MH.Op.TOGGLE_NEEDS_LOCK_AUTO, MH.Res.ERROR,
+                    return MH.GetMessage(MH.Op.ToggleNeedsLock, MH.Res.ERROR,
                              "Document format is not supported.");
                 case ToggleNeedsLockAuto.Result.ErrorActiveDocNotUnderSvn:
-                    return MH.GetMessage(MH.Op.TOGGLE_NEEDS_LOCK_AUTO, MH.Res.ERROR,
+                    return MH.GetMessage(MH.Op.ToggleNeedsLock, MH.Res.ERROR,
                              "This document is not under Subversion control. Please execute 'Commit' command to start versioning it.");
                 case ToggleNeedsLockAuto.Result.ErrorOpenedByUrl:
                     return
-                        MH.GetMessage(MH.Op.TOGGLE_NEEDS_LOCK_AUTO, MH.Res.ERROR,
+                        MH.GetMessage(MH.Op.ToggleNeedsLock, MH.Res.ERROR,
                                                       "Working with documents opened by URLs is not supported.");
                 default:
                     throw new UnknownEnumValueException(result);
@@ -481,24 +481,24 @@ namespace Addin.Logic
                 // This overload has no Success-only fallback. Any CommitAuto.Result without a case
                 // here throws.
                 case CommitAuto.Result.Success:
-                    return MH.GetMessage(MH.Op.COMMIT_AUTO, MH.Res.SUCCESS);
+                    return MH.GetMessage(MH.Op.Commit, MH.Res.SUCCESS);
                 case CommitAuto.Result.SuccessNoChangesAfterConflict:
-                    return MH.GetMessage(MH.Op.COMMIT_AUTO, MH.Res.SUCCESS, "Nothing to commit: conflict resolved with current repository version.");
+                    return MH.GetMessage(MH.Op.Commit, MH.Res.SUCCESS, "Nothing to commit: conflict resolved with current repository version.");
                 case CommitAuto.Result.ErrorNoOpenDocument:
-                    return MH.GetMessage(MH.Op.COMMIT_AUTO, MH.Res.ERROR, "There is no open document available.");
+                    return MH.GetMessage(MH.Op.Commit, MH.Res.ERROR, "There is no open document available.");
                 case CommitAuto.Result.ErrorOperationCancelledByUser:
-                    return MH.GetMessage(MH.Op.COMMIT_AUTO, MH.Res.ERROR, "Operation cancelled by user.");
+                    return MH.GetMessage(MH.Op.Commit, MH.Res.ERROR, "Operation cancelled by user.");
                 case CommitAuto.Result.ErrorDocIsNotModified:
-                    return MH.GetMessage(MH.Op.COMMIT_AUTO, MH.Res.ERROR, "Document has no changes.");
+                    return MH.GetMessage(MH.Op.Commit, MH.Res.ERROR, "Document has no changes.");
                 case CommitAuto.Result.ErrorDocumentIsNotUnderSvnAndIsInTreeConflict:
                     return
-                        MH.GetMessage(MH.Op.COMMIT_AUTO, MH.Res.ERROR,
+                        MH.GetMessage(MH.Op.Commit, MH.Res.ERROR,
                                       "This document cannot not be processed. Document is in tree conflict state.");
                 case CommitAuto.Result.ErrorUnsupportedDocFormat:
-                    return MH.GetMessage(MH.Op.COMMIT_AUTO, MH.Res.ERROR, "Document format is not supported.");
+                    return MH.GetMessage(MH.Op.Commit, MH.Res.ERROR, "Document format is not supported.");
                 case CommitAuto.Result.ErrorOpenedByUrl:
                     return
-                        MH.GetMessage(MH.Op.COMMIT_AUTO, MH.Res.ERROR,
+                        MH.GetMessage(MH.Op.Commit, MH.Res.ERROR,
                                                       "Working with documents opened by URLs is not supported.");
                 default:
                     throw new UnknownEnumValueException(result);

@@ -360,7 +360,7 @@ namespace Addin.Logic
         void UpdateStatusSub()
         {
             IAuto<UpdateStatusAuto.Result> auto = autoFactory.CreateUpdateStatusAuto(false);
-            ExecuteAuto(Op.UpdateStatus, auto, true);
+            ExecuteAuto(Op.UpdateStatusSilent, auto, true);
         }
         
         #endregion // Update Status
@@ -391,7 +391,7 @@ namespace Addin.Logic
             try
             {
                 IAuto<UpdateStatusAuto.Result> auto = autoFactory.CreateUpdateStatusAuto(cacheDiskStatus);
-                ExecuteAuto(Op.UpdateStatus, auto, true);
+                ExecuteAuto(Op.UpdateStatusSilent, auto, true);
             }
             catch (Exception ex)
             {
@@ -944,7 +944,7 @@ namespace Addin.Logic
                     // otherwise UpdateStatusSub would run ExecuteAuto again and recurse on every
                     // refresh. It runs in finally so the ribbon reflects disk state even after a
                     // failed or cancelled step.
-                    if (updateStatus && operation != Op.UpdateStatus)
+                    if (updateStatus && operation != Op.UpdateStatusSilent)
                     {
                         UpdateStatusSub();
                     }
@@ -1035,7 +1035,7 @@ namespace Addin.Logic
                 // stops with a warning before showing the file dialog.
                 if (!oc.Data.DocumentContent.GetAllowMultiEditing())
                 {
-                    uic.ShowWarning(MH.GetMessage(Op.MergeWith, Res.State,
+                    uic.ShowWarning(MH.GetMessage(Op.MergeFrom, Res.State,
                         "This document could not be merged because of user multi editing option is not set. Try to turn on this option on the Review tab."));
                     return;
                 }
@@ -1051,7 +1051,7 @@ namespace Addin.Logic
                 // an error.
                 if (dialog.ShowDialog() != DialogResult.OK)
                 {
-                    uic.ShowWarning(MH.GetMessage(Op.MergeWith, Res.State, "Operation cancelled by user."));
+                    uic.ShowWarning(MH.GetMessage(Op.MergeFrom, Res.State, "Operation cancelled by user."));
                     return;
                 }
                 using (DisableAppAlerts d = new DisableAppAlerts(oc))
@@ -1060,11 +1060,11 @@ namespace Addin.Logic
                     try
                     {
                         oc.DocumentManager.Merge(oc.Data.DocumentContent.GetDocumentId(), fileName);
-                        uic.ShowInfo(MH.GetMessage(Op.MergeWith, Res.Success, ""));                    
+                        uic.ShowInfo(MH.GetMessage(Op.MergeFrom, Res.Success, ""));                    
                     }
                     catch (System.Runtime.InteropServices.COMException)
                     {
-                        uic.ShowError(MH.GetMessage(Op.MergeWith, Res.State, "Possible reasons and solutions:\\line " +
+                        uic.ShowError(MH.GetMessage(Op.MergeFrom, Res.State, "Possible reasons and solutions:\\line " +
                                                                             @"1. Please ensure that both documents are allowed to user multi editing. You can check this option on the Review tab.\line \line " +
                                                                             @"2. Merging of another file that is already open or has the same names as the current file is not supported. To merge a file copied from this document, you must first rename and close the copied file.\line \line " +
                                                                             @"3. You can also try to merge these documents on the contrary."));                    
@@ -1073,7 +1073,7 @@ namespace Addin.Logic
             }
             catch (Exception ex)
             {
-                if (ep.HandleException(Op.MergeWith, ex))
+                if (ep.HandleException(Op.MergeFrom, ex))
                 {
                     throw;
                 }

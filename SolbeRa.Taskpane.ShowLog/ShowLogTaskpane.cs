@@ -96,7 +96,7 @@ namespace SolbeRa.Taskpane.ShowLog
 		{
 			try
 			{
-				Logger.WriteInfoFormat( LogSource.UI, "Operation '{0}' has been executed by user.", Op.UpdateShowLogTaskpane );
+				Logger.WriteInfoFormat( LogSource.UI, "Operation '{0}' has been executed by user.", Op.ShowLog );
 
 				// A background context only reads the active document's name; nothing is reloaded
 				// on window switch.
@@ -107,7 +107,7 @@ namespace SolbeRa.Taskpane.ShowLog
 			}
 			catch ( Exception ex )
 			{
-				tep.HandleException( Op.UpdateShowLogTaskpane, ex );
+				tep.HandleException( Op.ShowLog, ex );
 			}
 			finally
 			{
@@ -204,7 +204,7 @@ namespace SolbeRa.Taskpane.ShowLog
 		{
 			try
 			{
-				Logger.WriteInfoFormat( LogSource.UI, "Operation '{0}' has been executed by user.", Op.UpdateShowLogTaskpane );
+				Logger.WriteInfoFormat( LogSource.UI, "Operation '{0}' has been executed by user.", Op.ShowLog );
 
 				using ( IOperationContext context = applicationController.OpenOperationContext(this,
 										showLogController, new OpSettings( OpRoot.UpdateShowLogTaskpane ) ) )
@@ -217,7 +217,7 @@ namespace SolbeRa.Taskpane.ShowLog
 						if ( !context.DocumentManager.IsAnyDocumentOpened )
 						{
 							Clear();
-							context.Uic.ShowWarning( MH.GetMessage( Op.UpdateShowLogTaskpane, Res.NoDocumentOpened, "There is no open document available." ) );
+							context.Uic.ShowWarning( MH.GetMessage( Op.ShowLog, Res.NoDocumentOpened, "There is no open document available." ) );
 							return;
 						}
 
@@ -241,7 +241,7 @@ namespace SolbeRa.Taskpane.ShowLog
 			}
 			catch ( Exception ex )
 			{
-				tep.HandleException( Op.UpdateShowLogTaskpane, ex );
+				tep.HandleException( Op.ShowLog, ex );
 			}
 			finally
 			{
@@ -270,7 +270,7 @@ namespace SolbeRa.Taskpane.ShowLog
 		{
 			try
 			{
-				Logger.WriteInfoFormat( LogSource.UI, "Operation '{0}' has been executed by user.", Op.UpdateShowLogTaskpane );
+				Logger.WriteInfoFormat( LogSource.UI, "Operation '{0}' has been executed by user.", Op.ShowLog );
 
 				using ( IOperationContext context = applicationController.OpenOperationContext(this,
 										showLogController, new OpSettings( OpRoot.UpdateShowLogTaskpane ) ) )
@@ -281,7 +281,7 @@ namespace SolbeRa.Taskpane.ShowLog
 						if ( !context.DocumentManager.IsAnyDocumentOpened )
 						{
 							Clear();
-							context.Uic.ShowWarning( MH.GetMessage( Op.UpdateShowLogTaskpane, Res.NoDocumentOpened, "There is no open document available." ) );
+							context.Uic.ShowWarning( MH.GetMessage( Op.ShowLog, Res.NoDocumentOpened, "There is no open document available." ) );
 							return;
 						}
 
@@ -301,7 +301,7 @@ namespace SolbeRa.Taskpane.ShowLog
 			}
 			catch ( Exception ex )
 			{
-				tep.HandleException( Op.UpdateShowLogTaskpane, ex );
+				tep.HandleException( Op.ShowLog, ex );
 			}
 			finally
 			{
@@ -316,7 +316,7 @@ namespace SolbeRa.Taskpane.ShowLog
 		{
 			try
 			{
-				Logger.WriteInfoFormat( LogSource.UI, "Operation '{0}' has been executed by user.", Op.UpdateShowLogTaskpane );
+				Logger.WriteInfoFormat( LogSource.UI, "Operation '{0}' has been executed by user.", Op.ShowLog );
 
 				using ( IOperationContext context = applicationController.OpenOperationContext(this,
 										showLogController, new OpSettings( OpRoot.UpdateShowLogTaskpane ) ) )
@@ -338,7 +338,7 @@ namespace SolbeRa.Taskpane.ShowLog
 			}
 			catch ( Exception ex )
 			{
-				tep.HandleException( Op.UpdateShowLogTaskpane, ex );
+				tep.HandleException( Op.ShowLog, ex );
 			}
 			finally
 			{

@@ -130,7 +130,7 @@ namespace Addin.UI
 		{
 			try
 			{
-				Logger.WriteInfoFormat(LogSource.UI, "Operation '{0}' has been executed by user.", Messages.Op.ExecUpdateClick);
+				Logger.WriteInfoFormat(LogSource.UI, "Operation '{0}' has been executed by user.", Messages.Op.Update);
 				// The outer using disposes the operation context after the interaction context has
 				// been disposed. The finally block refreshes the ribbon whether the operation
 				// succeeded or failed.
@@ -142,7 +142,7 @@ namespace Addin.UI
 			}
 			catch (Exception e)
 			{
-				rep.HandleException(Messages.Op.ExecUpdateClick, e);
+				rep.HandleException(Messages.Op.Update, e);
 			}
 			finally
 			{
@@ -155,7 +155,7 @@ namespace Addin.UI
 		{
 			try
 			{
-				Logger.WriteInfoFormat(LogSource.UI, "Operation '{0}' has been executed by user.", Messages.Op.ExecUpdateClick);
+				Logger.WriteInfoFormat(LogSource.UI, "Operation '{0}' has been executed by user.", Messages.Op.Update);
 				using (IOperationContext oc = applicationController.OpenLicensedOperationContext(this, new OpSettings(OpRoot.DocumentFolder)))
 				using (IUserInteractionContext e = new BlockingUserInteractionContext(oc))
 					e.Execute(delegate {
@@ -164,7 +164,7 @@ namespace Addin.UI
 			}
 			catch (Exception e)
 			{
-				rep.HandleException(Messages.Op.ExecUpdateFolderClick, e);
+				rep.HandleException(Messages.Op.UpdateDocumentFolder, e);
 			}
 			finally
 			{
@@ -177,7 +177,7 @@ namespace Addin.UI
 		{
 			try
 			{
-				Logger.WriteInfoFormat(LogSource.UI, "Operation '{0}' has been executed by user.", Messages.Op.ExecRevertClick);
+				Logger.WriteInfoFormat(LogSource.UI, "Operation '{0}' has been executed by user.", Messages.Op.Revert);
 				using (IOperationContext oc = applicationController.OpenLicensedOperationContext(this, new OpSettings(OpRoot.Multiple)))
 				using (IUserInteractionContext e = new BlockingUserInteractionContext(oc))
 					e.Execute(delegate {
@@ -186,7 +186,7 @@ namespace Addin.UI
 			}
 			catch (Exception e)
 			{
-				rep.HandleException(Messages.Op.ExecRevertClick, e);
+				rep.HandleException(Messages.Op.Revert, e);
 			}
 			finally
 			{
@@ -199,7 +199,7 @@ namespace Addin.UI
 		{
 			try
 			{
-				Logger.WriteInfoFormat(LogSource.UI, "Operation '{0}' has been executed by user.", Messages.Op.ExecShowLogClick);
+				Logger.WriteInfoFormat(LogSource.UI, "Operation '{0}' has been executed by user.", Messages.Op.ShowLog);
 				using (IOperationContext oc = applicationController.OpenLicensedOperationContext(this, showLogController, new OpSettings(OpRoot.Multiple)))
 				using (IUserInteractionContext e = new BlockingUserInteractionContext(oc))
 					e.Execute(delegate {
@@ -208,7 +208,7 @@ namespace Addin.UI
 			}
 			catch (Exception e)
 			{
-				rep.HandleException(Messages.Op.ExecShowLogClick, e);
+				rep.HandleException(Messages.Op.ShowLog, e);
 			}
 			finally
 			{
@@ -221,7 +221,7 @@ namespace Addin.UI
 		{
 			try
 			{
-				Logger.WriteInfoFormat(LogSource.UI, "Operation '{0}' has been executed by user.", Messages.Op.ExecCleanupClick);
+				Logger.WriteInfoFormat(LogSource.UI, "Operation '{0}' has been executed by user.", Messages.Op.Cleanup);
 				// Cleanup works from the BaseUrl root, as Commit does, while Update and Revert use
 				// Multiple.
 				using (IOperationContext oc = applicationController.OpenLicensedOperationContext(this, new OpSettings(OpRoot.BaseUrl)))
@@ -232,7 +232,7 @@ namespace Addin.UI
 			}
 			catch (Exception e)
 			{
-				rep.HandleException(Messages.Op.ExecCleanupClick, e);
+				rep.HandleException(Messages.Op.Cleanup, e);
 			}
 			finally
 			{
@@ -245,7 +245,7 @@ namespace Addin.UI
 		{
 			try
 			{
-				Logger.WriteInfoFormat(LogSource.UI, "Operation '{0}' has been executed by user.", Messages.Op.ExecMergeFromClick);
+				Logger.WriteInfoFormat(LogSource.UI, "Operation '{0}' has been executed by user.", Messages.Op.MergeFrom);
 				// This uses an unlicensed context and no interaction context, unlike Update and
 				// Revert.
 				using (IOperationContext oc = applicationController.OpenOperationContext(this, new OpSettings(OpRoot.Multiple)))
@@ -253,7 +253,7 @@ namespace Addin.UI
 			}
 			catch (Exception e)
 			{
-				rep.HandleException(Messages.Op.ExecMergeFromClick, e);
+				rep.HandleException(Messages.Op.MergeFrom, e);
 			}
 			finally
 			{
@@ -266,14 +266,14 @@ namespace Addin.UI
 		{
 			try
 			{
-				Logger.WriteInfoFormat(LogSource.UI, "Operation '{0}' has been executed by user.", Messages.Op.ExecFeedbackClick);
+				Logger.WriteInfoFormat(LogSource.UI, "Operation '{0}' has been executed by user.", Messages.Op.SendFeedback);
 				// The NoFile root is used for actions that do not depend on an open document.
 				using (IOperationContext oc = applicationController.OpenOperationContext(this, new OpSettings(OpRoot.NoFile)))
 					CommonAuto.Create(oc).SendFeedback();
 			}
 			catch (Exception e)
 			{
-				rep.HandleException(Messages.Op.ExecFeedbackClick, e);
+				rep.HandleException(Messages.Op.SendFeedback, e);
 			}
 			finally
 			{
@@ -286,13 +286,13 @@ namespace Addin.UI
 		{
 			try
 			{
-				Logger.WriteInfoFormat(LogSource.UI, "Operation '{0}' has been executed by user.", Messages.Op.ExecRegisterClick);
+				Logger.WriteInfoFormat(LogSource.UI, "Operation '{0}' has been executed by user.", Messages.Op.Register);
 				using (IOperationContext oc = applicationController.OpenOperationContext(this, new OpSettings(OpRoot.NoFile)))
 					CommonAuto.Create(oc).Register();
 			}
 			catch (Exception e)
 			{
-				rep.HandleException(Messages.Op.ExecRegisterClick, e);
+				rep.HandleException(Messages.Op.Register, e);
 			}
 			finally
 			{
@@ -305,13 +305,13 @@ namespace Addin.UI
 		{
 			try
 			{
-				Logger.WriteInfoFormat(LogSource.UI, "Operation '{0}' has been executed by user.", Messages.Op.ExecAboutClick);
+				Logger.WriteInfoFormat(LogSource.UI, "Operation '{0}' has been executed by user.", Messages.Op.About);
 				using (IOperationContext oc = applicationController.OpenOperationContext(this, new OpSettings(OpRoot.NoFile)))
 					CommonAuto.Create(oc).About();
 			}
 			catch (Exception e)
 			{
-				rep.HandleException(Messages.Op.ExecAboutClick, e);
+				rep.HandleException(Messages.Op.About, e);
 			}
 			finally
 			{
@@ -324,7 +324,7 @@ namespace Addin.UI
 		{
 			try
 			{
-				Logger.WriteInfoFormat(LogSource.UI, "Operation '{0}' has been executed by user.", Messages.Op.ExecCommitClick);
+				Logger.WriteInfoFormat(LogSource.UI, "Operation '{0}' has been executed by user.", Messages.Op.Commit);
 				using (IOperationContext oc = applicationController.OpenLicensedOperationContext(this, new OpSettings(OpRoot.BaseUrl)))
 				using (IUserInteractionContext e = new BlockingUserInteractionContext(oc))
 					e.Execute(delegate { 
@@ -333,7 +333,7 @@ namespace Addin.UI
 			}
 			catch (Exception e)
 			{
-				rep.HandleException(Messages.Op.ExecCommitClick, e);
+				rep.HandleException(Messages.Op.Commit, e);
 			}
 			finally
 			{
@@ -346,13 +346,13 @@ namespace Addin.UI
 		{
 			try
 			{
-				Logger.WriteInfoFormat(LogSource.UI, "Operation '{0}' has been executed by user.", Messages.Op.ExecCopyLinkClick);
+				Logger.WriteInfoFormat(LogSource.UI, "Operation '{0}' has been executed by user.", Messages.Op.CopyLink);
 				using (IOperationContext oc = applicationController.OpenLicensedOperationContext(this, new OpSettings(OpRoot.Multiple)))
 					CommonAuto.Create(oc).CopyLink();
 			}
 			catch (Exception e)
 			{
-				rep.HandleException(Messages.Op.ExecCopyLinkClick, e);
+				rep.HandleException(Messages.Op.CopyLink, e);
 			}
 			finally
 			{
@@ -365,7 +365,7 @@ namespace Addin.UI
 		{
 			try
 			{
-				Logger.WriteInfoFormat(LogSource.UI, "Operation '{0}' has been executed by user.", Messages.Op.ExecGetLockClick);
+				Logger.WriteInfoFormat(LogSource.UI, "Operation '{0}' has been executed by user.", Messages.Op.GetLock);
 				using (IOperationContext oc = applicationController.OpenLicensedOperationContext(this, new OpSettings(OpRoot.Multiple)))
 				using (IUserInteractionContext e = new BlockingUserInteractionContext(oc))
 					e.Execute(delegate { 
@@ -374,7 +374,7 @@ namespace Addin.UI
 			}
 			catch (Exception e)
 			{
-				rep.HandleException(Messages.Op.ExecGetLockClick, e);
+				rep.HandleException(Messages.Op.GetLock, e);
 			}
 			finally
 			{
@@ -387,7 +387,7 @@ namespace Addin.UI
 		{
 			try
 			{
-				Logger.WriteInfoFormat(LogSource.UI, "Operation '{0}' has been executed by user.", Messages.Op.ExecReleaseLockClick);
+				Logger.WriteInfoFormat(LogSource.UI, "Operation '{0}' has been executed by user.", Messages.Op.ReleaseLock);
 				using (IOperationContext oc = applicationController.OpenLicensedOperationContext(this, new OpSettings(OpRoot.Multiple)))
 				using (IUserInteractionContext e = new BlockingUserInteractionContext(oc))
 					e.Execute(delegate {
@@ -396,7 +396,7 @@ namespace Addin.UI
 			}
 			catch (Exception e)
 			{
-				rep.HandleException(Messages.Op.ExecReleaseLockClick, e);
+				rep.HandleException(Messages.Op.ReleaseLock, e);
 			}
 			finally
 			{
@@ -409,7 +409,7 @@ namespace Addin.UI
 		{
 			try
 			{
-				Logger.WriteInfoFormat(LogSource.UI, "Operation '{0}' has been executed by user.", Messages.Op.ExecToggleNeedsLockClick);
+				Logger.WriteInfoFormat(LogSource.UI, "Operation '{0}' has been executed by user.", Messages.Op.ToggleNeedsLock);
 				using (IOperationContext oc = applicationController.OpenLicensedOperationContext(this, new OpSettings(OpRoot.Multiple)))
 				using (IUserInteractionContext e = new BlockingUserInteractionContext(oc))
 					e.Execute(delegate {
@@ -418,7 +418,7 @@ namespace Addin.UI
 			}
 			catch (Exception e)
 			{
-				rep.HandleException(Messages.Op.ExecToggleNeedsLockClick, e);
+				rep.HandleException(Messages.Op.ToggleNeedsLock, e);
 			}
 			finally
 			{
@@ -437,7 +437,7 @@ namespace Addin.UI
 			{
 				// Runs without user interaction. Failures are only logged, never shown to the
 				// user.
-				Logger.WriteInfoFormat(LogSource.UI, "Operation '{0}' has been executed by logic.", Messages.Op.LogicUpdateSvnStatus);
+				Logger.WriteInfoFormat(LogSource.UI, "Operation '{0}' has been executed by logic.", Messages.Op.UpdateStatusSilent);
 				// Without a valid license the status is not refreshed, and the cache keeps
 				// whatever it already holds.
 				if (!applicationController.IsLicensed())
@@ -450,7 +450,7 @@ namespace Addin.UI
 			}
 			catch (Exception e)
 			{
-				Logger.WriteErrorFormat(LogSource.UI, "Expected exception during '{0}': {1}", Messages.Op.LogicUpdateSvnStatus, e);
+				Logger.WriteErrorFormat(LogSource.UI, "Expected exception during '{0}': {1}", Messages.Op.UpdateStatusSilent, e);
 			}
 			finally
 			{
@@ -466,7 +466,7 @@ namespace Addin.UI
 		{
 			try
 			{
-				Logger.WriteInfoFormat(LogSource.UI, "Operation '{0}' has been executed by user.", Messages.Op.LogicConfirmReleaseLockCommitIfLockedChanged);
+				Logger.WriteInfoFormat(LogSource.UI, "Operation '{0}' has been executed by user.", Messages.Op.ConfirmReleaseLockIfLocked);
 				
 				if (!applicationController.IsLicensed())
 				{
@@ -488,7 +488,7 @@ namespace Addin.UI
 			}
 			catch (Exception e)
 			{
-				Logger.WriteErrorFormat(LogSource.UI, "Expected exception during '{0}': {1}", Messages.Op.ExecReleaseLockClick, e);
+				Logger.WriteErrorFormat(LogSource.UI, "Expected exception during '{0}': {1}", Messages.Op.ReleaseLock, e);
 				cancel = false;
 			}
 			finally
@@ -674,7 +674,7 @@ namespace Addin.UI
 			}
 			catch (Exception ex)
 			{
-				rep.HandleException(Messages.Op.Ribbon_GetEnabled, ex);
+				rep.HandleException(Messages.Op.RibbonEvent, ex);
 				return true;
 			}
 		}
@@ -740,7 +740,7 @@ namespace Addin.UI
 			}
 			catch (Exception ex)
 			{
-				rep.HandleException(Messages.Op.Ribbon_GetEnabled, ex);
+				rep.HandleException(Messages.Op.RibbonEvent, ex);
 				return Messages.Error;
 			}
 		}
@@ -790,7 +790,7 @@ namespace Addin.UI
 			}
 			catch (Exception ex)
 			{
-				rep.HandleException(Messages.Op.Ribbon_GetEnabled, ex);
+				rep.HandleException(Messages.Op.RibbonEvent, ex);
 				return Messages.Error;
 			}
 		}
@@ -840,7 +840,7 @@ namespace Addin.UI
 			}
 			catch (Exception ex)
 			{
-				rep.HandleException(Messages.Op.Ribbon_GetEnabled, ex);
+				rep.HandleException(Messages.Op.RibbonEvent, ex);
 				return Messages.Error;
 			}
 		}
@@ -862,7 +862,7 @@ namespace Addin.UI
 			}
 			catch (Exception ex)
 			{
-				rep.HandleException(Messages.Op.Ribbon_GetEnabled, ex);
+				rep.HandleException(Messages.Op.RibbonEvent, ex);
 				return 0;
 			}
 		}
@@ -883,7 +883,7 @@ namespace Addin.UI
 			}
 			catch (Exception ex)
 			{
-				rep.HandleException(Messages.Op.Ribbon_GetEnabled, ex);
+				rep.HandleException(Messages.Op.RibbonEvent, ex);
 				return Messages.Error;
 			}
 		}
@@ -906,7 +906,7 @@ namespace Addin.UI
 			}
 			catch (Exception ex)
 			{
-				rep.HandleException(Messages.Op.Ribbon_GetEnabled, ex);
+				rep.HandleException(Messages.Op.RibbonEvent, ex);
 				return Messages.Error;
 			}
 		}
@@ -928,7 +928,7 @@ namespace Addin.UI
 			}
 			catch (Exception ex)
 			{
-				rep.HandleException(Messages.Op.Ribbon_GetEnabled, ex);
+				rep.HandleException(Messages.Op.RibbonEvent, ex);
 				return false;
 			}
 		}
@@ -953,7 +953,7 @@ namespace Addin.UI
 			}
 			catch (Exception ex)
 			{
-				rep.HandleException(Messages.Op.Ribbon_GetEnabled, ex);
+				rep.HandleException(Messages.Op.RibbonEvent, ex);
 				return Messages.Error;
 			}
 		}
@@ -1117,7 +1117,7 @@ namespace Addin.UI
 			}
 			catch (Exception ex)
 			{
-				rep.HandleException(Messages.Op.Ribbon_GetCustomUI, ex);
+				rep.HandleException(Messages.Op.RibbonEvent, ex);
 			}
 			// Returned after the exception has been handled, which leaves Office without a custom
 			// ribbon.

@@ -174,12 +174,12 @@ namespace Addin.UI
                 // it exists, the failure can only be logged and shown in a plain message box.
                 if (aep != null)
                 {
-                    aep.HandleException(MH.Op.Init, new AddinInitializationException(ex));
+                    aep.HandleException(MH.Op.AddinEvent, new AddinInitializationException(ex));
                     return;
                 }
 
                 Logger.WriteException(LogSource.PRIROVAN, ex);
-                MessageBox.Show(MH.GetMessage(MH.Op.Init, MH.Res.Err_AddinInitFailed,
+                MessageBox.Show(MH.GetMessage(MH.Op.AddinEvent, MH.Res.Err_AddinInitFailed,
                                               RtfHelper.FormatPath(ex.Message), true), "SolbeRa");
                 return;
             }
@@ -213,7 +213,7 @@ namespace Addin.UI
             {
                 // The first block returns on failure, so aep is always set by the time this
                 // handler runs.
-                aep.HandleException(MH.Op.Init, new AddinInitializationException(ex));
+                aep.HandleException(MH.Op.AddinEvent, new AddinInitializationException(ex));
             }
             finally
             {
@@ -289,7 +289,7 @@ namespace Addin.UI
             {
                 // If OnConnection failed before the exception policy was built, aep is null here.
                 // This handler would then throw from inside Dispose.
-                aep.HandleException(MH.Op.Init, new AddinDeinitializationException(ex));
+                aep.HandleException(MH.Op.AddinEvent, new AddinDeinitializationException(ex));
             }
         }
 
@@ -330,7 +330,7 @@ namespace Addin.UI
             {
                 if (aep != null)
                 {
-                    aep.HandleException(MH.Op.Init, new TaskPaneInitializationException(ex));
+                    aep.HandleException(MH.Op.AddinEvent, new TaskPaneInitializationException(ex));
                 }
                 else
                 {

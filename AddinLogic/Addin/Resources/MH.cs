@@ -174,21 +174,7 @@ namespace Addin.Resources
 			UpdateStatusSilent,
 			BreakLock,
 			StealLock,
-			ConfirmReleaseLockIfLocked,
-
-			// Other names of the values above, as the automata messages and the UI handlers use them.
-			COPY_LINK_AUTO = CopyLink, SHOW_LOG_AUTO = ShowLog, COMMIT_AUTO = Commit, UPDATE_AUTO = Update,
-			UPDATE_DOCUMENT_FOLDER_AUTO = UpdateDocumentFolder, RESOLVE_CONFLICTS_AUTO = ResolveConflicts,
-			REVERT_AUTO = Revert, CLEANUP_AUTO = Cleanup, GET_LOCK_AUTO = GetLock, RELEASE_LOCK_AUTO = ReleaseLock,
-			TOGGLE_NEEDS_LOCK_AUTO = ToggleNeedsLock, STEAL_LOCK_AUTO = StealLock, MergeWith = MergeFrom,
-			UpdateStatus = UpdateStatusSilent, LogicUpdateSvnStatus = UpdateStatusSilent,
-			LogicConfirmReleaseLockCommitIfLockedChanged = ConfirmReleaseLockIfLocked, Init = AddinEvent,
-			Ribbon_GetEnabled = RibbonEvent, Ribbon_GetCustomUI = RibbonEvent, UpdateShowLogTaskpane = ShowLog,
-			ExecCopyLinkClick = CopyLink, ExecCommitClick = Commit, ExecUpdateClick = Update,
-			ExecUpdateFolderClick = UpdateDocumentFolder, ExecRevertClick = Revert, ExecShowLogClick = ShowLog,
-			ExecCleanupClick = Cleanup, ExecAboutClick = About, ExecFeedbackClick = SendFeedback,
-			ExecMergeFromClick = MergeFrom, ExecRegisterClick = Register, ExecGetLockClick = GetLock,
-			ExecReleaseLockClick = ReleaseLock, ExecToggleNeedsLockClick = ToggleNeedsLock
+			ConfirmReleaseLockIfLocked
 		}
 
 		/// <summary>
