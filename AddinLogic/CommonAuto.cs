@@ -1035,7 +1035,7 @@ namespace Addin.Logic
                 // stops with a warning before showing the file dialog.
                 if (!oc.Data.DocumentContent.GetAllowMultiEditing())
                 {
-                    uic.ShowWarning(MH.GetMessage(Op.MergeFrom, Res.State,
+                    uic.ShowWarning(MH.GetMessage(Op.MergeFrom, Res.CannotPerform,
                         "This document could not be merged because of user multi editing option is not set. Try to turn on this option on the Review tab."));
                     return;
                 }
@@ -1051,7 +1051,7 @@ namespace Addin.Logic
                 // an error.
                 if (dialog.ShowDialog() != DialogResult.OK)
                 {
-                    uic.ShowWarning(MH.GetMessage(Op.MergeFrom, Res.State, "Operation cancelled by user."));
+                    uic.ShowWarning(MH.GetMessage(Op.MergeFrom, Res.CannotPerform, "Operation cancelled by user."));
                     return;
                 }
                 using (DisableAppAlerts d = new DisableAppAlerts(oc))
@@ -1064,7 +1064,7 @@ namespace Addin.Logic
                     }
                     catch (System.Runtime.InteropServices.COMException)
                     {
-                        uic.ShowError(MH.GetMessage(Op.MergeFrom, Res.State, "Possible reasons and solutions:\\line " +
+                        uic.ShowError(MH.GetMessage(Op.MergeFrom, Res.CannotPerform, "Possible reasons and solutions:\\line " +
                                                                             @"1. Please ensure that both documents are allowed to user multi editing. You can check this option on the Review tab.\line \line " +
                                                                             @"2. Merging of another file that is already open or has the same names as the current file is not supported. To merge a file copied from this document, you must first rename and close the copied file.\line \line " +
                                                                             @"3. You can also try to merge these documents on the contrary."));                    

@@ -25,7 +25,7 @@ namespace Addin.Logic {
 			// too; the exception is swallowed.
 			if(exception is SaveCancelledException || exception is SaveException) {
 				uic.ShowWarning(MH.GetMessage(
-					operation, MH.Res.Error,
+					operation, MH.Res.CannotPerform,
 					@"Document not saved. Possible reasons:\line 1. Save cancelled by user.\line 2. Error durng save."));
 				return false;
 			}
@@ -38,14 +38,14 @@ namespace Addin.Logic {
 				// The previous sub-operation has failed, so just show the message and skip
 				// all other actions.
 				uic.ShowError(MH.GetMessage(
-					operation, MH.Res.Error,
+					operation, MH.Res.CannotPerform,
 					string.Format(@"Nested operation failed: '{0}'. See log for more details.",
 					MH.GetOperationName(((SubOperationFailedExceptionBase)exception).Operation, false))));
 				return false;
 			}
 			else if(exception is OperationCancelledByUserException) {
 				uic.ShowWarning(MH.GetMessage(
-					operation, MH.Res.Error,
+					operation, MH.Res.CannotPerform,
 					@"Operation cancelled by user."));
 				return false;
 			}
@@ -55,7 +55,7 @@ namespace Addin.Logic {
 				// internal-error text.
 				if(ex.ErrorCode == SvnToolResult.Unknown) {
 					uic.ShowError(MH.GetMessage(
-						operation, MH.Res.ErrAlreadyReported,
+						operation, MH.Res.Unexpected,
 						@"Internal error.", true));
 				} else if(ex.ErrorCode == SvnToolResult.Unexpected) {
 					uic.ShowError(AutoMH.GetMessage(operation, ex.ErrorCode, ex.InnerException));

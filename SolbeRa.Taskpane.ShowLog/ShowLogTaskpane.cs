@@ -217,7 +217,7 @@ namespace SolbeRa.Taskpane.ShowLog
 						if ( !context.DocumentManager.IsAnyDocumentOpened )
 						{
 							Clear();
-							context.Uic.ShowWarning( MH.GetMessage( Op.ShowLog, Res.NoDocumentOpened, "There is no open document available." ) );
+							context.Uic.ShowWarning( MH.GetMessage( Op.ShowLog, Res.CannotPerform, "There is no open document available." ) );
 							return;
 						}
 
@@ -281,7 +281,7 @@ namespace SolbeRa.Taskpane.ShowLog
 						if ( !context.DocumentManager.IsAnyDocumentOpened )
 						{
 							Clear();
-							context.Uic.ShowWarning( MH.GetMessage( Op.ShowLog, Res.NoDocumentOpened, "There is no open document available." ) );
+							context.Uic.ShowWarning( MH.GetMessage( Op.ShowLog, Res.CannotPerform, "There is no open document available." ) );
 							return;
 						}
 

@@ -27,7 +27,7 @@ namespace Addin.UI
             // The wrapping exception only names the stage; the cause is its inner exception.
             string message = exception.InnerException == null
                 ? exception.Message : exception.Message + " " + exception.InnerException.Message;
-            uic.ShowError(MH.GetMessage(operation, Res.Error, RtfHelper.FormatPath(message), true));
+            uic.ShowError(MH.GetMessage(operation, Res.CannotPerform, RtfHelper.FormatPath(message), true));
         }
     }
 }

@@ -47,7 +47,7 @@ namespace Addin.UI
             }
             if (exception is OperationNotAllowedException)
             {
-                uic.ShowWarning(MH.GetMessage(operation, Res.Info, @"There is no valid license available. Please obtain a new one and register it to proceed."));
+                uic.ShowWarning(MH.GetMessage(operation, Res.CannotPerform, @"There is no valid license available. Please obtain a new one and register it to proceed."));
                 return true;
             }
             return false;
@@ -64,7 +64,7 @@ namespace Addin.UI
             }
             // InnerException can be null, in which case an empty message is formatted instead of
             // dereferencing null.
-            uic.ShowError(MH.GetMessage(operation, Res.Error, RtfHelper.FormatPath(exception == null ? string.Empty : exception.Message), true));
+            uic.ShowError(MH.GetMessage(operation, Res.CannotPerform, RtfHelper.FormatPath(exception == null ? string.Empty : exception.Message), true));
         }
 
         public void Dispose()

@@ -179,7 +179,7 @@ namespace Addin.UI
                 }
 
                 Logger.WriteException(LogSource.PRIROVAN, ex);
-                MessageBox.Show(MH.GetMessage(MH.Op.AddinEvent, MH.Res.Err_AddinInitFailed,
+                MessageBox.Show(MH.GetMessage(MH.Op.AddinEvent, MH.Res.Unexpected,
                                               RtfHelper.FormatPath(ex.Message), true), "SolbeRa");
                 return;
             }

@@ -185,13 +185,7 @@ namespace Addin.Resources
 			Unknown,
 			CannotPerform,
 			Unexpected,
-			Success,
-
-			// Other names of the values above: errors the user can act on are CannotPerform, failures
-			// already logged are Unexpected.
-			SUCCESS = Success, ERROR = CannotPerform, Error = CannotPerform, State = CannotPerform,
-			Info = CannotPerform, NoDocumentOpened = CannotPerform, ErrAlreadyReported = Unexpected,
-			Err_AddinInitFailed = Unexpected
+			Success
 		}
 
 		// operation name
