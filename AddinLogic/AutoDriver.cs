@@ -38,13 +38,13 @@ namespace Addin.Logic
                 "&Discard Changes");
             switch (result)
             {
-                case RichQuestionResult.Button1:    // save as another file
+                case RichQuestionResult.Button1Pressed:    // save as another file
                     return SaveRequestResult.SaveChanges;
 
-                case RichQuestionResult.Button2:    // discard and update
+                case RichQuestionResult.Button2Pressed:    // discard and update
                     return SaveRequestResult.DontSaveChanges;
                 
-                case RichQuestionResult.Cancel:
+                case RichQuestionResult.CancelPressed:
                 default:                            // cancel update
                     return SaveRequestResult.Cancel;    
             }

@@ -481,7 +481,7 @@ namespace Addin.Logic
                                             "&Move to 'My Versioned Documents'",
                                             "&Copy to 'My Versioned Documents'");
 
-            if (result == RichQuestionResult.Yes)
+            if (result == RichQuestionResult.Button1Pressed)
             {
                 // The copy into the working copy must succeed before the original is deleted, so a
                 // failed save never loses the only copy.
@@ -497,7 +497,7 @@ namespace Addin.Logic
                 }
                 return true;
             }
-            else if (result == RichQuestionResult.No)
+            else if (result == RichQuestionResult.Button2Pressed)
             {
                 // Choosing Copy leaves the original file in place and switches the open document
                 // to the new copy.

@@ -45,11 +45,11 @@ namespace Addin.Logic {
 				"&Release Lock and Close",
 				"C&lose");
 			switch(questResult) {
-				case RichQuestionResult.Button1:
+				case RichQuestionResult.Button1Pressed:
 					return LockedRequestResult.ReleaseLock;
-				case RichQuestionResult.ButtonSmall1:
+				case RichQuestionResult.Button2Pressed:
 					return LockedRequestResult.DoNothing;
-				case RichQuestionResult.Cancel:
+				case RichQuestionResult.CancelPressed:
 					return LockedRequestResult.Cancel;
 				default:
 					// Any result the dialog adds later throws here instead of mapping silently.
@@ -67,11 +67,11 @@ namespace Addin.Logic {
 					+ @"\b Revert \b0" + " command.",
 				"Co&mmit and Close", "C&lose");
 			switch(questResult) {
-				case RichQuestionResult.Button1:
+				case RichQuestionResult.Button1Pressed:
 					return ModifiedRequestResult.Commit;
-				case RichQuestionResult.ButtonSmall1:
+				case RichQuestionResult.Button2Pressed:
 					return ModifiedRequestResult.DoNothing;
-				case RichQuestionResult.Cancel:
+				case RichQuestionResult.CancelPressed:
 					return ModifiedRequestResult.Cancel;
 				default:
 					throw new ArgumentOutOfRangeException();
@@ -88,11 +88,11 @@ namespace Addin.Logic {
 					+ @"\b Revert \b0" + " command.",
 				"Co&mmit, Release Lock and Close", "C&lose");
 			switch(questResult) {
-				case RichQuestionResult.Button1:
+				case RichQuestionResult.Button1Pressed:
 					return ModifiedLockedRequestResult.CommitReleaseLock;
-				case RichQuestionResult.ButtonSmall1:
+				case RichQuestionResult.Button2Pressed:
 					return ModifiedLockedRequestResult.DoNothing;
-				case RichQuestionResult.Cancel:
+				case RichQuestionResult.CancelPressed:
 					return ModifiedLockedRequestResult.Cancel;
 				default:
 					throw new ArgumentOutOfRangeException();
@@ -108,13 +108,13 @@ namespace Addin.Logic {
 					+ "If you beleive modifications were not accidental you can save changes under different name.",
 				"&Revert Changes and Close", "&Save Changes and Close");
 			switch(questResult) {
-				case RichQuestionResult.Button1:
+				case RichQuestionResult.Button1Pressed:
 					return ModifiedReadOnlyRequestResult.Revert;
-				case RichQuestionResult.ButtonSmall1:
+				case RichQuestionResult.Button2Pressed:
 					// Here the small button means saving under another name, not closing without
 					// action.
 					return ModifiedReadOnlyRequestResult.SaveWithDifferentName;
-				case RichQuestionResult.Cancel:
+				case RichQuestionResult.CancelPressed:
 					// Cancel is returned, though no enum value ties it to a close action in this
 					// prompt.
 					return ModifiedReadOnlyRequestResult.Cancel;

@@ -23,9 +23,7 @@ namespace Addin.Logic
         Unknown,
         Button1Pressed,
         Button2Pressed,
-        CancelPressed,
-        Button1 = Button1Pressed, Yes = Button1Pressed, Button2 = Button2Pressed, ButtonSmall1 = Button2Pressed,
-        No = Button2Pressed, Cancel = CancelPressed
+        CancelPressed
     }
 
     /// <summary>

@@ -34,9 +34,9 @@ namespace Addin.Logic
                 "&Retry");
             switch (result)
             {
-                case RichQuestionResult.Button1:
+                case RichQuestionResult.Button1Pressed:
                     return StealLockRequestResult.StealLock;
-                case RichQuestionResult.Button2:
+                case RichQuestionResult.Button2Pressed:
                     return StealLockRequestResult.RetryGetLock;
                 default:
                     return StealLockRequestResult.CancelOperation;

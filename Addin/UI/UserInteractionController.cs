@@ -292,14 +292,14 @@ namespace Addin.UI
             switch (result)
             {
                 case RtfFormBaseResult.Button1:
-                    return RichQuestionResult.Button1;
+                    return RichQuestionResult.Button1Pressed;
                 case RtfFormBaseResult.Button2:
-                    return RichQuestionResult.Button2;
+                    return RichQuestionResult.Button2Pressed;
                 case RtfFormBaseResult.Cancel:
                 // Unknown counts as Cancel, so closing the form without a button choice is treated
                 // as a refusal.
                 case RtfFormBaseResult.Unknown:
-                    return RichQuestionResult.Cancel;
+                    return RichQuestionResult.CancelPressed;
                 default:
                     throw new ArgumentOutOfRangeException();
             }
