@@ -59,14 +59,14 @@ namespace Addin.Logic
             ResolveConflictMode mode = uic.ChooseResolveConflictMode();
             switch (mode)
             {
-                case ResolveConflictMode.Cancel:
+                case ResolveConflictMode.None:
                     throw new OperationCancelledByUserException();
 
-                case ResolveConflictMode.UseMineFully:
+                case ResolveConflictMode.UseLocal:
                     request = CommonAutoRequest.SvnResolveConflictsUsingMine;
                     break;
 
-                case ResolveConflictMode.UseTheirFully:
+                case ResolveConflictMode.UseRepository:
                     request = CommonAutoRequest.SvnResolveConflictsUsingTheir;
                     break;
 

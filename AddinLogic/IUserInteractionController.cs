@@ -13,9 +13,7 @@ namespace Addin.Logic
         UseLocal,
         UseRepository,
         MergeLocalToRepo,
-        MergeRepoToLocal,
-        Cancel = None, UseMineFully = UseLocal, UseLocalDocument = UseLocal,
-        UseTheirFully = UseRepository, UseRepositoryDocument = UseRepository
+        MergeRepoToLocal
     }
 
     public enum RichQuestionResult

@@ -103,7 +103,7 @@ namespace Addin.UI
 
         /// <summary>
         /// Both resolve options are confirmed by a second Yes/No/Cancel question. Any answer but
-        /// Yes, including Cancel, turns into ResolveConflictMode.Cancel.
+        /// Yes, including Cancel, turns into ResolveConflictMode.None.
         /// </summary>
         public ResolveConflictMode ChooseResolveConflictMode()
         {
@@ -138,23 +138,23 @@ namespace Addin.UI
                                                     UIResources.ConfirmationUseRepositoryDocumentFormat,
                                                     Environment.NewLine)))
                     {
-                        return ResolveConflictMode.Cancel;
+                        return ResolveConflictMode.None;
                     }
-                    return ResolveConflictMode.UseRepositoryDocument;
+                    return ResolveConflictMode.UseRepository;
                 case RtfFormBaseResult.Button2:
                     if (DialogResult.Yes != ShowQuestion(
                                                 string.Format(
                                                     UIResources.ConfirmationUseLocalDocumentFormat,
                                                     Environment.NewLine)))
                     {
-                        return ResolveConflictMode.Cancel;
+                        return ResolveConflictMode.None;
                     }
-                    return ResolveConflictMode.UseLocalDocument;
+                    return ResolveConflictMode.UseLocal;
                 case RtfFormBaseResult.Cancel:
                 // Unknown counts as Cancel, as in ShowRichQuestion: the form was closed without a
                 // button choice.
                 case RtfFormBaseResult.Unknown:
-                    return ResolveConflictMode.Cancel;
+                    return ResolveConflictMode.None;
                 default:
                     throw new ArgumentOutOfRangeException();
             }
