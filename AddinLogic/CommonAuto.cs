@@ -868,7 +868,7 @@ namespace Addin.Logic
                     oc.Data.RibbonData.StatusCache.Clear();
                     break;
                 case CommonAutoRequest.UpdateSvnStatusCacheToUnsupportedDocFormat:
-                    DocumentStatus documentSvnStatus = new DocumentStatus(DocumentStatus.DiskStatusEnum.Unavaliable);
+                    DocumentStatus documentSvnStatus = new DocumentStatus(DocumentStatus.DiskStatusEnum.UnsupportedDocFormat);
                     oc.Data.RibbonData.StatusCache.Update(oc.Data.DocumentContent.GetDocumentId(), documentSvnStatus);
                     break;
                 case CommonAutoRequest.UpdateSvnStatusCacheToUnversioned:

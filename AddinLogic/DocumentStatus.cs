@@ -16,11 +16,7 @@ namespace Addin.Logic
 			Conflicted,
 			NeedsCleanup,
 			NoDocument,
-			UnsupportedDocFormat,
-			// The names SvnInformationHelper and the ribbon use for the same statuses.
-			NotAvailable = Unknown, NotVersioned = Unversioned, UpToDate = Normal, Versioned = Normal,
-			LockOwner = Locked, InConflict = Conflicted, FolderLocked = NeedsCleanup, NoDocIsActive = NoDocument,
-			Unavaliable = UnsupportedDocFormat, Unsupported = UnsupportedDocFormat
+			UnsupportedDocFormat
 		}
 
 		public bool NeedsLock;

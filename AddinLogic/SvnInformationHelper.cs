@@ -65,7 +65,7 @@ namespace Addin.Logic
 
         /// <summary>
         /// Maps Subversion info onto a single disk status. The order of the checks sets precedence.
-        /// For example, a file that is both conflicted and modified is reported as InConflict.
+        /// For example, a file that is both conflicted and modified is reported as Conflicted.
         /// </summary>
         public DocumentStatus.DiskStatusEnum SvnGetDiskStatus(string path)
         {
@@ -75,23 +75,23 @@ namespace Addin.Logic
 
                 if (ExistsAndTrue(info.IsNotVersioned))
                 {
-                    return DocumentStatus.DiskStatusEnum.NotVersioned;
+                    return DocumentStatus.DiskStatusEnum.Unversioned;
                 }
 
                 if (ExistsAndTrue(info.IsWorkingCopyLocked))
                 {
-                    return DocumentStatus.DiskStatusEnum.FolderLocked;
+                    return DocumentStatus.DiskStatusEnum.NeedsCleanup;
                 }
 
                 if (ExistsAndTrue(info.IsConflicted) || ExistsAndTrue(info.IsTreeConflict))
                 {
-                    return DocumentStatus.DiskStatusEnum.InConflict;
+                    return DocumentStatus.DiskStatusEnum.Conflicted;
                 }
 
-                // LockOwner requires IsFileLocked together with IsDocumentLocked being true.
+                // Locked requires IsFileLocked together with IsDocumentLocked being true.
                 if (info.IsFileLocked && ExistsAndTrue(info.IsDocumentLocked))
                 {
-                    return DocumentStatus.DiskStatusEnum.LockOwner;
+                    return DocumentStatus.DiskStatusEnum.Locked;
                 }
 
                 if (ExistsAndTrue(info.IsModified))
@@ -104,7 +104,7 @@ namespace Addin.Logic
                     return DocumentStatus.DiskStatusEnum.PropertiesModified;
                 }
 
-                return DocumentStatus.DiskStatusEnum.UpToDate;
+                return DocumentStatus.DiskStatusEnum.Normal;
             }
             catch (SvnToolException ex)
             {

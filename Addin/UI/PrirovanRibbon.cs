@@ -1005,11 +1005,11 @@ namespace Addin.UI
 		{
 			switch (status.DiskStatus)
 			{
-				case DocumentStatus.DiskStatusEnum.NotAvailable:
+				case DocumentStatus.DiskStatusEnum.Unknown:
 					return "Not Available";
 				case DocumentStatus.DiskStatusEnum.Unversioned:
 					return "Unversioned";
-				case DocumentStatus.DiskStatusEnum.Versioned:
+				case DocumentStatus.DiskStatusEnum.Normal:
 					// A versioned file with unsaved edits in memory is shown as Modified, even
 					// though it is clean on disk.
 					if (status.ModifiedInMemory)
@@ -1029,9 +1029,9 @@ namespace Addin.UI
 					return "Conflicted";
 				case DocumentStatus.DiskStatusEnum.NeedsCleanup:
 					return "Needs Cleanup";
-				case DocumentStatus.DiskStatusEnum.NoDocIsActive:
+				case DocumentStatus.DiskStatusEnum.NoDocument:
 					return "No Document";
-				case DocumentStatus.DiskStatusEnum.Unsupported:
+				case DocumentStatus.DiskStatusEnum.UnsupportedDocFormat:
 					return "Unsupported";
 				default:
 					throw new ArgumentOutOfRangeException("status");
