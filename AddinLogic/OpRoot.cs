@@ -10,8 +10,6 @@ namespace Addin.Logic
 		DocumentFolder,
 		Autodetect,
         None,
-        WorkingCopy,
-        Multiple = Autodetect, BaseUrl = DocumentFolder, UpdateShowLogTaskpane = Document, DocumentDir = DocumentFolder,
-        NoFile = None
+        WorkingCopy
 	}
 }

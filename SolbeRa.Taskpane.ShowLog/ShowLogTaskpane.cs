@@ -207,7 +207,7 @@ namespace SolbeRa.Taskpane.ShowLog
 				Logger.WriteInfoFormat( LogSource.UI, "Operation '{0}' has been executed by user.", Op.ShowLog );
 
 				using ( IOperationContext context = applicationController.OpenOperationContext(this,
-										showLogController, new OpSettings( OpRoot.UpdateShowLogTaskpane ) ) )
+										showLogController, new OpSettings( OpRoot.Document ) ) )
 				using ( IUserInteractionContext uic = new BlockingUserInteractionContext( context ) )
 				{
 					uic.Execute( () =>
@@ -273,7 +273,7 @@ namespace SolbeRa.Taskpane.ShowLog
 				Logger.WriteInfoFormat( LogSource.UI, "Operation '{0}' has been executed by user.", Op.ShowLog );
 
 				using ( IOperationContext context = applicationController.OpenOperationContext(this,
-										showLogController, new OpSettings( OpRoot.UpdateShowLogTaskpane ) ) )
+										showLogController, new OpSettings( OpRoot.Document ) ) )
 				using ( IUserInteractionContext uic = new BlockingUserInteractionContext( context ) )
 				{
 					uic.Execute( () =>
@@ -319,7 +319,7 @@ namespace SolbeRa.Taskpane.ShowLog
 				Logger.WriteInfoFormat( LogSource.UI, "Operation '{0}' has been executed by user.", Op.ShowLog );
 
 				using ( IOperationContext context = applicationController.OpenOperationContext(this,
-										showLogController, new OpSettings( OpRoot.UpdateShowLogTaskpane ) ) )
+										showLogController, new OpSettings( OpRoot.Document ) ) )
 				using ( IUserInteractionContext uic = new BlockingUserInteractionContext( context ) )
 				{
 					uic.Execute( () =>

@@ -92,12 +92,12 @@ namespace Addin.Logic
             switch (settings.OperationRoot)
             {
                 case OpRoot.None:
-                case OpRoot.Multiple:
+                case OpRoot.Autodetect:
                     return null;
                 case OpRoot.Document:
                     // The full path of the document, or null when no document is attached.
                     return data.DocumentContent != null ? data.DocumentContent.GetFullName() : null;
-                case OpRoot.DocumentDir:
+                case OpRoot.DocumentFolder:
                     // The folder containing the document, or null when no document is attached.
                     return data.DocumentContent != null ? Utils.FileSystem.FileSystemHelper.GetParentDir(data.DocumentContent.GetFullName()) : null;
                 case OpRoot.WorkingCopy:

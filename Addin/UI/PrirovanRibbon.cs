@@ -134,7 +134,7 @@ namespace Addin.UI
 				// The outer using disposes the operation context after the interaction context has
 				// been disposed. The finally block refreshes the ribbon whether the operation
 				// succeeded or failed.
-				using (IOperationContext oc = applicationController.OpenLicensedOperationContext(this, new OpSettings(OpRoot.Multiple)))
+				using (IOperationContext oc = applicationController.OpenLicensedOperationContext(this, new OpSettings(OpRoot.Autodetect)))
 				using (IUserInteractionContext e = new BlockingUserInteractionContext(oc))
 					e.Execute(delegate {
 					          	CommonAuto.Create(oc).Update();
@@ -178,7 +178,7 @@ namespace Addin.UI
 			try
 			{
 				Logger.WriteInfoFormat(LogSource.UI, "Operation '{0}' has been executed by user.", Messages.Op.Revert);
-				using (IOperationContext oc = applicationController.OpenLicensedOperationContext(this, new OpSettings(OpRoot.Multiple)))
+				using (IOperationContext oc = applicationController.OpenLicensedOperationContext(this, new OpSettings(OpRoot.Autodetect)))
 				using (IUserInteractionContext e = new BlockingUserInteractionContext(oc))
 					e.Execute(delegate {
 					          	CommonAuto.Create(oc).Revert();
@@ -200,7 +200,7 @@ namespace Addin.UI
 			try
 			{
 				Logger.WriteInfoFormat(LogSource.UI, "Operation '{0}' has been executed by user.", Messages.Op.ShowLog);
-				using (IOperationContext oc = applicationController.OpenLicensedOperationContext(this, showLogController, new OpSettings(OpRoot.Multiple)))
+				using (IOperationContext oc = applicationController.OpenLicensedOperationContext(this, showLogController, new OpSettings(OpRoot.Autodetect)))
 				using (IUserInteractionContext e = new BlockingUserInteractionContext(oc))
 					e.Execute(delegate {
 					          	CommonAuto.Create(oc).ShowLog(new ShowLogArgs(Constants.ShowLogEntriesDefaultCount));
@@ -224,7 +224,7 @@ namespace Addin.UI
 				Logger.WriteInfoFormat(LogSource.UI, "Operation '{0}' has been executed by user.", Messages.Op.Cleanup);
 				// Cleanup works from the BaseUrl root, as Commit does, while Update and Revert use
 				// Multiple.
-				using (IOperationContext oc = applicationController.OpenLicensedOperationContext(this, new OpSettings(OpRoot.BaseUrl)))
+				using (IOperationContext oc = applicationController.OpenLicensedOperationContext(this, new OpSettings(OpRoot.DocumentFolder)))
 				using (IUserInteractionContext e = new BlockingUserInteractionContext(oc))
 					e.Execute(delegate { 
 					          	CommonAuto.Create(oc).Cleanup();
@@ -248,7 +248,7 @@ namespace Addin.UI
 				Logger.WriteInfoFormat(LogSource.UI, "Operation '{0}' has been executed by user.", Messages.Op.MergeFrom);
 				// This uses an unlicensed context and no interaction context, unlike Update and
 				// Revert.
-				using (IOperationContext oc = applicationController.OpenOperationContext(this, new OpSettings(OpRoot.Multiple)))
+				using (IOperationContext oc = applicationController.OpenOperationContext(this, new OpSettings(OpRoot.Autodetect)))
 					CommonAuto.Create(oc).MergeFrom();
 			}
 			catch (Exception e)
@@ -268,7 +268,7 @@ namespace Addin.UI
 			{
 				Logger.WriteInfoFormat(LogSource.UI, "Operation '{0}' has been executed by user.", Messages.Op.SendFeedback);
 				// The NoFile root is used for actions that do not depend on an open document.
-				using (IOperationContext oc = applicationController.OpenOperationContext(this, new OpSettings(OpRoot.NoFile)))
+				using (IOperationContext oc = applicationController.OpenOperationContext(this, new OpSettings(OpRoot.None)))
 					CommonAuto.Create(oc).SendFeedback();
 			}
 			catch (Exception e)
@@ -287,7 +287,7 @@ namespace Addin.UI
 			try
 			{
 				Logger.WriteInfoFormat(LogSource.UI, "Operation '{0}' has been executed by user.", Messages.Op.Register);
-				using (IOperationContext oc = applicationController.OpenOperationContext(this, new OpSettings(OpRoot.NoFile)))
+				using (IOperationContext oc = applicationController.OpenOperationContext(this, new OpSettings(OpRoot.None)))
 					CommonAuto.Create(oc).Register();
 			}
 			catch (Exception e)
@@ -306,7 +306,7 @@ namespace Addin.UI
 			try
 			{
 				Logger.WriteInfoFormat(LogSource.UI, "Operation '{0}' has been executed by user.", Messages.Op.About);
-				using (IOperationContext oc = applicationController.OpenOperationContext(this, new OpSettings(OpRoot.NoFile)))
+				using (IOperationContext oc = applicationController.OpenOperationContext(this, new OpSettings(OpRoot.None)))
 					CommonAuto.Create(oc).About();
 			}
 			catch (Exception e)
@@ -325,7 +325,7 @@ namespace Addin.UI
 			try
 			{
 				Logger.WriteInfoFormat(LogSource.UI, "Operation '{0}' has been executed by user.", Messages.Op.Commit);
-				using (IOperationContext oc = applicationController.OpenLicensedOperationContext(this, new OpSettings(OpRoot.BaseUrl)))
+				using (IOperationContext oc = applicationController.OpenLicensedOperationContext(this, new OpSettings(OpRoot.DocumentFolder)))
 				using (IUserInteractionContext e = new BlockingUserInteractionContext(oc))
 					e.Execute(delegate { 
 					          	CommonAuto.Create(oc).Commit();
@@ -347,7 +347,7 @@ namespace Addin.UI
 			try
 			{
 				Logger.WriteInfoFormat(LogSource.UI, "Operation '{0}' has been executed by user.", Messages.Op.CopyLink);
-				using (IOperationContext oc = applicationController.OpenLicensedOperationContext(this, new OpSettings(OpRoot.Multiple)))
+				using (IOperationContext oc = applicationController.OpenLicensedOperationContext(this, new OpSettings(OpRoot.Autodetect)))
 					CommonAuto.Create(oc).CopyLink();
 			}
 			catch (Exception e)
@@ -366,7 +366,7 @@ namespace Addin.UI
 			try
 			{
 				Logger.WriteInfoFormat(LogSource.UI, "Operation '{0}' has been executed by user.", Messages.Op.GetLock);
-				using (IOperationContext oc = applicationController.OpenLicensedOperationContext(this, new OpSettings(OpRoot.Multiple)))
+				using (IOperationContext oc = applicationController.OpenLicensedOperationContext(this, new OpSettings(OpRoot.Autodetect)))
 				using (IUserInteractionContext e = new BlockingUserInteractionContext(oc))
 					e.Execute(delegate { 
 					          	CommonAuto.Create(oc).GetLock();
@@ -388,7 +388,7 @@ namespace Addin.UI
 			try
 			{
 				Logger.WriteInfoFormat(LogSource.UI, "Operation '{0}' has been executed by user.", Messages.Op.ReleaseLock);
-				using (IOperationContext oc = applicationController.OpenLicensedOperationContext(this, new OpSettings(OpRoot.Multiple)))
+				using (IOperationContext oc = applicationController.OpenLicensedOperationContext(this, new OpSettings(OpRoot.Autodetect)))
 				using (IUserInteractionContext e = new BlockingUserInteractionContext(oc))
 					e.Execute(delegate {
 					          	CommonAuto.Create(oc).ReleaseLock();
@@ -410,7 +410,7 @@ namespace Addin.UI
 			try
 			{
 				Logger.WriteInfoFormat(LogSource.UI, "Operation '{0}' has been executed by user.", Messages.Op.ToggleNeedsLock);
-				using (IOperationContext oc = applicationController.OpenLicensedOperationContext(this, new OpSettings(OpRoot.Multiple)))
+				using (IOperationContext oc = applicationController.OpenLicensedOperationContext(this, new OpSettings(OpRoot.Autodetect)))
 				using (IUserInteractionContext e = new BlockingUserInteractionContext(oc))
 					e.Execute(delegate {
 					          	CommonAuto.Create(oc).ToggleNeedsLock();
@@ -475,7 +475,7 @@ namespace Addin.UI
 					return;
 				}
 
-				using (IOperationContext oc = applicationController.OpenOperationContext(this, new OpSettings(OpRoot.Multiple)))
+				using (IOperationContext oc = applicationController.OpenOperationContext(this, new OpSettings(OpRoot.Autodetect)))
 				{
 					// Only the UserRejectedCommit result cancels the close. Every other result
 					// lets the document close.
