@@ -57,7 +57,7 @@ namespace Addin.UI
                 {
                     // False means a result is already set for this progress session. The first
                     // result wins and later ones fall through to a separate message box.
-                    bool result = waitViewController.SetCommandStatusResult(CommandResultEnum.Ok, message);
+                    bool result = waitViewController.SetCommandStatusResult(CommandResultEnum.Success, message);
                     if (result)
                     {
                         return;

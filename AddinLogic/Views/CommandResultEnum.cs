@@ -8,7 +8,6 @@ namespace Addin.Logic.Views
 		Unknown,
 		Success,
 		Warning,
-		Error,
-		Ok = Success
+		Error
 	}
 }
