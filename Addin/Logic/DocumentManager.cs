@@ -72,7 +72,7 @@ namespace Addin.Logic
 			using (IDocumentWrapper document = this.documents.Find(documentId))
 			{
 				// Closes without saving, discarding any unsaved changes.
-				document.Close(DocumentSaveOptions.Ignore);				
+				document.Close(DocumentSaveOptions.DontSaveChanges);				
 			}
 		}
 

@@ -8,6 +8,5 @@ namespace Addin.Logic.Enums
         SaveChanges = 0,
         DontSaveChanges = 1,
         PromptToSaveChanges = 2,
-        Ignore = DontSaveChanges,
     }
 }
