@@ -65,13 +65,13 @@ namespace Addin.UI
 			get
 			{
 				// This mapping must stay the inverse of the setter below: page break preview is
-				// PrintLayoutView and page layout is WebView.
+				// PrintView and page layout is WebView.
 				switch (excelHacks.SafeCall(() => Window.Ptr.View))
 				{
 					case XlWindowView.xlNormalView:
 						return WindowViewType.NormalView;
 					case XlWindowView.xlPageBreakPreview:
-						return WindowViewType.PrintLayoutView;
+						return WindowViewType.PrintView;
 					case XlWindowView.xlPageLayoutView:
 						return WindowViewType.WebView;
 					default:
@@ -84,7 +84,7 @@ namespace Addin.UI
 			{
 				switch (value)
 				{
-					case WindowViewType.PrintLayoutView:
+					case WindowViewType.PrintView:
 						excelHacks.SafeCall(() => { Window.Ptr.View = XlWindowView.xlPageBreakPreview; });
 						break;
 					case WindowViewType.WebView:

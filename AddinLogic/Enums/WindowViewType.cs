@@ -11,7 +11,6 @@ namespace Addin.Logic.Enums
         PrintPreview,
         PrintView,
         ReadingView,
-        WebView,
-        PrintLayoutView = PrintView
+        WebView
     }
 }
