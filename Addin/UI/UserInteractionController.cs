@@ -65,7 +65,7 @@ namespace Addin.UI
                 }
                 // Message boxes cannot render RTF, so markup is stripped first. The same text
                 // passed to SetCommandStatusResult keeps its RTF.
-                ShowMessage(RtfHelper.StripRtfToPlainText(message), UserMessageLevel.Information);
+                ShowMessage(RtfHelper.StripRtfToPlainText(message), UserMessageLevel.Info);
             }
         }
 

@@ -30,7 +30,7 @@ namespace Addin.UI
         {
             switch (level)
             {
-                case UserMessageLevel.Information:
+                case UserMessageLevel.Info:
                     return MessageBoxIcon.Information;
                 case UserMessageLevel.Warning:
                     return MessageBoxIcon.Warning;

@@ -11,7 +11,6 @@ namespace Addin.UI
 		Warning,
 		Error,
 		Question,
-		RichText,
-		Information = Info
+		RichText
 	}
 }
