@@ -477,9 +477,9 @@ namespace Addin.UI
 
 				using (IOperationContext oc = applicationController.OpenOperationContext(this, new OpSettings(OpRoot.Autodetect)))
 				{
-					// Only the UserRejectedCommit result cancels the close. Every other result
+					// Only the ErrorCancelClosing result cancels the close. Every other result
 					// lets the document close.
-					cancel = CommonAuto.Create(oc).ConfirmReleaseLockIfLocked() == Logic.Automata.ConfirmReleaseLockCommitIfLockedChangedAuto.Result.UserRejectedCommit;
+					cancel = CommonAuto.Create(oc).ConfirmReleaseLockIfLocked() == Logic.Automata.ConfirmReleaseLockCommitIfLockedChangedAuto.Result.ErrorCancelClosing;
 					if (cancel)
 					{
 						oc.Uic.ShowInfo("Document closing has been cancelled.");

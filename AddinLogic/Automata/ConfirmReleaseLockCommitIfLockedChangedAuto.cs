@@ -16,8 +16,7 @@ namespace Addin.Logic.Automata {
 			ErrorUnsupportedDocFormat,
 			ErrorActiveDocNotUnderSvn,
 			ErrorActiveDocNotLockedNotModified,
-			ErrorCancelClosing,
-			UserRejectedCommit = ErrorCancelClosing
+			ErrorCancelClosing
 		};
 
 		private enum State {
