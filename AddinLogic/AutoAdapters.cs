@@ -237,24 +237,21 @@ namespace Addin.Logic
         {
             var driver = CreateCopyLinkDriver(SafeGetFullName());
             var checker = CreateChecker<ICopyLinkChecker>(oc.Data.DocumentContent);
-            IAuto<CopyLinkAuto.Result> res = new CopyLinkAuto(checker, driver);
-            return res;
+            return new CopyLinkAuto(checker, driver);
         }
 
         public IAuto<CommitAuto.Result> CreateCommitAuto()
         {
             var checker = CreateChecker<ICommitChecker>(oc.Data.DocumentContent);
             var driver = new CommitAutoDriver(uic);
-            var res = new CommitAuto(checker, driver);
-            return res;
+            return new CommitAuto(checker, driver);
         }
 
         public IAuto<UpdateAuto.Result> CreateUpdateAuto()
         {
             var checker = CreateChecker<IUpdateChecker>(oc.Data.DocumentContent);
             var driver = CreateUpdateAutoDriver();
-            var res = new UpdateAuto(checker, driver);
-            return res;
+            return new UpdateAuto(checker, driver);
         }
 
         public IAuto<UpdateDocumentFolderAuto.Result> CreateUpdateDocumentFolderAuto()
@@ -273,73 +270,63 @@ namespace Addin.Logic
         {
             var checker = CreateChecker<IResolveConflictsChecker>(oc.Data.DocumentContent);
             var driver = CreateResolveConflictsDriver();
-            var res = new ResolveConflictsAuto(checker, driver, useMultiEditingIfAllowed);
-            return res;
+            return new ResolveConflictsAuto(checker, driver, useMultiEditingIfAllowed);
         }
 
         public IAuto<RevertAuto.Result> CreateRevertAuto()
         {
             var checker = CreateChecker<IRevertChecker>(oc.Data.DocumentContent);
             var driver = CreateRevertDriver();
-            var auto = new RevertAuto(checker, driver);
-            return auto;
+            return new RevertAuto(checker, driver);
         }
 
         public IAuto<CleanupAuto.Result> CreateCleanupAuto()
         {
             var checker = CreateChecker<ICleanupChecker>(oc.Data.DocumentContent);
-            var auto = new CleanupAuto(checker);
-            return auto;
+            return new CleanupAuto(checker);
         }
 
         public IAuto<GetLockAuto.Result> CreateGetLockAuto()
         {
             var checker = CreateChecker<ILockChecker>(oc.Data.DocumentContent);
-            var auto = new GetLockAuto(checker, new LockAutoDriver(SafeGetFullName(), uic, sih));
-            return auto;
+            return new GetLockAuto(checker, new LockAutoDriver(SafeGetFullName(), uic, sih));
         }
 
         public IAuto<ReleaseLockAuto.Result> CreateReleaseLockAuto()
         {
             var checker = CreateChecker<ILockChecker>(oc.Data.DocumentContent);
-            var auto = new ReleaseLockAuto(checker, new LockAutoDriver(SafeGetFullName(), uic, sih));
-            return auto;
+            return new ReleaseLockAuto(checker, new LockAutoDriver(SafeGetFullName(), uic, sih));
         }
 
         public IAuto<ToggleNeedsLockAuto.Result> CreateToggleNeedsLockAuto()
         {
             var checker = CreateChecker<ILockChecker>(oc.Data.DocumentContent);
-            var auto = new ToggleNeedsLockAuto(checker, new LockAutoDriver(SafeGetFullName(), uic, sih));
-            return auto;
+            return new ToggleNeedsLockAuto(checker, new LockAutoDriver(SafeGetFullName(), uic, sih));
         }
 
         public IAuto<UpdateStatusAuto.Result> CreateUpdateStatusAuto(bool cacheDiskStatus)
         {
             var checker = CreateChecker<ILockChecker>(oc.Data.DocumentContent);
-            var auto = new UpdateStatusAuto(checker, cacheDiskStatus);
-            return auto;
+            return new UpdateStatusAuto(checker, cacheDiskStatus);
         }
 
         public IAuto<StealLockAuto.Result> CreateStealLockAuto()
         {
             var checker = CreateChecker<ILockChecker>(oc.Data.DocumentContent);
-            var auto = new StealLockAuto(checker, new LockAutoDriver(SafeGetFullName(), uic, sih));
-            return auto;
+            return new StealLockAuto(checker, new LockAutoDriver(SafeGetFullName(), uic, sih));
         }
 
         public IAuto<ShowLogAuto.Result> CreateShowLogAuto()
         {
             var checker = CreateChecker<IShowLogChecker>(oc.Data.DocumentContent);
-            var auto = new ShowLogAuto(checker);
-            return auto;
+            return new ShowLogAuto(checker);
         }
 
         public IAuto<ConfirmReleaseLockCommitIfLockedChangedAuto.Result> CreateConfirmReleaseLockIfLockedAuto()
         {
             var checker = CreateChecker<ILockChecker>(oc.Data.DocumentContent);
             var driver = new ConfirmModifiedLockedAutoDriver(uic);
-            var auto = new ConfirmReleaseLockCommitIfLockedChangedAuto(checker, driver);
-            return auto;
+            return new ConfirmReleaseLockCommitIfLockedChangedAuto(checker, driver);
         }
     }
 }

@@ -146,15 +146,13 @@ namespace Addin.Logic
         public List<SvnLogEntry> SvnGetLog(string fullName, int revisionCount)
         {
             bool ok;
-            List<SvnLogEntry> revisions = svnClient.Log(fullName, revisionCount, cancelling, out ok, notification);
-            return revisions;
+            return svnClient.Log(fullName, revisionCount, cancelling, out ok, notification);
         }
 
         public string SvnExport(string fullName, string toPath, long revision)
         {
             bool ok;
-            string result = svnClient.Export(fullName, toPath, revision, cancelling, out ok, notification);
-            return result;
+            return svnClient.Export(fullName, toPath, revision, cancelling, out ok, notification);
         }
 
         public void SvnUpdate(string fullName)

@@ -29,15 +29,13 @@ namespace Addin.Logic
         public SvnRemoteInfoResult SvnGetRemoteInfo(string path)
         {
             bool ok;
-            SvnRemoteInfoResult svnInfo = svnClient.GetRemoteInfo(path, () => false, out ok, notification);
-            return svnInfo;
+            return svnClient.GetRemoteInfo(path, () => false, out ok, notification);
         }
 
         public SvnInfoResult SvnGetInfo(string path)
         {
             bool ok;
-            SvnInfoResult svnInfo = svnClient.GetInfo(path, false, () => false, out ok, notification);
-            return svnInfo;
+            return svnClient.GetInfo(path, false, () => false, out ok, notification);
         }
 
         public string SvnGetCurrentMimeType(string path)
