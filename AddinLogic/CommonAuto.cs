@@ -32,7 +32,7 @@ namespace Addin.Logic
             // The flag is captured by the closure below. Once the progress dialog reports a
             // cancel, every later cancellation poll made by the command helper sees true for the
             // lifetime of this instance.
-            operationContext.Uic.ProgessCancelled += delegate { cancelling = true; };
+            operationContext.Uic.ProgressCancelled += delegate { cancelling = true; };
 
             return new CommonAuto(operationContext,
                 delegate { return cancelling; },

@@ -29,7 +29,7 @@ namespace Addin.Logic
     /// </summary>
     public interface IUserInteractionController
     {
-        event EventHandler ProgessCancelled;
+        event EventHandler ProgressCancelled;
         event EventHandler ProgressShown;
 
         void ShowInfo(string message);

@@ -43,7 +43,7 @@ namespace Addin.UI
 
         #region IUserInteractionController Members
 
-        public event EventHandler ProgessCancelled;
+        public event EventHandler ProgressCancelled;
 
         public event EventHandler ProgressShown;
 
@@ -340,7 +340,7 @@ namespace Addin.UI
                                                  e,
                                                  ea) =>
                                                  {
-                                                     EventHandler tmp = ProgessCancelled;
+                                                     EventHandler tmp = ProgressCancelled;
                                                      if (tmp != null)
                                                      {
                                                          tmp(this, EventArgs.Empty);
