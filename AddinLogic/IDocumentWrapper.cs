@@ -23,7 +23,7 @@ namespace Addin.Logic
         /// <summary>
         /// Reports unsaved edits in the host.
         /// </summary>
-        bool HasDocumantAnyUnsavedChanges { get; }
+        bool HasDocumentAnyUnsavedChanges { get; }
         bool IsFormat97OrEarlier { get; }
         IWindowPropertiesWrapper WindowProperties { get; }
         void MergeFrom(string fileName);

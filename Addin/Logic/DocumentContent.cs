@@ -119,7 +119,7 @@ namespace Addin.Logic
 			}
 			return new DocumentContent(
 				document.IsReadOnly, document.FullName, document.IsNewDocument,
-				document.HasDocumantAnyUnsavedChanges, document.IsFormat97OrEarlier, document.MultiUserEditing);
+				document.HasDocumentAnyUnsavedChanges, document.IsFormat97OrEarlier, document.MultiUserEditing);
 		}
 
 		/// <summary>

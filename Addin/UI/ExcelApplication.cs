@@ -180,7 +180,7 @@ namespace Addin.UI
             get { return document.Ptr.Path.Length == 0; }
         }
 
-        public bool HasDocumantAnyUnsavedChanges
+        public bool HasDocumentAnyUnsavedChanges
         {
             get { return !document.Ptr.Saved; }
         }
