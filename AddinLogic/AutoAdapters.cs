@@ -71,7 +71,7 @@ namespace Addin.Logic
         {
             // True when either the editor holds unsaved edits or the working copy differs, so
             // saved but uncommitted edits still count.
-            return HasDocumentAnyUnsavedChanges() || IsDocumentModifed();
+            return HasDocumentAnyUnsavedChanges() || IsDocumentModified();
         }
 
         public bool IsReadOnlyDocument()

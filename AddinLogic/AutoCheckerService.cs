@@ -37,7 +37,7 @@ namespace Addin.Logic
             return !documentContent.GetIsOpenedByUrl() && sih.SvnGetInfo(documentContent.GetFullName()).IsWorkingCopyLocked == true;
         }
 
-        private bool IsDocumentModifed()
+        private bool IsDocumentModified()
         {
             return !documentContent.GetIsOpenedByUrl() && sih.SvnGetInfo(documentContent.GetFullName()).IsModified == true;
         }
