@@ -83,11 +83,11 @@ namespace Addin.Resources
 		}
 
 		// operation result messages
-		private static string GetMessageOperationSuccessfull(Op operation)
+		private static string GetMessageOperationSuccessful(Op operation)
 		{
 			// In a success message the name is capitalized and leads the sentence: "'Update'
 			// operation completed successfully."
-			return String.Format("'{0}' operation {1}.", GetOperationName(operation, true), CapitalizeIfNeeded(SuccessfullMsg, false));
+			return String.Format("'{0}' operation {1}.", GetOperationName(operation, true), CapitalizeIfNeeded(SuccessfulMsg, false));
 		}
 
 		private static string GetMessageCannotPerformOperation(Op operation)
@@ -139,7 +139,7 @@ namespace Addin.Resources
 				case Res.CannotPerform:
 					return GetMessageCannotPerformOperation(operation);
 				case Res.Success:
-					return GetMessageOperationSuccessfull(operation);
+					return GetMessageOperationSuccessful(operation);
 				default:
 					throw new UnknownEnumValueException(result);
 			}
@@ -213,7 +213,7 @@ namespace Addin.Resources
 		/// Takes the operation name as a suffix, as in "unexpected error during 'x' operation".
 		/// </summary>
 		private const string UnexpectedMsg = "unexpected error during";
-		private const string SuccessfullMsg = "completed successfully";
+		private const string SuccessfulMsg = "completed successfully";
 		
 		// default messages
 		public const string NoMsg = "";
