@@ -63,14 +63,10 @@ namespace Utils.Win32
 		/// </summary>
 		public virtual void Dispose()
 		{
-			System.Object lockObj;
 			// The lock serialises disposal with the subscribe calls in derived classes that share
 			// syncObj.
-			System.Threading.Monitor.Enter(lockObj = this.syncObj);
-			try {
+			lock (this.syncObj) {
 				this.DisposeInternal();
-			} finally {
-				System.Threading.Monitor.Exit(lockObj);
 			}
 		}
 	}

@@ -65,9 +65,7 @@ namespace Utils.Win32
 		/// </summary>
 		public void Subscribe()
 		{
-			System.Object lockObj;
-			System.Threading.Monitor.Enter(lockObj = this.syncObj);
-			try {
+			lock (this.syncObj) {
 				// Earlier subscriptions are removed first, so the count is never more than one
 				// after this method returns.
 				this.UnSubscribe();
@@ -75,8 +73,6 @@ namespace Utils.Win32
 				// so the nested UnSubscribe can take the same lock.
 				this.subscribeDel(PtrAs2);
 				this.subscribes++;
-			} finally {
-				System.Threading.Monitor.Exit(lockObj);
 			}
 		}
 
@@ -85,16 +81,12 @@ namespace Utils.Win32
 		/// </summary>
 		public void UnSubscribe()
 		{
-			System.Object lockObj;
-			System.Threading.Monitor.Enter(lockObj = this.syncObj);
-			try {
+			lock (this.syncObj) {
 				while (this.subscribes > 0) {
 					// If the cast in PtrAs2 fails, the delegate receives null.
 					this.unSubscribeDel(PtrAs2);
 					this.subscribes--;
 				}
-			} finally {
-				System.Threading.Monitor.Exit(lockObj);
 			}
 		}
 
@@ -111,9 +103,7 @@ namespace Utils.Win32
 		/// </summary>
 		public override void Dispose()
 		{
-			System.Object lockObj;
-			System.Threading.Monitor.Enter(lockObj = this.syncObj);
-			try {
+			lock (this.syncObj) {
 				try {
 					if (this.comObj != null) {
 						// Subscriptions are removed while the object is still held, because
@@ -124,8 +114,6 @@ namespace Utils.Win32
 					// The reference is cleared even if unsubscribing throws.
 					this.DisposeInternal();
 				}
-			} finally {
-				System.Threading.Monitor.Exit(lockObj);
 			}
 		}
 	}
