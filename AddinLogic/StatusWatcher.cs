@@ -45,25 +45,25 @@ namespace Addin.Logic
                     break;
 
                 case OperationStatus.NotVersioned:
-                case OperationStatus.Conflict:
-                case OperationStatus.Error:
+                case OperationStatus.ErrorConflicted:
+                case OperationStatus.ErrorUndefined:
                 case OperationStatus.Skipped:
                 case OperationStatus.Locked:
                 case OperationStatus.Missing:
                 case OperationStatus.TreeConflict:
-                case OperationStatus.LockFailed:
-                case OperationStatus.RevertFailed:
-                case OperationStatus.Exists:
+                case OperationStatus.ErrorLockingFailed:
+                case OperationStatus.ErrorRevertFailed:
+                case OperationStatus.ErrorAlreadyExists:
                 case OperationStatus.ExternalFailed:
                     this.hasErrors = true;
                     break;
 
                 // These statuses are logged but affect neither flag.
-                case OperationStatus.None:
+                case OperationStatus.Undefined:
                 case OperationStatus.External:
                 case OperationStatus.Ignored:
                 case OperationStatus.Unchanged:
-                case OperationStatus.Obstructed:
+                case OperationStatus.ErrorObstructed:
                 case OperationStatus.Replaced:
                 case OperationStatus.Resolved:
                 case OperationStatus.UpdateStarted:

@@ -23,7 +23,7 @@ namespace Core
                 case SvnNotifyAction.Delete:
                 case SvnNotifyAction.UpdateDelete:
                 case SvnNotifyAction.CommitDeleted:
-                    return SvnOperationStatus.Removed;
+                    return SvnOperationStatus.Deleted;
                 case SvnNotifyAction.UpdateUpdate:
                     return SvnOperationStatus.Updated;
                 case SvnNotifyAction.Add:
@@ -53,11 +53,11 @@ namespace Core
                     return SvnOperationStatus.UpdateStarted;
                 case SvnNotifyAction.LockFailedLock:
                 case SvnNotifyAction.LockFailedUnlock:
-                    return SvnOperationStatus.LockFailed;
+                    return SvnOperationStatus.ErrorLockingFailed;
                 case SvnNotifyAction.RevertFailed:
-                    return SvnOperationStatus.RevertFailed;
+                    return SvnOperationStatus.ErrorRevertFailed;
                 case SvnNotifyAction.Exists:
-                    return SvnOperationStatus.Exists;
+                    return SvnOperationStatus.ErrorAlreadyExists;
                 case SvnNotifyAction.ExternalFailed:
                     return SvnOperationStatus.ExternalFailed;
                 // These actions carry no per-file change the caller reports, so they collapse to

@@ -100,16 +100,6 @@ namespace Utils
 		/// </summary>
 		ErrorUndefined = 18,
 
-		// Other names of the values above, as Core and the add-in use them.
-		Removed = Deleted,
-		LockFailed = ErrorLockingFailed,
-		RevertFailed = ErrorRevertFailed,
-		Exists = ErrorAlreadyExists,
-		Conflict = ErrorConflicted,
-		Obstructed = ErrorObstructed,
-		Error = ErrorUndefined,
-		None = Undefined,
-
 		TreeConflict = 19,
 		UpdateStarted = 20,
 		ExternalFailed = 21,
