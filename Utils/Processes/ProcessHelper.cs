@@ -19,8 +19,7 @@ namespace Utils.Processes
                     proc.StartInfo = new ProcessStartInfo(path, args);
                     proc.EnableRaisingEvents = true;
                     // False also means an existing process was reused.
-                    bool started = proc.Start();
-                    return started;
+                    return proc.Start();
                 }
             }
             catch (Exception ex)
