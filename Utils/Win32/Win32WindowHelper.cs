@@ -45,28 +45,28 @@ namespace Utils.Win32
 			lock (syncObj)
 			{
 				// A fresh GUID caption makes the target window unique among top-level windows.
-				string str = Guid.NewGuid().ToString();
+				string uniqueCaption = Guid.NewGuid().ToString();
 				string oldCaption = application.Caption;
-				application.Caption = str;
+				application.Caption = uniqueCaption;
 
 				// process windows from caption
-				EnumWindowsProc callback = new ProcessWindowMethodClass(str).ProcessWindow;
-				IntPtr intPtr = IntPtr.Zero;
-				// The callback writes the top-level handle into intPtr and stops the enumeration
+				EnumWindowsProc callback = new ProcessWindowMethodClass(uniqueCaption).ProcessWindow;
+				IntPtr windowHandle = IntPtr.Zero;
+				// The callback writes the top-level handle into windowHandle and stops the enumeration
 				// on the first match.
-				NativeMethods.EnumWindows(callback, ref intPtr);
-				if (intPtr != IntPtr.Zero)
+				NativeMethods.EnumWindows(callback, ref windowHandle);
+				if (windowHandle != IntPtr.Zero)
 				{
 					// The caption is restored on every path that returns normally.
 					application.Caption = oldCaption;
-					return new Hwnd(intPtr);
+					return new Hwnd(windowHandle);
 				}
 
 				// then try to find window by class name and caption
-				intPtr = NativeMethods.FindWindow("OpusApp", str);
+				windowHandle = NativeMethods.FindWindow("OpusApp", uniqueCaption);
 				application.Caption = oldCaption;
 
-				return new Hwnd(intPtr);
+				return new Hwnd(windowHandle);
 			}
 		}
 
@@ -98,9 +98,9 @@ namespace Utils.Win32
 				}
 
 				// get parent window
-				for (IntPtr intPtr = hwnd; intPtr != IntPtr.Zero; intPtr = NativeMethods.GetParent(hwnd))
+				for (IntPtr parent = hwnd; parent != IntPtr.Zero; parent = NativeMethods.GetParent(hwnd))
 				{
-					hwnd = intPtr;
+					hwnd = parent;
 				}
 
 				lParam = hwnd;
