@@ -26,7 +26,7 @@ namespace Core
         void CreateRepository(string path);
         void Checkout(string repositoryUri, string workingCopyDirectoryPath);
         void GetLock(string path, bool steal, string comment, IsCancellingDelegate cancelling, out bool cancelled, NotificationDelegate notification);
-        void ReleaseLock(string path, bool breakLog, IsCancellingDelegate cancelling, out bool cancelled, NotificationDelegate notification);
+        void ReleaseLock(string path, bool breakLock, IsCancellingDelegate cancelling, out bool cancelled, NotificationDelegate notification);
         void DeletePropertyIfExists(string uripath, string propertyName);
         /// <summary>
         /// revisionCount limits how many log entries are returned.

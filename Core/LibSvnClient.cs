@@ -146,7 +146,7 @@ namespace Core
             }
         }
 
-        public void ReleaseLock(string uripath, bool breakLog, IsCancellingDelegate cancelling, out bool cancelled, NotificationDelegate notification)
+        public void ReleaseLock(string uripath, bool breakLock, IsCancellingDelegate cancelling, out bool cancelled, NotificationDelegate notification)
         {
             bool wasCancelled = false;
 
@@ -157,7 +157,7 @@ namespace Core
                 {
                     var unlockArgs = new SvnUnlockArgs
                         {
-                            BreakLock = breakLog
+                            BreakLock = breakLock
                         };
                     unlockArgs.Cancel += (sender, e) =>
                     {
