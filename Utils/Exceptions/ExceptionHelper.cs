@@ -15,13 +15,13 @@ namespace Utils.Exceptions
             var innerExc = exception.InnerException;
             // The separator is drawn to the width of the message above it, so it is updated after
             // each append.
-            int lenght = exception.Message.Length;
+            int length = exception.Message.Length;
             while(innerExc != null)
             {
                 output.AppendLine();
-                output.AppendLine(new string('-', lenght));
+                output.AppendLine(new string('-', length));
                 output.AppendFormat("{0}", innerExc.Message);
-                lenght = innerExc.Message.Length;
+                length = innerExc.Message.Length;
                 innerExc = innerExc.InnerException;
             }
             return output.ToString();
