@@ -56,8 +56,6 @@ namespace Addin.Logic
             this.displayAlertsA = displayAlertsA;
             this.screenUpdatingA = screenUpdatingA;
             this.eventSubscriber = eventSubscriber;
-            // This assigns the field to itself; the real value is set a few lines below.
-            this.statusWatcher = statusWatcher;
             this.setFocusInDispose = setFocusInDispose;
             this.settings = settings;
             // Assigns the field, since no parameter of this name shadows it.
