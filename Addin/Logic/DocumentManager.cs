@@ -35,8 +35,7 @@ namespace Addin.Logic
 				bool saved = document.Save();
 				if (saved)
 				{
-					DocumentContent dc = DocumentContent.Create(document);					
-					return dc;
+					return DocumentContent.Create(document);
 				}
 				// A failed save of a new document is treated as the user cancelling the save
 				// dialog; any other failure is a save error.
@@ -93,8 +92,7 @@ namespace Addin.Logic
 		{
 			using (IDocumentWrapper wrapper = this.documents.Find(documentId))
 			{				
-				DocumentState state = DocumentState.Create(wrapper.WindowProperties);
-				return state;
+				return DocumentState.Create(wrapper.WindowProperties);
 			}
 		}
 

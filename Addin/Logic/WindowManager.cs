@@ -46,9 +46,7 @@ namespace Addin.Logic
             // Unlike SetFocus, this does not check the result of Find for null before use.
             using (IDocumentWrapper document = documents.Find(documentId))
             {
-                WindowState state = WindowState.Create(win32Window, document.WindowProperties);
-
-                return state;
+                return WindowState.Create(win32Window, document.WindowProperties);
             }
         }
 
@@ -86,7 +84,7 @@ namespace Addin.Logic
                 {
                     // The COM pointer wrapper is disposed right after the tab selection so the
                     // command bars reference is not kept.
-                    using (ComPtr<object> objectWrapper = (ComPtr<object>)application.GetCommandBars())
+                    using (ComPtr<object> objectWrapper = application.GetCommandBars())
                     {
                         CommandBars commandBars = (CommandBars)objectWrapper.Ptr;
                         ribbonHelper.SetSelectedTabIndex(commandBars, state.SelectedRibbonTabIndex);
