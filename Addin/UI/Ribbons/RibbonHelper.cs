@@ -68,7 +68,7 @@ namespace Addin.UI.Ribbons
                 return false;
             }
             // Selects the tab by running its default accessibility action, as a click would.
-            childList.Objects[index].accDoDefaultAction(0);
+            childList.Objects[index].accDoDefaultAction(Win32RibbonHelper.CHILDID_SELF);
             // ReSharper restore ConditionIsAlwaysTrueOrFalse
             return true;
         }

@@ -29,8 +29,7 @@ namespace Addin.UI.Ribbons
         const int STATE_SYSTEM_UNAVAILABLE = 0x00000001;
 
         /// <summary>
-        /// The value 7 is also passed literally to accNavigate in GetAccessible, so changing it
-        /// here does not change that call.
+        /// Passed to accNavigate in GetAccessible to move to the first child.
         /// </summary>
         private enum NavigationDirection
         {
@@ -75,8 +74,8 @@ namespace Addin.UI.Ribbons
             IAccessible child = null;
             // A non-integer role (for example a string role) fails the "is int" test, so the
             // element is never matched and its children are searched.
-            object role = Element.get_accRole(0);
-            if ((role is int) && ((RoleNumber)role == RoleWanted) /* if the object has the role we want AND...*/ && (Element.get_accName(0) == NameWanted) /* ... if it has the name we want then...*/)
+            object role = Element.get_accRole(CHILDID_SELF);
+            if ((role is int) && ((RoleNumber)role == RoleWanted) /* if the object has the role we want AND...*/ && (Element.get_accName(CHILDID_SELF) == NameWanted) /* ... if it has the name we want then...*/)
             {
                 child = Element; // retrieve the object
             }
@@ -109,7 +108,7 @@ namespace Addin.UI.Ribbons
             {
                 // Moves from the matched element to its first child; the result is null-checked
                 // only by the caller.
-                child = (IAccessible)child.accNavigate(7, 0);
+                child = (IAccessible)child.accNavigate((int)NavigationDirection.NAVDIR_FIRSTCHILD, CHILDID_SELF);
             }
             return child;
         }
@@ -162,11 +161,11 @@ namespace Addin.UI.Ribbons
                     IAccessible child = objs[i] as IAccessible;
                     if (child == null)
                         continue;
-                    if (((RoleNumber)child.get_accRole(0) != RoleNumber.ROLE_SYSTEM_GRAPHIC) &&
-                        ((RoleNumber)child.get_accRole(0) != RoleNumber.ROLE_SYSTEM_STATICTEXT))
+                    if (((RoleNumber)child.get_accRole(CHILDID_SELF) != RoleNumber.ROLE_SYSTEM_GRAPHIC) &&
+                        ((RoleNumber)child.get_accRole(CHILDID_SELF) != RoleNumber.ROLE_SYSTEM_STATICTEXT))
                     {
                         // if it's not graphic and not a text label
-                        int state = (int)child.get_accState(0);
+                        int state = (int)child.get_accState(CHILDID_SELF);
                         if ((state & invisibleUnavailableState) == 0)
                         {
                             // With GetDescendents, only leaves are added; containers are replaced
@@ -226,7 +225,7 @@ namespace Addin.UI.Ribbons
             ChildInfo.Objects[ChildInfo.Objects.Length - 1] = Child;
             // When several children are selected, the last one added decides SelectedIndex; with
             // none selected it stays 0.
-            if (((int)Child.get_accState(0) & STATE_SYSTEM_SELECTED) == STATE_SYSTEM_SELECTED)
+            if (((int)Child.get_accState(CHILDID_SELF) & STATE_SYSTEM_SELECTED) == STATE_SYSTEM_SELECTED)
             {
                 ChildInfo.SelectedIndex = ChildInfo.Objects.Length - 1;
             }
