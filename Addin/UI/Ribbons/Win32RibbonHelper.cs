@@ -132,10 +132,10 @@ namespace Addin.UI.Ribbons
             if (count > 0)
             {
                 children = new object[count];
-                int num2 = 0; //not used just here because API has obtained parameter
+                int obtained = 0; //not used just here because API has obtained parameter
                 // Entries past the number actually obtained stay null, and the is-IAccessible test
                 // in GetAccessible skips them.
-                AccessibleChildren(Element, 0, count, children, out num2);
+                AccessibleChildren(Element, 0, count, children, out obtained);
             }
             return children;
         }
