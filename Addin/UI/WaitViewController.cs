@@ -217,9 +217,9 @@ namespace Addin.UI
             // The result is kept under syncObj, the lock that resets it when the view closes.
             lock (syncObj)
             {
-                // The default result value 0 means "no result yet". Any nonzero value blocks later
-                // results until the view closes or is hidden.
-                if (result.Result != 0)
+                // The default result value Unknown means "no result yet". Any other value blocks
+                // later results until the view closes or is hidden.
+                if (result.Result != CommandResultEnum.Unknown)
                 {
                     return false;
                 }
