@@ -242,9 +242,9 @@ namespace Addin.UI
             IAboutView view = viewFactory.CreateAboutView();
             // The About view is closed by its own OK handler through IView.Stop.
             view.OkClick += ((sender, args) => ((IView)sender).Stop());
-            view.MailtoSupportClick += ((sender, args) => ProcessHelper.Run(string.Format("{0}", "http://www.svn-addin.example/feedback.html"), ""));
+            view.MailtoSupportClick += ((sender, args) => ProcessHelper.Run("http://www.svn-addin.example/feedback.html", ""));
             view.GotoWebsiteClick += ((sender, args) => ProcessHelper.Run("http://www.svn-addin.example", ""));
-            view.BuyClick += ((sender, args) => ProcessHelper.Run(string.Format("{0}", "http://www.svn-addin.example/buy.html"), ""));
+            view.BuyClick += ((sender, args) => ProcessHelper.Run("http://www.svn-addin.example/buy.html", ""));
             // Opens the register dialog nested on top of the About dialog.
             view.RegisterKeyClick += ((sender, args) => ShowRegister());
 
@@ -259,14 +259,14 @@ namespace Addin.UI
             view.OkClick += ((sender, args) =>
                                  {
                                  });
-            view.BuyClick += ((sender, args) => ProcessHelper.Run(string.Format("{0}", "http://www.svn-addin.example/buy.html"), ""));
+            view.BuyClick += ((sender, args) => ProcessHelper.Run("http://www.svn-addin.example/buy.html", ""));
             view.CancelClick += ((sender, args) => ((IView)sender).Stop());
             view.Execute(win32CachingWindowGetter.GetWin32Window());
         }
 
         public void ShowSendFeedback()
         {
-            ProcessHelper.Run(string.Format("{0}", "http://www.svn-addin.example/feedback.html"), "");
+            ProcessHelper.Run("http://www.svn-addin.example/feedback.html", "");
         }
 
         public DialogResult ShowQuestion(string question)
