@@ -13,7 +13,6 @@ using Utils.FileSystem;
 using Utils.Logging;
 using Utils.Win32;
 using Messages = Addin.Resources.MH;
-using Properties = Resources.UIResources;
 using UIResources =Resources.UIResources;
 namespace Addin.UI
 {
@@ -699,11 +698,11 @@ namespace Addin.UI
 				switch (control.Id)
 				{
 				case lblCommentsControlId:
-					return Properties.CommitLabelText;
+					return UIResources.CommitLabelText;
 				case btnCommitControlId:
-					return Properties.CommitButtonTitle;
+					return UIResources.CommitButtonTitle;
 				case btnUpdateControlId:
-					return Properties.UpdateButtonTitle;
+					return UIResources.UpdateButtonTitle;
 				case btnUpdateCurrentDocumentControlId:
 					return "Update Current Document";
 				case btnUpdateDocumentFolderControlId:
@@ -711,25 +710,25 @@ namespace Addin.UI
 				case btnUpdateWorkingCopyControlId:
 					return "Update Working Copy";
 				case btnRevertControlId:
-					return Properties.RevertButtonTitle;
+					return UIResources.RevertButtonTitle;
 				case btnShowLogControlId:
 					return "Show Log";
 				case btnCleanupControlId:
-					return Properties.CleanupButtonTitle;
+					return UIResources.CleanupButtonTitle;
 				case btnSendFeedbackControlId:
-					return Properties.SendFeedbackButtonTitle;
+					return UIResources.SendFeedbackButtonTitle;
 				case btnAboutControlId:
 					return string.Format(UIResources.AboutButtonTitle, "SolbeRa");
 				case btnCopyLinkControlId:
-					return Properties.CopyLinkButtonTitle;
+					return UIResources.CopyLinkButtonTitle;
 				case btnRegisterControlId:
-					return Properties.RegisterButtonTitle;
+					return UIResources.RegisterButtonTitle;
 				case btnGetLockControlId:
-					return Properties.GetLockButtonTitle;
+					return UIResources.GetLockButtonTitle;
 				case btnReleaseLockControlId:
-					return Properties.ReleaseLockButtonTitle;
+					return UIResources.ReleaseLockButtonTitle;
 				case btnToggleNeedsLockControlId:
-					return Properties.ToggleNeedsLockButtonTitle;
+					return UIResources.ToggleNeedsLockButtonTitle;
 				case editStatusControlId:
 					return string.Format(UIResources.StatusFormatStringLabel, GetTextForEnum(GetCachedSvnStatus()));
 				default:
@@ -752,38 +751,38 @@ namespace Addin.UI
 				switch (control.Id)
 				{
 				case cbCommentsControlId:
-					return Properties.CommitMessageSupertip;
+					return UIResources.CommitMessageSupertip;
 				case btnCommitControlId:
-					return Properties.CommitButtonSupertip;
+					return UIResources.CommitButtonSupertip;
 				case btnUpdateControlId:
 				case btnUpdateCurrentDocumentControlId:
-					return Properties.UpdateButtonSupertip;
+					return UIResources.UpdateButtonSupertip;
 				case btnUpdateDocumentFolderControlId:
 					return "Update Document Folder";
 				case btnUpdateWorkingCopyControlId:
 					return "Update Working Copy";
 				case btnRevertControlId:
-					return Properties.RevertButtonSupertip;
+					return UIResources.RevertButtonSupertip;
 				case btnShowLogControlId:
 					return "Show Log";
 				case btnCleanupControlId:
-					return Properties.CleanupButtonSupertip;
+					return UIResources.CleanupButtonSupertip;
 				case btnSendFeedbackControlId:
-					return Properties.SendFeedbackButtonSupertip;
+					return UIResources.SendFeedbackButtonSupertip;
 				case btnAboutControlId:
-					return string.Format(Properties.AboutButtonSupertip, "SolbeRa");
+					return string.Format(UIResources.AboutButtonSupertip, "SolbeRa");
 				case btnCopyLinkControlId:
-					return Properties.CopyLinkButtonSupertip;
+					return UIResources.CopyLinkButtonSupertip;
 				case btnRegisterControlId:
-					return Properties.RegisterButtonSupertip;
+					return UIResources.RegisterButtonSupertip;
 				case btnGetLockControlId:
-					return Properties.GetLockButtonSupertip;
+					return UIResources.GetLockButtonSupertip;
 				case btnReleaseLockControlId:
-					return Properties.ReleaseLockButtonSupertip;
+					return UIResources.ReleaseLockButtonSupertip;
 				case btnToggleNeedsLockControlId:
-					return Properties.ToggleNeedsLockButtonSupertip;
+					return UIResources.ToggleNeedsLockButtonSupertip;
 				case editStatusControlId:
-					return Properties.StatusSupertip;
+					return UIResources.StatusSupertip;
 				default:
 					throw new ArgumentOutOfRangeException("control");
 				}
@@ -802,38 +801,38 @@ namespace Addin.UI
 				switch (control.Id)
 				{
 				case cbCommentsControlId:
-					return Properties.CommitMessageScreentip;
+					return UIResources.CommitMessageScreentip;
 				case btnCommitControlId:
-					return Properties.CommitButtonScreentip;
+					return UIResources.CommitButtonScreentip;
 				case btnUpdateControlId:
 				case btnUpdateCurrentDocumentControlId:
-					return Properties.UpdateButtonScreentip;
+					return UIResources.UpdateButtonScreentip;
 				case btnUpdateDocumentFolderControlId:
 					return "Updates folder where current document is located";
 				case btnUpdateWorkingCopyControlId:
 					return "Updates entire working copy";
 				case btnRevertControlId:
-					return Properties.RevertButtonScreentip;
+					return UIResources.RevertButtonScreentip;
 				case btnShowLogControlId:
 					return "Shows the Subversion log messages for a set of revision(s)";
 				case btnCleanupControlId:
-					return Properties.CleanupButtonScreentip;
+					return UIResources.CleanupButtonScreentip;
 				case btnSendFeedbackControlId:
-					return Properties.SendFeedbackButtonScreentip;
+					return UIResources.SendFeedbackButtonScreentip;
 				case btnAboutControlId:
-					return string.Format(Properties.AboutButtonScreentip, "SolbeRa");
+					return string.Format(UIResources.AboutButtonScreentip, "SolbeRa");
 				case btnCopyLinkControlId:
-					return Properties.CopyLinkButtonScreentip;
+					return UIResources.CopyLinkButtonScreentip;
 				case btnRegisterControlId:
-					return Properties.RegisterButtonScreentip;
+					return UIResources.RegisterButtonScreentip;
 				case btnGetLockControlId:
-					return Properties.GetLockButtonScreentip;
+					return UIResources.GetLockButtonScreentip;
 				case btnReleaseLockControlId:
-					return Properties.ReleaseLockButtonScreentip;
+					return UIResources.ReleaseLockButtonScreentip;
 				case btnToggleNeedsLockControlId:
-					return Properties.ToggleNeedsLockButtonScreentip;
+					return UIResources.ToggleNeedsLockButtonScreentip;
 				case editStatusControlId:
-					return Properties.StatusScreentip;
+					return UIResources.StatusScreentip;
 				default:
 					throw new ArgumentOutOfRangeException("control");
 				}
