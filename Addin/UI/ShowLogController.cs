@@ -83,14 +83,14 @@ namespace Addin.UI
                 wrapper.DocumentBeforeClose -= OnAppDocumentBeforeClose;
                 return;
             }
-            int index = FindTaskpane(wrapper);
-            if (index != -1)
+            int handle = FindTaskpane(wrapper);
+            if (handle != -1)
             {
                 // Unsubscribes before deleting the pane, so the handler is detached even if
                 // deletion throws.
                 wrapper.DocumentBeforeClose -= OnAppDocumentBeforeClose;
-                CustomTaskPane taskPane = showLogTaskpanes[index];
-                showLogTaskpanes.Remove(index);
+                CustomTaskPane taskPane = showLogTaskpanes[handle];
+                showLogTaskpanes.Remove(handle);
                 taskPane.Delete();
             }
         }
