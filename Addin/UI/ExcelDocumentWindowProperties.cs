@@ -104,7 +104,7 @@ namespace Addin.UI
 			get
 			{
 				// Reads the application's window state, not the document window's own state.
-				switch (excelHacks.SafeCall(() => ((_Application)Window.Ptr.Application).WindowState))
+				switch (excelHacks.SafeCall(() => Window.Ptr.Application.WindowState))
 				{
 					case XlWindowState.xlNormal: return WindowState.Normal;
 					case XlWindowState.xlMaximized: return WindowState.Maximized;
@@ -131,26 +131,26 @@ namespace Addin.UI
 	    {
 	        // Position and size come from the application window and are truncated to whole units
 	        // when read.
-	        get { return excelHacks.SafeCall(() => (int) ((_Application) Window.Ptr.Application).Top); }
-            set { excelHacks.SafeCall(() => { ((_Application)Window.Ptr.Application).Top = value; }); }
+	        get { return excelHacks.SafeCall(() => (int) Window.Ptr.Application.Top); }
+            set { excelHacks.SafeCall(() => { Window.Ptr.Application.Top = value; }); }
 	    }
 
 	    public int ActiveWindowLeft
 	    {
-            get { return excelHacks.SafeCall(() => (int)((_Application)Window.Ptr.Application).Left); }
-            set { excelHacks.SafeCall(() => { ((_Application)Window.Ptr.Application).Left = value; }); }
+            get { return excelHacks.SafeCall(() => (int)Window.Ptr.Application.Left); }
+            set { excelHacks.SafeCall(() => { Window.Ptr.Application.Left = value; }); }
 	    }
 
 	    public int ActiveWindowWidth
 	    {
-            get { return excelHacks.SafeCall(() => (int)((_Application)Window.Ptr.Application).Width); }
-            set { excelHacks.SafeCall(() => { ((_Application)Window.Ptr.Application).Width = value; }); }
+            get { return excelHacks.SafeCall(() => (int)Window.Ptr.Application.Width); }
+            set { excelHacks.SafeCall(() => { Window.Ptr.Application.Width = value; }); }
 	    }
 
 	    public int ActiveWindowHeight
 	    {
-            get { return excelHacks.SafeCall(() => (int)((_Application)Window.Ptr.Application).Height); }
-            set { excelHacks.SafeCall(() => { ((_Application)Window.Ptr.Application).Height = value; }); }
+            get { return excelHacks.SafeCall(() => (int)Window.Ptr.Application.Height); }
+            set { excelHacks.SafeCall(() => { Window.Ptr.Application.Height = value; }); }
 	    }
 
 		public Rectangle GetWindowRestoreBounds(IWin32Window win32Window)
