@@ -59,7 +59,6 @@ namespace Addin.UI
         void InitLogger(string logFileName)
         {
             LogCategory logCategory = LogCategory.Error;
-            string logFileNameEx = logFileName;
             try
             {
                 // Get min log level from environment variable
@@ -78,7 +77,7 @@ namespace Addin.UI
             {
                 // This runs in finally, so the logger is always initialized, even if reading the
                 // environment throws. Every later Logger call depends on this.
-                Logger.Init(logFileNameEx, logCategory);
+                Logger.Init(logFileName, logCategory);
             }
         }
 
