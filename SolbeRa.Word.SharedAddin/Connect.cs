@@ -16,9 +16,7 @@ namespace SolbeRa.Word.SharedAddin
         {
             // The host application object is cast to the Word interop interface, so a non-Word
             // host fails here with an InvalidCastException.
-            var application = (_Application) base.Application;
-
-            return WordApplication.Create(application);
+            return WordApplication.Create((_Application) base.Application);
         }
 
         protected override Win32CachingWindowGetter GetWin32ApplicationHelper()
